@@ -1,0 +1,7 @@
+using UnityEngine.Events;
+
+[System.Serializable]
+public class CardBuyEvent : UnityEvent<ShopCard>{} 
+
+[System.Serializable]
+public class CardSelectEvent : UnityEvent<ShopCard>{} 

@@ -1,0 +1,18 @@
+using ToolsLib.Network;
+using UnityEngine;
+
+/// <summary>
+/// Shares the inspector-set controller through the static Main once Awake has run.
+/// </summary>
+public class Gateway : MonoBehaviour
+{
+    public NetController MainNet;
+    public static bool Disconnected;
+
+    public static NetController Main;
+
+    private void Awake()
+    {
+        Main = MainNet;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class HideIOSElement : MonoBehaviour {
+
+	public bool isActive;
+	public bool isInteractable;
+
+	void Start () {
+	
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class NonTransformChild : MonoBehaviour
+{
+    void Update()
+    {
+    }
+}
