@@ -1,0 +1,16 @@
+/// <summary>
+/// Constants shared with the main server.
+/// </summary>
+public static class C
+{
+    /// <summary>
+    /// Commands sent to the main server: ReceiveAdsReward on module 0, the rank ones on module 1
+    /// (the same commands that MainController sends as 8 and 9).
+    /// </summary>
+    public enum ServerRequest : byte
+    {
+        ReceiveRankStats = 8,
+        GetRankInfo = 9,
+        ReceiveAdsReward = 10
+    }
+}
