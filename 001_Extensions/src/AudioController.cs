@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using VMHelpers;
 
 /// <summary>
 /// Plays gunshot sounds by pooling finished ShootSound objects instead of creating new ones each

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityTools.Communications;
 using UnityTools.Localization;
 
 public class BattleController : MonoBehaviour

@@ -5,7 +5,9 @@ using UnityEngine.UI;
 public enum ServerType
 {
     remote,
-    test
+    test,
+    local,
+    online
 }
 
 /// <summary>

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityTools.Localization;
 using System;
-using Stores;
 
 /// <summary>
 /// In-match HUD singleton: mirrors battle events into labels, drives the shop, upgrades and weapon

@@ -6,10 +6,10 @@ using UnityEngine;
 /// </summary>
 public class Gateway : MonoBehaviour
 {
-    public NetController MainNet;
+    public SWNetController MainNet;
     public static bool Disconnected;
 
-    public static NetController Main;
+    public static SWNetController Main;
 
     private void Awake()
     {

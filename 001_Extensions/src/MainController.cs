@@ -3,12 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using AmazonTools;
 using FacebookTools;
 using JsonFx.Json;
 using UnityTools.Localization;
-using PathBuilder;
-using PRIVARA.Analytics;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;
@@ -303,13 +300,13 @@ public class MainController : MonoBehaviour, IEscapeHandler
     public void ClickAchiv()
 	{
         // The achievements and leaderboard views open only when a social provider is set.
-        if(SettingsManager.Provider != Network.SocialNetworks.None)
+        if(SettingsManager.Provider != AuthProviders.None)
             Social.ShowAchievementsUI();
     }
 
 	public void ClickLeaderboard()
 	{
-        if(SettingsManager.Provider != Network.SocialNetworks.None)
+        if(SettingsManager.Provider != AuthProviders.None)
             Social.ShowLeaderboardUI();
     }
 	public void ClickOptions()

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using AmazonTools;
 using UnityTools.Localization;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System;
 using UnityTools.Localization;
-using PRIVARA.Analytics;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

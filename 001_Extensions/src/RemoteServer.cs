@@ -352,7 +352,7 @@ public class RemoteServer : ConnectionBridge
                 Name = Convert.ToString(para["name"]),
                 Kills = Convert.ToInt32(para["kills"]),
                 Deaths = Convert.ToInt32(para["deaths"]),
-                LastKills = Convert.ToInt32(para["lastKills"]),
+                LastKills = Convert.ToSingle(para["lastKills"]),
                 Exp = Convert.ToInt32(para["battleExp"]),
                 Team = (BattleTeam)Convert.ToInt32(para["team"]),
                 GoldReward = Convert.ToInt32(para["goldReward"]),
@@ -461,7 +461,7 @@ public class RemoteServer : ConnectionBridge
                 continue;
             }
 
-            BattleController.AddPlayer(id, skinId, nameStr, rankId, teamId);
+            BattleController.AddPlayer(id, teamId, nameStr, skinId, rankId, 0, 0);
         }
 
         // Each respawn entry is 23 bytes: id 4, position 8, direction 8, weapon 1, padding 2.

@@ -40,7 +40,7 @@ public class SWBundleManager
     private static SWBundleData[] _bundlesData;
     private static Dictionary<string, SWBundleData> _bundleDatas;
 
-    public static SWIBundleHelper EditorWrapper;
+    public static ToolsLib.Bundles.IBundleHelper EditorWrapper;
 
     public static Dictionary<string, SWBundleData> BundleDatas
     {

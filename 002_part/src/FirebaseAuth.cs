@@ -7,8 +7,9 @@ public delegate void iCallback(params object[] args);
 [System.Serializable]
 public enum AuthProviders
 {
-	None = -1,
-	Anonymous, Email, Google, Facebook, Twitter, GitHub, Vkontakte
+	Local = -2, None = -1,
+	// Guest is the same account as Anonymous: at or below it is no platform account.
+	Anonymous, Guest = Anonymous, Email, Google, Facebook, Twitter, GitHub, Vkontakte, Apple
 }
 
 public class SocialUser

@@ -1,0 +1,4 @@
+/// <summary>
+/// Called with the weapon id that the roulette stops on.
+/// </summary>
+public delegate void OnRouletSelectHandler(int weaponId);

@@ -1,0 +1,4 @@
+/// <summary>
+/// Called with the user's new gold after a purchase.
+/// </summary>
+public delegate void UserGoldUpdateHandler(int gold);

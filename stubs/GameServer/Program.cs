@@ -1,0 +1,55 @@
+// Stand-in for the game's servers: starts the main service (and later the battle service) on 127.0.0.1.
+using System;
+using System.Net;
+using System.Threading;
+using WebSocketSharp.Server;
+
+namespace GameServer
+{
+    /// <summary>
+    /// Options: --port N (env GAMESERVER_PORT, default 7700), --battle-port N (env
+    /// GAMESERVER_BATTLE_PORT, default 7701), --version-state N (env GAMESERVER_VERSION_STATE,
+    /// 0 none, 1 soft update, 2 hard update; default 0). Runs until Ctrl+C.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            int port = Option(args, "--port", "GAMESERVER_PORT", 7700);
+            int battlePort = Option(args, "--battle-port", "GAMESERVER_BATTLE_PORT", 7701);
+            int versionState = Option(args, "--version-state", "GAMESERVER_VERSION_STATE", 0);
+
+            WebSocketServer main = Start(port, battlePort, versionState);
+            Console.WriteLine("Game server stand-in: main service on ws://127.0.0.1:" + port + "/ (battle port " + battlePort + ")");
+
+            var stop = new ManualResetEvent(false);
+            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
+            stop.WaitOne();
+            main.Stop();
+            return 0;
+        }
+
+        /// <summary>
+        /// Loads the data files and starts the main service; tests call this too.
+        /// </summary>
+        public static WebSocketServer Start(int port, int battlePort, int versionState)
+        {
+            MainService.Load(AppContext.BaseDirectory + "data", battlePort, versionState);
+            var server = new WebSocketServer(IPAddress.Loopback, port);
+            server.AddWebSocketService<MainService>("/");
+            server.Start();
+            return server;
+        }
+
+        private static int Option(string[] args, string name, string env, int value)
+        {
+            int i = Array.IndexOf(args, name);
+            if (i >= 0 && i + 1 < args.Length)
+            {
+                return int.Parse(args[i + 1]);
+            }
+            string text = Environment.GetEnvironmentVariable(env);
+            return string.IsNullOrEmpty(text) ? value : int.Parse(text);
+        }
+    }
+}

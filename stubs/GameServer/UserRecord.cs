@@ -1,0 +1,117 @@
+// Stand-in for the game server's player records: one record per player, kept in memory while the server runs.
+using System;
+using System.Collections.Generic;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+namespace GameServer
+{
+    /// <summary>
+    /// The user JSON that (1,0) sends (jobs.md 4.2), field for field; names are written in
+    /// camelCase. A new record is a copy of data/user.json with its own uid.
+    /// </summary>
+    public class UserRecord
+    {
+        public class RankFlag
+        {
+            public bool IsOpen;
+        }
+
+        public class DailyTask
+        {
+            public int Id;
+            public bool IsFinished;
+            public bool IsLooked;
+            public int CurrentResult;
+            public int Target;
+            public int Reward;
+        }
+
+        public static readonly JsonSerializerOptions Json = new JsonSerializerOptions
+        {
+            IncludeFields = true,
+            PropertyNamingPolicy = JsonNamingPolicy.CamelCase,
+            Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
+        };
+
+        /// <summary>
+        /// lastTaskUpdate as ISO text, which DateTime.Parse reads in any culture.
+        /// </summary>
+        public const string TimeFormat = "yyyy-MM-ddTHH:mm:ss";
+
+        private static readonly Dictionary<string, UserRecord> _byUid = new Dictionary<string, UserRecord>();
+        private static readonly Dictionary<string, UserRecord> _bySocialId = new Dictionary<string, UserRecord>();
+
+        public string Uid;
+        public string Name;
+        public int NoAds;
+        public int SkinId;
+        public int Exp;
+        public int Money;
+        public int CurrentRank;
+        public RankFlag[] Ranks;
+        public int[] WeaponsInventory;
+        public DailyTask[] Tasks;
+        public string LastTaskUpdate;
+        public int[] Skins;
+        public int[][] WeaponUpgradeLegend;
+        public int Kills;
+        public int Deaths;
+        public int Wins;
+        public int Loss;
+        public int Maxkills;
+        public Dictionary<string, int> WeaponsUsed;
+        public int Rate;
+
+        /// <summary>
+        /// The hash that (0,3) gave for the battle service.
+        /// </summary>
+        [JsonIgnore]
+        public string BattleHash;
+
+        /// <summary>
+        /// The result JSON of the last battle, or null before the first one.
+        /// </summary>
+        [JsonIgnore]
+        public string LastBattle;
+
+        /// <summary>
+        /// A platform sign-in (socialId not empty) finds its record by socialId, else a record is
+        /// found by uid; with neither a new record is made from newUser (the user.json text), with
+        /// the given uid or a new one when it is empty.
+        /// </summary>
+        public static UserRecord SignIn(string uid, string nick, string socialId, string newUser)
+        {
+            lock (_byUid)
+            {
+                UserRecord user;
+                if (!string.IsNullOrEmpty(socialId) && _bySocialId.TryGetValue(socialId, out user))
+                {
+                    return user;
+                }
+                if (string.IsNullOrEmpty(uid) || !_byUid.TryGetValue(uid, out user))
+                {
+                    user = JsonSerializer.Deserialize<UserRecord>(newUser, Json);
+                    user.Uid = string.IsNullOrEmpty(uid) ? Guid.NewGuid().ToString("N") : uid;
+                    if (!string.IsNullOrEmpty(nick))
+                    {
+                        user.Name = nick;
+                    }
+                    user.LastTaskUpdate = DateTime.Now.ToString(TimeFormat);
+                    _byUid.Add(user.Uid, user);
+                }
+                if (!string.IsNullOrEmpty(socialId))
+                {
+                    _bySocialId[socialId] = user;
+                }
+                return user;
+            }
+        }
+
+        public string ToJson()
+        {
+            return JsonSerializer.Serialize(this, Json);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for Unity IAP's UnityEngine.Purchasing.ProductDefinition: a product's store id and kind.
+namespace UnityEngine.Purchasing
+{
+    public class ProductDefinition
+    {
+        public ProductDefinition(string id, ProductType type)
+        {
+            this.id = id;
+            this.type = type;
+        }
+
+        public string id { get; private set; }
+
+        public ProductType type { get; private set; }
+    }
+}

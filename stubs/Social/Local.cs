@@ -1,0 +1,18 @@
+// Stand-in for Unity's UnityEngine.SocialPlatforms.Local: the default platform (Game Center's place); it signs in the one local user.
+namespace UnityEngine.SocialPlatforms
+{
+    public class Local : ISocialPlatform
+    {
+        public ILocalUser localUser { get { return Impl.LocalUser.Instance; } }
+
+        public void ShowAchievementsUI()
+        {
+            Debug.Log("[Social] Achievements UI: no achievements on the local platform");
+        }
+
+        public void ShowLeaderboardUI()
+        {
+            Debug.Log("[Social] Leaderboard UI: no scores on the local platform");
+        }
+    }
+}
