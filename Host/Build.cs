@@ -53,8 +53,8 @@ namespace Host
         public static readonly List<GameObject> Prefabs = new List<GameObject>();
 
         /// <summary>
-        /// Adds a component. As Unity's serializer does, its serialized array and list fields start empty, not
-        /// null; the builder sets those the code indexes.
+        /// Adds a component. As Unity's serializer does, its serialized array, list and UnityEvent fields start
+        /// empty, not null; the builder sets those the code indexes.
         /// </summary>
         public static T Add<T>(GameObject go) where T : Component
         {
@@ -64,11 +64,13 @@ namespace Host
             {
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized || f.GetValue(c) != null) continue;
+                    if (f.IsStatic || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(c) != null) continue;
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
                     if (f.FieldType.IsArray)
                         f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
                     else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+                        f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                    else if (typeof(UnityEvent).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                         f.SetValue(c, Activator.CreateInstance(f.FieldType));
                 }
             }

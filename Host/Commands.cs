@@ -230,11 +230,16 @@ namespace Host
                 var game = go.GetComponents<MonoBehaviour>().Where(IsGame).Select(c => c.GetType().Name).ToArray();
                 sb.AppendLine("  " + PathOf(go.transform) + (game.Length > 0 ? " [" + string.Join(", ", game) + "]" : string.Empty));
             }
-            sb.AppendLine("texts:");
+            sb.AppendLine("texts and pictures:");
             foreach (Text t in Engine.ActiveComponents(typeof(Text)))
             {
                 if (string.IsNullOrEmpty(t.text) || t.GetComponentInParent<Button>() != null) continue;
                 sb.AppendLine("  " + PathOf(t.transform) + ": " + t.text);
+            }
+            foreach (Image i in Engine.ActiveComponents(typeof(Image)))
+            {
+                if (i.sprite == null || string.IsNullOrEmpty(i.sprite.name)) continue;
+                sb.AppendLine("  " + PathOf(i.transform) + ": sprite " + i.sprite.name);
             }
             var fields = Engine.ActiveComponents(typeof(InputField));
             if (fields.Count > 0) sb.AppendLine("fields:");
@@ -258,6 +263,7 @@ namespace Host
 
         private static bool IsWindow(GameObject go)
         {
+            if (go.GetComponentInParent<Canvas>() == null) return false;
             if (go.GetComponent<Canvas>() != null && (go.transform.parent == null || go.transform.parent.GetComponentInParent<Canvas>() == null)) return true;
             if (go.GetComponents<MonoBehaviour>().Any(IsGame)) return true;
             var parent = go.transform.parent;

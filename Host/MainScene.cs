@@ -117,6 +117,7 @@ namespace Host
             }
             var item = Prefab("RouletItem");
             var ri = Add<WeaponGoldShopRouletItem>(item);
+            Add<Button>(item);
             ri.Name = Label(ri, "Name", string.Empty);
             ri.WeaponImage = Img(ri, "WeaponImage");
             ri.Fader = Img(ri, "Fader");
@@ -144,6 +145,7 @@ namespace Host
         {
             var scroll = Child<RouletScroll>(roulet, name);
             var rect = Add<ScrollRect>(scroll.gameObject);
+            Add<UnityEngine.EventSystems.EventTrigger>(scroll.gameObject);
             rect.viewport = (RectTransform)Obj("Viewport", scroll).transform;
             scroll.contentPanel = (RectTransform)Obj("Content", rect.viewport).transform;
             scroll.centerPoint = (RectTransform)Obj("CenterPoint", scroll).transform;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using JsonFx.Json;
 using UnityEngine;
-using UnityEngine.Events;
+using UnityTools.Localization;
 
 /// <summary>
 /// Signs the player in on the main game server and loads the game data before the menu. Lives in
@@ -133,12 +133,24 @@ public class GameLoader : MonoBehaviour
     }
 
     /// <summary>
-    /// The bundle index is read; the menu is loaded with the bar left up, and the menu hides it
-    /// once the player's data is in.
+    /// The bundle index is read; then the player's language is loaded from its bundle
+    /// ("translation.<lang>", as OptionsWindow loads it).
     /// </summary>
     private void OnBundlesData(bool result)
     {
         Debug.Log("Bundles data: " + result);
+        SWBundleManager.LoadResource<TextAsset>("translation." + SettingsManager.Language, true, OnTranslation);
+    }
+
+    /// <summary>
+    /// The menu is loaded with the bar left up; the menu hides it once the player's data is in.
+    /// </summary>
+    private void OnTranslation(TextAsset translation)
+    {
+        if (translation != null)
+        {
+            LanguageManager.SetTranslations(SettingsManager.Language, translation);
+        }
         SWGateway.Main.OnDisconnect -= OnDisconnect;
         SWLoadManager.LoadLevel((int)Scenes.Main, false);
     }

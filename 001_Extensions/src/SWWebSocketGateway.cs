@@ -76,8 +76,9 @@ public class SWWebSocketGateway {
             if (OnError == null) return;
             OnError(e.Message);
         };
-        // Returns at once; success shows up through OnOpen and Connected.
-        _mSocket.ConnectAsync();
+        // Returns at once; success shows up through OnOpen and Connected. websocket-sharp's
+        // ConnectAsync and SendAsync rest on Delegate.BeginInvoke, which .NET lacks.
+        System.Threading.Tasks.Task.Run(() => _mSocket.Connect());
     }
     public void Stop(ushort code = 999, string reason = "Client stop") {
         _worked = false;
@@ -90,10 +91,7 @@ public class SWWebSocketGateway {
         }
     }
     public void Send(byte[] data) {
-        _mSocket.SendAsync(data, delegate(bool val) {
-            if (val) return;
-            // On a failed send the unsent bytes are passed to OnError.
-            OnError(data);
-        });
+        // A failed send reaches OnError through the socket's error event.
+        _mSocket.Send(data);
     }
 }

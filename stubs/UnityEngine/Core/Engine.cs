@@ -721,6 +721,13 @@ namespace UnityEngine
         /// and Transform fields). Stand-in (UnityEngine) components are always new. Auto-created components
         /// are filled in turn when they enter the scene.
         /// </summary>
+        static bool IsEvent(Type t)
+        {
+            for (; t != null; t = t.BaseType)
+                if (t == typeof(UnityEngine.Events.UnityEvent) || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(UnityEngine.Events.UnityEvent<>))) return true;
+            return false;
+        }
+
         static void FillFields(Component c)
         {
             if (c._destroyed || !c._gameObject._inScene) return;
@@ -730,6 +737,8 @@ namespace UnityEngine
                 {
                     if (!Serialized(f) || f.IsInitOnly || f.IsDefined(typeof(HideInInspector), true)) continue;
                     var ft = f.FieldType;
+                    // Unity's serializer never leaves an event field null.
+                    if (IsEvent(ft) && !ft.IsAbstract && f.GetValue(c) == null) { f.SetValue(c, Activator.CreateInstance(ft)); continue; }
                     if (ft != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(ft) || ft.IsAbstract
                         || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour))) continue;
                     if (ft.Namespace != null && ft.Namespace.StartsWith("System")) continue;
