@@ -76,9 +76,9 @@ public class SWWebSocketGateway {
             if (OnError == null) return;
             OnError(e.Message);
         };
-        // Returns at once; success shows up through OnOpen and Connected. websocket-sharp's
-        // ConnectAsync and SendAsync rest on Delegate.BeginInvoke, which .NET lacks.
-        System.Threading.Tasks.Task.Run(() => _mSocket.Connect());
+        // Success shows up through OnOpen and Connected. websocket-sharp's ConnectAsync and
+        // SendAsync rest on Delegate.BeginInvoke, which .NET lacks, so both run synchronously.
+        _mSocket.Connect();
     }
     public void Stop(ushort code = 999, string reason = "Client stop") {
         _worked = false;
