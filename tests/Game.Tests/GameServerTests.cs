@@ -1,53 +1,64 @@
-using System.Collections.Concurrent;
 using System.Text;
-using WebSocketSharp;
-using WebSocketSharp.Net;
+using UnityEngine;
+using UnityEngine.Events;
 using Xunit;
 
 /// <summary>
-/// The game server stand-in on a loopback port, asked through a raw websocket-sharp client that
-/// frames packets as SWNetController does. (SWNetController itself can't connect on .NET 10 yet:
-/// websocket-sharp's ConnectAsync and SendAsync use Delegate.BeginInvoke, which .NET does not run.)
+/// The game server stand-in on a loopback port, asked through the game's own SWNetController and
+/// read back into the game's classes.
 /// </summary>
-public class GameServerTests
+[Collection("Engine")]
+public class GameServerTests : IDisposable
 {
+    private readonly string _data = Path.Combine(Path.GetTempPath(), "server-tests-" + Guid.NewGuid().ToString("N"));
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        try { Directory.Delete(_data, true); } catch (IOException) { }
+    }
+
     [Fact]
-    public void GuestSignsInGetsUserAndBuysSkin()
+    public void GuestBuysSkinWithAndWithoutTheGold()
     {
         var server = GameServer.Program.Start(17700, 17701, 0);
-        var replies = new BlockingCollection<byte[]>();
-        using var socket = new WebSocket("ws://127.0.0.1:17700/");
-        socket.SetCookie(new Cookie("uid", "") { HttpOnly = true });
-        socket.SetCookie(new Cookie("nick", "Tester") { HttpOnly = true });
-        socket.OnMessage += (s, e) => replies.Add(e.RawData);
-        socket.Connect();
-
-        byte[] Ask(byte target, byte method, int id, byte[] data)
+        try
         {
-            var packet = new byte[8 + data.Length];
-            packet[0] = target;
-            packet[1] = method;
-            BitConverter.GetBytes(id).CopyTo(packet, 2);
-            data.CopyTo(packet, 8);
-            socket.Send(packet);
-            Assert.True(replies.TryTake(out var reply, 5000));
-            Assert.Equal(id, BitConverter.ToInt32(reply, 2));
-            return reply.Skip(8).ToArray();
+            Engine.Reset();
+            Application.persistentDataPath = _data;
+            var net = new GameObject("Net").AddComponent<SWNetController>();
+            net.Connect("127.0.0.1", 17700, "wss://game.example", null,
+                new KeyValuePair<string, string>("uid", ""), new KeyValuePair<string, string>("nick", "Tester"));
+
+            byte[] Ask(byte target, byte method, byte[] data)
+            {
+                byte[] reply = null;
+                net.Send(target, method, data, bb => reply = bb);
+                // The server answers on its own threads, so the frames wait in real time.
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                while (reply == null && clock.Elapsed.TotalSeconds < 5) { Engine.Frame(); Thread.Sleep(5); }
+                Assert.NotNull(reply);
+                return reply;
+            }
+
+            string signIn = Encoding.UTF8.GetString(Ask(0, 1, new byte[0]));
+            net.Ready = true;
+            DataManager.DecodeUser(Ask(1, 0, new byte[0]));
+            Assert.Contains(DataManager.User.UID, signIn);
+            Assert.Equal("Tester", DataManager.User.DisplayName);
+            Assert.Equal(500, DataManager.User.Money);
+
+            // Skin 1 costs 300 of the 500; skin 4 costs 2000 and is refused.
+            Assert.Equal(1, BitConverter.ToInt32(Ask(1, 11, BitConverter.GetBytes(1)), 0));
+            Assert.True(BitConverter.ToInt32(Ask(1, 11, BitConverter.GetBytes(4)), 0) <= 0);
+            DataManager.DecodeUser(Ask(1, 0, new byte[0]));
+            Assert.Equal(200, DataManager.User.Money);
+            Assert.Contains(1, DataManager.User.Skins);
+            Assert.DoesNotContain(4, DataManager.User.Skins);
         }
-
-        string signIn = Encoding.UTF8.GetString(Ask(0, 1, 1, new byte[0]));
-        string user = Encoding.UTF8.GetString(Ask(1, 0, 2, new byte[0]));
-        int bought = BitConverter.ToInt32(Ask(1, 11, 3, BitConverter.GetBytes(1)), 0);
-        string after = Encoding.UTF8.GetString(Ask(1, 0, 4, new byte[0]));
-        server.Stop();
-
-        string uid = System.Text.Json.JsonDocument.Parse(signIn).RootElement.GetProperty("uid").GetString();
-        Assert.Contains("\"versionState\":0", signIn);
-        Assert.Contains("\"uid\":\"" + uid + "\"", user);
-        Assert.Contains("\"name\":\"Tester\"", user);
-        Assert.Contains("\"money\":500", user);
-        Assert.Equal(1, bought);
-        Assert.Contains("\"money\":200", after);
-        Assert.Contains("\"skins\":[0,1]", after);
+        finally
+        {
+            server.Stop();
+        }
     }
 }
