@@ -33,9 +33,12 @@ namespace Host
             battle.DamagedFrames = new[] { Sprite("damaged_0"), Sprite("damaged_1") };
 
             Add<PlayerController>(Obj("PlayerController"));
+            Add<UnityEngine.EventSystems.EventSystem>(Obj("EventSystem"));
 
             var canvas = Root("Canvas");
             var ui = Child<BattleUI>(canvas, "BattleUI");
+            // The HUD sits at the top of the screen, so the mouse elsewhere is over the battle field.
+            ui.transform.position = new Vector3(Screen.width / 2f, Screen.height - 50f);
             ui.Cam = cam;
             foreach (var name in new[] { "AmmoCount", "ShopMoney", "ShopGold", "Money", "LostTime", "FpsLabel", "PingLabel", "InRoomLabel", "WeaponReloadText" })
             {
@@ -44,11 +47,25 @@ namespace Host
             ui.Kills = new[] { Img(ui, "KillsRed"), Img(ui, "KillsBlue") };
             ui.KillsCount = new[] { Label(ui, "KillsCountRed", "0"), Label(ui, "KillsCountBlue", "0") };
             ui.Upgrade = Btn(ui, "Upgrade", "Upgrade", ui, "ClickUpgradeWeapon").gameObject;
-            ui.TableButton = Btn(ui, "Table", "Table", ui, "ClickTableButton").gameObject;
-            ui.ExchangeButton = Btn(ui, "Exchange", "Exchange", ui, "ClickExchange").gameObject;
+            ui.TableButton = Btn(ui, "Table", "Table", ui, "ClickTableButton", "true").gameObject;
             ui.NoAdsBuyButton = Btn(ui, "NoAds", "No ads", ui, "ClickBuyNoAds", string.Empty, false).gameObject;
-            ui.ShopButton = Btn(ui, "Shop", "Shop", ui, "ClickShop").GetComponent<Image>();
-            ui.ExitButton = Btn(ui, "Exit", "Exit", ui, "ClickExit").GetComponent<Image>();
+            ui.ShopButton = Btn(ui, "Shop", "Shop", ui, "ClickOpenShop", string.Empty, false).GetComponent<Image>();
+            ui.ExitButton = Btn(ui, "Exit", "Exit", ui, "ClickExit", string.Empty, false).GetComponent<Image>();
+            ui.BadConnection = Img(ui, "BadConnection");
+            ui.BadConnection.gameObject.SetActive(false);
+            Btn(ui, "Reload", "Reload", ui, "ClickWeaponReload");
+            Btn(ui, "Previous", "<", ui, "ClickWeaponSwitch", "true");
+            Btn(ui, "Next", ">", ui, "ClickWeaponSwitch", "false");
+            Btn(ui, "Options", "Options", ui, "ClickOptions");
+            var emoji = Child<EmojiPanel>(ui, "EmojiPanel");
+            emoji.contentBox = (RectTransform)Obj("Content", emoji, false).transform;
+            emoji.Emojis = new[] { Sprite("emoji_0"), Sprite("emoji_1"), Sprite("emoji_2") };
+            for (int i = 0; i < emoji.Emojis.Length; i++)
+            {
+                Btn(emoji.contentBox, "Emoji" + i, emoji.Emojis[i].name, emoji, "ClickEmoji", i.ToString());
+            }
+            Btn(emoji, "Open", "Emoji", emoji, "ShowPanel", "true");
+            ui._emojiPanel = emoji;
             ui.BattleUIKillingMessageObject = Child<Animator>(ui, "KillingMessage");
             ui.prefHeadShot = HudText(Prefab("HeadShot"));
 
@@ -57,6 +74,7 @@ namespace Host
             for (int i = 0; i < online.Lines.Length; i++)
             {
                 var line = Child<TableLine>(online, "Line" + i);
+                Add<Image>(line.gameObject);
                 line.Nick = Label(line, "Nick", string.Empty);
                 line.Deaths = Label(line, "Deaths", string.Empty);
                 line.Kills = Label(line, "Kills", string.Empty);
@@ -64,6 +82,7 @@ namespace Host
                 line.Pos = Label(line, "Pos", string.Empty);
                 online.Lines[i] = line;
             }
+            Btn(online, "Close", "Close", ui, "ClickTableButton", "false");
             ui.Online = online;
 
             var shop = Child<BattleShop>(ui, "BattleShop", false);
@@ -80,10 +99,17 @@ namespace Host
                     typeof(ShopCard).GetField(f).SetValue(card, Img(card, f));
                 }
                 card.Indicators = new[] { Img(card, "Indicator1"), Img(card, "Indicator2"), Img(card, "Indicator3") };
-                Btn(card, "Select", "Select", shop, "CardClickSelect", i.ToString());
-                Btn(card, "Buy", "Buy", shop, "CardClickBuy", i.ToString());
+                card.PriceContainer = Img(card, "PriceContainer").gameObject;
+                card.NotAllow = Obj("NotAllow", card, false);
+                card.Selected = Obj("Selected", card, false);
+                card.upgradeMessage = Obj("UpgradeMessage", card, false);
+                CardBtn(card, "Select", shop.CardClickSelect);
+                CardBtn(card, "Buy", shop.CardClickBuy);
                 shop.Cards[i] = card;
             }
+            Btn(shop, "Spawn", "Spawn", shop, "ClickSpawn");
+            Btn(shop, "Options", "Options", shop, "ClickOptions");
+            ui.ExchangeButton = Btn(shop, "Exchange", "Exchange", ui, "ClickExchange").gameObject;
             ui.Shop = shop;
 
             var end = Child<EndWindow>(ui, "EndWindow", false);
@@ -95,16 +121,43 @@ namespace Host
             endLine.Reward = Label(endLine, "Reward", string.Empty);
             endLine.Deaths = Label(endLine, "Deaths", string.Empty);
             endLine.Teams = new[] { Img(endLine, "Team0"), Img(endLine, "Team1") };
+            foreach (var team in endLine.Teams) team.gameObject.SetActive(false);
             end.Rect = (RectTransform)end.transform;
             end.LinePrefab = endLine;
             end.CurrKills = Label(end, "CurrKills", string.Empty);
             end.CurrReward = Label(end, "CurrReward", string.Empty);
-            end.WinTeams = new[] { Obj("WinRed", end, false), Obj("WinBlue", end, false), Obj("Draw", end, false) };
+            end.WinTeams = new[] { Obj("Draw", end, false), Obj("WinRed", end, false), Obj("WinBlue", end, false) };
             end.TopHeaders = new[] { Label(end, "Header0", string.Empty), Label(end, "Header1", string.Empty) };
             end.watchAds = Btn(end, "WatchAds", "x2", end, "ClickWatchAds").gameObject;
             Btn(end, "Again", "Play again", end, "Click", "true");
             Btn(end, "Menu", "Menu", end, "Click", "false");
+            end.adSafeguard = Child<AdSafeguard>(end, "AdSafeguard", false);
+            Btn(end.adSafeguard, "Back", "Back", end.adSafeguard, "ClickBack");
+            end.nextRankWindow = Child<NextRankWindow>(end, "NextRankWindow", false);
+            end.nextRankWindow.Chest = Btn(end.nextRankWindow, "Chest", "Open", end.nextRankWindow, "OpenChest").GetComponent<Image>();
+            end.nextRankWindow.OkButton = Btn(end.nextRankWindow, "Ok", "OK", end.nextRankWindow, "ClickOk").GetComponent<Image>();
+            end.nextRankWindow.RateUsWindow = Obj("RateUsWindow", end.nextRankWindow, false);
             ui.EndWin = end;
+
+            // The tuning panels; their sliders and texts are the engine's fill.
+            var debug = Obj("Debug", canvas);
+            Add<ControlsSetup>(debug);
+            Add<SetupCamera>(debug);
+            Add<CursorInputModule>(Obj("Cursor", debug.transform));
+            Add<MakeScreenShot>(camera);
+        }
+
+        /// <summary>
+        /// A shop card's button: Unity's button passes the card to the shop, so its click line is the button's own
+        /// (click Button#n.OnPointerClick).
+        /// </summary>
+        private static void CardBtn(ShopCard card, string name, UnityEngine.Events.UnityAction<ShopCard> click)
+        {
+            var b = Child<Button>(card, name);
+            b.gameObject.AddComponent<Image>();
+            Label(b, "Text", name);
+            Clicks[b] = new Click { Target = b, Method = "OnPointerClick" };
+            b.onClick.AddListener(() => click(card));
         }
 
         /// <summary>A battle player's body parts, weapon and foot steps, as the local and remote players share them.</summary>
@@ -120,6 +173,8 @@ namespace Host
             weapon.BulletPrefab = Prefab("Bullet").transform;
             Add<BulletView>(weapon.BulletPrefab.gameObject);
             player.WeaponRoot = weapon;
+            player.Bubble = Obj("Bubble", player, false);
+            player.BubbleImage = Child<SpriteRenderer>(player.Bubble.transform, "Emoji");
             var dead = Add<DeadSpot>(Prefab("DeadSpot"));
             Add<SpriteRenderer>(dead.gameObject);
             dead.DeadBodies = new[] { Sprite("dead_0") };
@@ -128,17 +183,18 @@ namespace Host
             if (current != null)
             {
                 current.Step = Child<StepGen>(current, "Steps");
-                current.Step.Prefabs = new[] { StepPrefab("StepLeft"), StepPrefab("StepRight") };
+                current.Step.Prefabs = new[] { StepPrefab(current.Step, "StepLeft"), StepPrefab(current.Step, "StepRight") };
                 current.Step.Sdvig = new[] { 0f, 0f };
                 current.ReloadText = HudText(Obj("ReloadText", current));
             }
             return player;
         }
 
-        private static StepTween StepPrefab(string name)
+        /// <summary>A foot print under the steps: it follows the player, and its copies stay where they were made.</summary>
+        private static StepTween StepPrefab(Component steps, string name)
         {
-            var step = Add<StepTween>(Prefab(name));
-            Add<SpriteRenderer>(step.gameObject);
+            var step = Child<StepTween>(steps, name, false);
+            step.Target = Add<SpriteRenderer>(step.gameObject);
             return step;
         }
 

@@ -23,6 +23,7 @@ namespace Host
             menu.Table = Child<StatTable>(menu, "Profile");
             menu.UserSkinImage = Img(menu, "UserSkin");
             menu.TaskBar = Add<TaskBar>(Obj("TaskBar", menu, false)).gameObject;
+            menu.MessageWin = MessageWindow(menu);
 
             // The gold shop's cards are read from Content's children in MainController.Awake, so the
             // shop exists (closed) before the menu wakes.
@@ -33,6 +34,8 @@ namespace Host
             GoldCard(goldShop.Content, "Gold3", "gold_3", ProductType.Consumable, "BuyGold");
             var video = GoldCard(goldShop.Content, "GoldVideo", "gold_video", ProductType.Consumable, "WatchAds");
             video.isWatchAds = true;
+            // The overlay that waits for the video: closed until WatchAds shows it.
+            video.adSafeguard = Child<AdSafeguard>(goldShop, "AdSafeguard", false);
             GoldCard(goldShop.Content, "Premium", "premium", ProductType.NonConsumable, "BuyPremium");
             GoldCard(goldShop.Content, "NoAds", "no_ads", ProductType.NonConsumable, "BuyNoAds");
             Btn(goldShop, "Close", "Close", goldShop, "Close");
@@ -53,21 +56,25 @@ namespace Host
             skinsShop.CardPanel = (RectTransform)Obj("Cards", skinsShop).transform;
             skinsShop.prefSkinCard = SkinCardPrefab();
             skinsShop.goldShop = goldShop;
+            skinsShop.dialogWindow = DialogWindow(skinsShop);
             Btn(skinsShop, "Close", "Close", skinsShop, "Close");
 
             var shopSelector = Child<ShopSelector>(menu, "ShopSelector", false);
             Btn(shopSelector, "Skins", "Skins", skinsShop, "Show");
             Btn(shopSelector, "Weapons", "Weapons", menu, "ClickWeaponGoldShop");
             Btn(shopSelector, "NoAds", "No ads", menu, "ClickShop");
+            shopSelector.GoldShop = Btn(shopSelector, "Gold", "Gold", goldShop, "OpenWithCallback");
             Btn(shopSelector, "Close", "Close", shopSelector, "Close");
 
-            var tasks = Child<DailyTasks>(menu, "DailyTasks", false);
+            // The daily tasks sit in the shop hub; their cards fill when the hub opens.
+            var tasks = Child<DailyTasks>(shopSelector, "DailyTasks");
             tasks.Root = Obj("Cards", tasks).transform;
             tasks.Prefab = TaskCardPrefab();
 
             var goldRush = Child<GoldRushEventObject>(menu, "GoldRush");
             goldRush.isWatchAds = true;
             goldRush.googleKey = "gold_rush";
+            goldRush.adSafeguard = Child<AdSafeguard>(goldRush, "AdSafeguard", false);
             Btn(goldRush, "Watch", "Free gold", goldRush, "WatchAds");
 
             // The menu's own buttons.
@@ -82,7 +89,8 @@ namespace Host
             Btn(menu, "Leaderboard", "Leaderboard", menu, "ClickLeaderboard");
             Btn(menu, "Share", "Share", menu, "ClickShare");
             Btn(menu, "Chest", "Chest", menu, "ClickChest");
-            Btn(menu, "Pumpkin", "Event", halloween, "OpenHalloweenCard");
+            // The pumpkin is the event's decoration: there while the event runs, as its card is set up then.
+            Btn(menu, "Pumpkin", "Event", halloween, "OpenHalloweenCard", "", EventsManager.GetEventStatus(halloween.eventName));
         }
 
         /// <summary>A gold shop card; OnAction is what GoldShop.ClickBuy invokes.</summary>
@@ -96,6 +104,9 @@ namespace Host
             card.RewardText = Label(card, "Reward", string.Empty);
             card.PriceText = Label(card, "Price", string.Empty);
             card.CashType = Label(card, "CashType", string.Empty);
+            // Only the video card shows its timer.
+            card.Timer = Label(card, "Timer", string.Empty);
+            card.Timer.gameObject.SetActive(action == "WatchAds");
             card.BuyButton = Btn(card, "Buy", "Buy", card, action).gameObject;
             card.Cross = Img(card, "Cross");
             card.Cross.gameObject.SetActive(false);
@@ -108,7 +119,20 @@ namespace Host
         private static WeaponGoldShop WeaponGoldShop(MainController menu)
         {
             var shop = Child<WeaponGoldShop>(menu, "WeaponGoldShop", false);
-            Add<Animator>(shop.gameObject);
+            // The close clip's animation event closes the shop.
+            Add<Animator>(shop.gameObject).AddClipEnd(global::WeaponGoldShop.TriggerClose, shop.Close);
+            shop.dialogWindow = DialogWindow(shop);
+            var card = Child<WeaponGoldShopDetailCard>(shop, "DetailCard");
+            card.weaponGoldShop = shop;
+            card.WeaponImage = Img(card, "WeaponImage");
+            card.Name = Label(card, "Name", string.Empty);
+            card.Price = Label(card, "Price", string.Empty);
+            card.Damage = Label(card, "Damage", string.Empty);
+            card.Ammo = Label(card, "Ammo", string.Empty);
+            card.AttackSpeed = Label(card, "AttackSpeed", string.Empty);
+            card.AvailableStamp = Obj("AvailableStamp", card);
+            card.BuyStamp = Btn(card, "Buy", "Buy", card, "Buy").gameObject;
+            shop.detailCard = card;
             string[] groups = { "Pistols", "Shotguns", "Automatic", "Snipers" };
             var groupButtons = Obj("Groups", shop);
             for (int g = 0; g < groups.Length; g++)
@@ -130,7 +154,9 @@ namespace Host
                 roulet.RouletLevel = level;
                 roulet.prefGoldShopWeaponItem = ri;
                 roulet.LookButton = Child<CanvasGroup>(roulet, "LookButton");
-                Btn(roulet.LookButton, "Look", "Look", shop, "RouletDetailOpenClick", level.ToString());
+                Btn(roulet.LookButton, "Look", "Look", roulet, "ShowDetails");
+                Btn(roulet, "Previous", "Up", roulet, "PreviousItem");
+                Btn(roulet, "Next", "Down", roulet, "NextItem");
                 roulet.Pistols = Scroll(roulet, groups[0]);
                 roulet.Shotguns = Scroll(roulet, groups[1]);
                 roulet.Automatic = Scroll(roulet, groups[2]);
@@ -160,6 +186,10 @@ namespace Host
             view.Bg = Img(view, "Bg");
             view.Img = Img(view, "Img");
             selector.Prefab = view.transform;
+            selector.Scroll = Child<UnityEngine.UI.Extensions.ScrollSnap>(selector, "Scroll");
+            selector.Scroll.Content = selector.Root;
+            Btn(selector, "Previous", "<", selector.Scroll, "PreviousScreen");
+            Btn(selector, "Next", ">", selector.Scroll, "NextScreen");
             Btn(selector, "Select", "Select", selector, "SelectSkin");
             return selector;
         }
@@ -172,6 +202,8 @@ namespace Host
             {
                 rateUs.stars.Add(Btn(rateUs, "Star" + i, i + "*", rateUs, "SetStars", i.ToString()).GetComponent<Image>());
             }
+            rateUs.commentField = Obj("Comment", rateUs, false).transform;
+            Child<InputField>(rateUs.commentField, "Field");
             Btn(rateUs, "Ok", "OK", rateUs, "ClickOk");
             window.RateUsWindow = rateUs.gameObject;
             window.Chest = Btn(window, "Chest", "Open", window, "OpenChest").GetComponent<Image>();
@@ -183,6 +215,7 @@ namespace Host
         {
             var window = Child<RanksWindow>(menu, "RanksWindow", false);
             window.content = (RectTransform)Obj("Content", window).transform;
+            Add<GridLayoutGroup>(window.content.gameObject).constraintCount = 3;
             var card = Add<RankCard>(Prefab("RankCard"));
             card.rankImage = Img(card, "RankImage");
             card.rewardLabel = Label(card, "Reward", string.Empty);
@@ -192,6 +225,29 @@ namespace Host
             card.openCoinImage = Obj("OpenCoin", card);
             window.prefRankCarg = card;
             Btn(window, "Close", "Close", window, "Close");
+            return window;
+        }
+
+        /// <summary>A shop's buy dialog: Yes hands the item to the shop, No closes it.</summary>
+        private static WeaponGoldShopDialogWindow DialogWindow(Component shop)
+        {
+            var dialog = Child<WeaponGoldShopDialogWindow>(shop, "Dialog", false);
+            dialog.weaponImage = Img(dialog, "Image");
+            dialog.DialogText = Label(dialog, "Text", string.Empty);
+            dialog.AskText = Label(dialog, "Ask", string.Empty);
+            dialog.ButtonYesText = Btn(dialog, "Yes", "Yes", dialog, "ClickYes").GetComponentInChildren<Text>();
+            dialog.ButtonNoText = Btn(dialog, "No", "No", dialog, "ClickNo").GetComponentInChildren<Text>();
+            return dialog;
+        }
+
+        /// <summary>The news banner (closed): its message is the one news item the scene carries.</summary>
+        private static MessageManager MessageWindow(MainController menu)
+        {
+            var window = Child<MessageManager>(menu, "MessageWin", false);
+            window.Bg = Img(window, "Bg");
+            window.LoadBar = Obj("LoadBar", window, false);
+            window.Message = new InGameMessage { Id = 1, ImgUrl = "https://news.example/banner.png", Link = "https://news.example/" };
+            Btn(window, "Open", "Open", window, "MessageClick");
             return window;
         }
 
@@ -222,6 +278,9 @@ namespace Host
             card.ProgressFiller = Img(card, "ProgressFiller");
             card.TakeRewardButton = Btn(card, "TakeReward", "Take", card, "ClickTakeOrRefresh").gameObject;
             card.CloseTaskButton = Btn(card, "CloseTask", "Replace", card, "ClickRequestNewTask").gameObject;
+            // The card's back (its Swap clip turns to it): the refresh for TaskRefreshPrice.
+            Btn(card, "Refresh", "New task", card, "ClickTakeOrRefresh");
+            Add<Animator>(card.gameObject);
             card.BackPriceContainer = Obj("BackPriceContainer", card);
             card.gameObject.SetActive(false);
             return card;

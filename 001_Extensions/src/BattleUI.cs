@@ -940,7 +940,7 @@ public class BattleUI : MonoBehaviour
     /// <param name="cash">Price to buy upgrade</param>
     private void ShowUpgradeButton(string message, int cash) {
         // Only the price is shown; the message argument is ignored.
-        Upgrade.GetComponentInChildren<Text>().text = $"Upgrade: {cash}$";
+        Upgrade.GetComponentInChildren<Text>(true).text = $"Upgrade: {cash}$";
         Upgrade.SetActive(true);
     }
 

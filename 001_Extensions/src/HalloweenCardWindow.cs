@@ -48,11 +48,10 @@ public class HalloweenCardWindow : MonoBehaviour, IEscapeHandler {
     }
 
     public void Close() {
-        // Dismissal is recorded under EventsTypes.Cristmass, not eventName, so the check in Init
-        // reads a different flag unless both are the same event.
-        if (!EventsManager.GetState(EventsTypes.Cristmass, 0)) {
-            EventsManager.SetState(EventsTypes.Cristmass, 0, true);
+        if (!EventsManager.GetState(eventName, 0)) {
+            EventsManager.SetState(eventName, 0, true);
         }
+        MainController.UnRegisterEscape(this);
         gameObject.SetActive(false);
         gameObject.SetActive(false);
         pumpTimer.SetActive(true);

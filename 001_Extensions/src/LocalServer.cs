@@ -251,9 +251,11 @@ public class LocalServer : ConnectionBridge
         {
             localServerPlayer = serverState.users[i];
             // Unspawned users get no transform update, so a dead player's last position is never
-            // moved.
+            // moved; only the dead local player's state still goes out, so its respawn shop opens.
             if (!localServerPlayer.isSpawned)
             {
+                if (localServerPlayer.isMe)
+                    BattleController.SetPlayerTransformAndHealth(serverTime, localServerPlayer.id, Vector2.zero, localServerPlayer.position, localServerPlayer.direction, (short)localServerPlayer.health);
                 continue;
             }
             BattleController.SetPlayerTransformAndHealth(serverTime, localServerPlayer.id, Vector2.zero, localServerPlayer.position, localServerPlayer.direction, (short)localServerPlayer.health);

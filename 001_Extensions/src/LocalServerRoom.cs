@@ -73,6 +73,16 @@ public class LocalServerRoom
 		// The spawn always uses respawn point 0, whatever the team.
 		player.SetSettings(team, 0, mapSettings.RespawnPoints[0].ToVector(), serverState.moneyOnRoundStart, this);
 
+		// Bots fill the room to three a team (odd ids blue); each spawns before its AI starts.
+		for (int id = 1; id < 6; id++)
+		{
+			var bot = CreateAiPlayer();
+			bot.team = id % 2;
+			serverState.users.Add(bot);
+			Respawn(id, 0);
+			bot.SetSettings(id, bot.team, bot.position, serverState.moneyOnRoundStart, this);
+		}
+
         OnConnect(Time.realtimeSinceStartup, room, map, serverState);
 	}
 
@@ -253,14 +263,14 @@ public class LocalServerRoom
 
 
 	/// <summary>
-	/// Casts a single ray for the weapon's range. A hit on a RemotePlayer that is spawned takes
-	/// damage, and the kill flag is set when health reaches zero or below.
+	/// Casts a single ray for the weapon's range. A hit on a player that is spawned and alive takes
+	/// damage; the shot that takes health to zero or below is the kill and counts for both.
 	/// </summary>
 	ShootBullet GetShootResult(LocalServerPlayer player, Vector2 position, Vector2 direction, int layerMask)
 	{
 		var hit = new RaycastHit2D();
 
-		RemotePlayer t = null;
+		BattlePlayer t = null;
 
 		int range = DataManager.GameWeapons[player.weaponId].ActualStats().Range;
 		
@@ -276,20 +286,21 @@ public class LocalServerRoom
 		if (hit)
 		{
 			bulletPoint = hit.point;
-			t = hit.collider.GetComponent<RemotePlayer>();
+			t = hit.collider.GetComponent<BattlePlayer>();
 		}
 		
 
 		if (t)
 		{
-			// RemotePlayer.Id is used as an index into users, so ids must match list positions.
+			// BattlePlayer.Id is used as an index into users, so ids must match list positions.
 			var target = serverState.users[t.Id];
 			
 			targetId = target.id;
                 
-			if (target.isSpawned) {
+			if (target.isSpawned && target.health > 0) {
 				target.health -= DataManager.GameWeapons[player.weaponId].ActualStats().Damage;
 				kill = target.health <= 0;
+				if (kill) { player.kills++; target.deaths++; OnUserGetKillInfo(ServerTime, player.id, target.id, false); }
 			}
 		}
 
@@ -386,6 +397,8 @@ public class LocalServerRoom
 
 		if (currentItem != null && currentEater >= 0){
 			serverState.items.Remove(currentItem);
+			// A medpack sets the eater's health here too, or the next sync would take it back.
+			if (currentItem.type == BattleItemType.medpack) serverState.users[currentEater].health = currentItem.value;
 			OnItemPickup((int)currentItem.id, (int)currentItem.type, serverState.users[currentEater].id);
 		}
 	}

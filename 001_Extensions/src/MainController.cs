@@ -227,6 +227,7 @@ public class MainController : MonoBehaviour, IEscapeHandler
         {
             DataManager.User.RefreshUserRankStats(bb);
             Table.UpdateStat();
+            UpdateUserGoldUI();
             // After opening a rank the check runs again, so several pending rank-ups are shown one
             // after another.
             CheckRank();

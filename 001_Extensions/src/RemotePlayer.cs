@@ -155,7 +155,8 @@ public class RemotePlayer : BattlePlayer {
 	}
 
 	public void AddOtherMove(float time, Vector2 newPos, Vector2 axis, Vector2 dir){
-		if(connectionType == ServerType.online) {
+		// Online and local (bots of the in-game room) players are placed as the server moves them.
+		if(connectionType == ServerType.online || connectionType == ServerType.local) {
 			transform.position = newPos;
 			_dir = dir;
 			return;
@@ -178,7 +179,7 @@ public class RemotePlayer : BattlePlayer {
 	}
 
 	public void AddOtherFires(float time, List<ShootBullet> shoots){
-		if(connectionType == ServerType.online) {
+		if(connectionType == ServerType.online || connectionType == ServerType.local) {
 			Shoot(shoots);
 			return;
 		}

@@ -510,7 +510,7 @@ public class RemoteServer : ConnectionBridge
             var newDir = new Vector2(newDirX, newDirY);
             var velocity = new Vector2(velX, velY);
 
-            BattleController.SetPlayerTransformAndHealth(time, id, newPos, velocity, newDir, health);
+            BattleController.SetPlayerTransformAndHealth(time, id, velocity, newPos, newDir, health);
         }
 
         // Each bullet group has a 10-byte head: type byte 1 (skipped), player id 4, weapon 4 (read
@@ -604,7 +604,7 @@ public class RemoteServer : ConnectionBridge
 
             // The cast assumes AddPlayer returns a RemotePlayer; any other type throws
             // InvalidCastException.
-            var player = (RemotePlayer)BattleController.AddPlayer(id, skinNumber, nick, rank, playerTeam, kill, death);
+            var player = (RemotePlayer)BattleController.AddPlayer(id, playerTeam, nick, skinNumber, rank, kill, death);
 
             if (live)
             {

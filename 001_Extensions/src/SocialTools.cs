@@ -12,24 +12,23 @@ namespace FacebookTools
     public static class SocialTools
     {
         /// <summary>
-        /// beforeShot runs first (to hide what must not be in the picture); the shot is taken at the
-        /// end of that frame.
+        /// The shot is taken at the end of the frame and handed on; onShared runs then (the menu
+        /// hides its spinner there).
         /// </summary>
-        public static void ShareScreen(Action beforeShot)
+        public static void ShareScreen(Action onShared)
         {
-            UnityTools.Tools.MonoTools.Coroutine(Shot(beforeShot));
+            UnityTools.Tools.MonoTools.Coroutine(Shot(onShared));
         }
 
-        private static IEnumerator Shot(Action beforeShot)
+        private static IEnumerator Shot(Action onShared)
         {
-            if (beforeShot != null)
-                beforeShot();
-
             yield return new WaitForEndOfFrame();
 
             var path = Path.Combine(Application.persistentDataPath, "share.png");
             Application.CaptureScreenshot(path);
             Debug.Log("Share screen: " + path);
+            if (onShared != null)
+                onShared();
         }
     }
 }

@@ -92,9 +92,8 @@ public class UserClass
 		{
 			this.PercStat = Mathf.Clamp((int)((float)this.WinStat / (float)(this.LoseStat + this.WinStat) * 100f), 1, 100);
 		}
-		// This is the highest use count in weaponsUsed, not a weapon id. Max compares the boxed
-		// values, so they must share one comparable type.
-		this.FavWeaponStat = Convert.ToInt32(this.WeaponsStatistic.Values.Max<object>());
+		// The weapon id (key of weaponsUsed) with the highest use count.
+		this.FavWeaponStat = Convert.ToInt32(this.WeaponsStatistic.OrderBy(w => Convert.ToInt32(w.Value)).Last().Key);
 		AchivManager.SetLeaderBoardScore("LEADERBOARD_ID_PLACEHOLDER", (long)this.KillStat, (bool result) => {
 		});
 		if (this.noAds > 0)

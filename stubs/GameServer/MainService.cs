@@ -3,9 +3,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Threading;
 using Network;
 using WebSocketSharp;
 using WebSocketSharp.Server;
@@ -58,6 +60,36 @@ namespace GameServer
         private static string ReadData(string name)
         {
             return File.ReadAllText(Path.Combine(_dataFolder, name + ".json"));
+        }
+
+        /// <summary>
+        /// websocket-sharp hands a packet that arrives while it opens the connection to
+        /// Delegate.BeginInvoke, which .NET lacks, and drops the connection. So the client's first
+        /// packet (the sign-in, sent as soon as it is connected) is taken here from the socket's
+        /// queue before the opening ends; the client sends nothing more until it has the answer.
+        /// </summary>
+        protected override void OnOpen()
+        {
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var queue = (Queue<MessageEventArgs>)typeof(WebSocket).GetField("_messageEventQueue", flags).GetValue(Context.WebSocket);
+            object sync = typeof(WebSocket).GetField("_forMessageEventQueue", flags).GetValue(Context.WebSocket);
+            for (int wait = 0; wait < 200; wait++)
+            {
+                MessageEventArgs first = null;
+                lock (sync)
+                {
+                    if (queue.Count > 0)
+                    {
+                        first = queue.Dequeue();
+                    }
+                }
+                if (first != null)
+                {
+                    OnMessage(first);
+                    return;
+                }
+                Thread.Sleep(10);
+            }
         }
 
         protected override void OnMessage(MessageEventArgs e)

@@ -1,6 +1,7 @@
 // Stand-in for the game server's player records: one record per player, kept in memory while the server runs.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
@@ -106,6 +107,17 @@ namespace GameServer
                     _bySocialId[socialId] = user;
                 }
                 return user;
+            }
+        }
+
+        /// <summary>
+        /// The record whose BattleHash is hash, or null.
+        /// </summary>
+        public static UserRecord FindByBattleHash(string hash)
+        {
+            lock (_byUid)
+            {
+                return string.IsNullOrEmpty(hash) ? null : _byUid.Values.FirstOrDefault(u => u.BattleHash == hash);
             }
         }
 

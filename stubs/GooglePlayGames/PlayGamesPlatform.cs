@@ -96,12 +96,14 @@ namespace GooglePlayGames
 
         public void ShowAchievementsUI()
         {
+            if (!Check(null)) return;
             Debug.Log("[PlayGames] Achievements UI: " + string.Join(", ", _achievements.Values.Select(a =>
                 a.Id + (a.IsUnlocked ? " unlocked" : " " + a.CurrentSteps + " steps"))));
         }
 
         public void ShowLeaderboardUI()
         {
+            if (!Check(null)) return;
             long score;
             Debug.Log("[PlayGames] Leaderboard UI: " + _defaultLeaderboard + " " + localUser.userName + " " +
                 (_defaultLeaderboard != null && _scores.TryGetValue(_defaultLeaderboard, out score) ? score.ToString() : "no score"));

@@ -122,7 +122,7 @@ public class SdkJsonTests
         Assert.Equal(lastUpdate, user.LastTaskUpgradeTime);
         Assert.Equal(new[] { 1, 2 }, user.Skins);
         Assert.Equal(DataManager.defaultUpgradeLegend, user.WeaponUpgradeLegend);
-        Assert.Equal(12, user.FavWeaponStat);
+        Assert.Equal(1, user.FavWeaponStat);
         Assert.Equal(75, user.PercStat);
         Assert.Equal(17, user.WorldStat);
         Assert.Equal("u42", SettingsManager.GetAnonymousUID());

@@ -1,0 +1,162 @@
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityTools.Localization;
+using Xunit;
+
+namespace Game.Tests;
+
+/// <summary>
+/// The single-player battle as the Host joins it: a guest signed in to the menu plays on map6
+/// against the room that runs in the game (LocalServer, LocalServerRoom) and its bots.
+/// </summary>
+[Collection("Engine")]
+public class BattleTests : IDisposable
+{
+    private readonly GameFlow _game = new GameFlow();
+
+    public void Dispose()
+    {
+        _game.Dispose();
+    }
+
+    [Fact]
+    public void RoundSpawnsKillsAndEndsInTheTable()
+    {
+        var room = Enter();
+        var me = BattleController.localPlayer;
+        var ui = BattleUI.instance;
+
+        // The player spawns on team 0 at its respawn point with 2000 money and a full pistol;
+        // five bots make three a team.
+        Assert.Equal(0, me.Id);
+        Assert.Equal(0, me.TeamId);
+        Assert.True(Vector2.Distance(me.transform.position, BattleController.Map.RespawnPoints[0].ToVector()) < 1.5f);
+        Assert.Equal("2000", ui.Money.text);
+        Assert.Equal("12/12", ui.AmmoCount.text);
+        Assert.Equal("6/20", ui.InRoomLabel.text);
+        Assert.Equal(new[] { 0, 0, 0, 1, 1, 1 }, room.serverState.users.Select(u => u.team).OrderBy(t => t));
+
+        // An enemy with 10 health two units to the right: one pistol shot (10 damage) kills it.
+        var enemy = room.serverState.users.First(u => u.team == 1);
+        enemy.health = 10;
+        PlayerController.SetAxisAndDirection(Vector2.zero, Vector2.right);
+        for (int i = 0; i < 30 && enemy.isSpawned; i++)
+        {
+            enemy.position = (Vector2)me.transform.position + Vector2.right * 2;
+            Engine.Frame();
+            BattleController.SetFire(true);
+        }
+        BattleController.SetFire(false);
+        Assert.False(enemy.isSpawned);
+        Assert.Equal(1, me.Kills);
+        Assert.Equal("1", ui.KillsCount[0].text);
+        Assert.Equal("2400", ui.Money.text);
+        Assert.Equal("11/12", ui.AmmoCount.text);
+
+        // At the round time the end table shows all six, most kills first, with the header of the
+        // player's team and the reward; the main server answers the rank check.
+        room.roomTime = room.ServerTime;
+        Assert.True(GameFlow.Run(() => ui.EndWin.gameObject.activeSelf, 5));
+        var lines = ui.EndWin.ListRoot.GetComponentsInChildren<EndTableLine>();
+        Assert.Equal(6, lines.Length);
+        var kills = lines.Select(l => int.Parse(l.Kills.text)).ToArray();
+        Assert.Equal(kills.OrderByDescending(k => k), kills);
+        Assert.Contains(lines, l => l.Nick.text == "Bob" && l.Kills.text == "1" && l.Teams[0].gameObject.activeSelf);
+        int red = room.serverState.users.Where(u => u.team == 0).Sum(u => u.kills);
+        int blue = room.serverState.users.Where(u => u.team == 1).Sum(u => u.kills);
+        Assert.Equal(LanguageManager.Get((red > blue ? "$youwin" : "$youloss") + "0"), ui.EndWin.TopHeaders[0].text);
+        Assert.Equal("0", ui.EndWin.CurrReward.text);
+        Assert.False(BattleController.localPlayerIsEntered);
+
+        // Back to the menu behind the interstitial.
+        ui.EndWin.Click(false);
+        Assert.True(GameFlow.Run(() => MainController.instance != null && MainController.instance.Money.text.Length > 0, 20));
+    }
+
+    [Fact]
+    public void ShotsHurtDeathOpensTheShopItemsPayAndTheShopRefusesWithoutMoney()
+    {
+        var room = Enter();
+        var me = BattleController.localPlayer;
+        var ui = BattleUI.instance;
+        var self = room.serverState.users[0];
+
+        // The mobile joystick pushed to the right moves the player right and turns it that way.
+        var stick = ui.MoveJoystick;
+        var start = me.transform.position;
+        var press = new PointerEventData(EventSystem.current) { position = (Vector2)stick.transform.position + new Vector2(80, 0) };
+        stick.OnPointerDown(press);
+        Engine.RunFor(0.5f);
+        stick.OnPointerUp(press);
+        Assert.True(me.transform.position.x > start.x + 1);
+        Assert.Equal(Vector3.right, me.Direction);
+
+        // A bot's shot takes the pistol's damage; the shot that empties health is a death, and two
+        // seconds later the respawn shop opens with an interstitial.
+        var enemy = room.serverState.users.First(u => u.team == 1);
+        enemy.position = (Vector2)me.transform.position + Vector2.right * 2;
+        enemy.direction = Vector2.left;
+        room.LocalPlayerShoot(enemy.id);
+        Engine.Frame();
+        Assert.Equal(90, me.Health);
+        self.health = 5;
+        var printed = GameFlow.Printed(() =>
+        {
+            room.LocalPlayerShoot(enemy.id);
+            Engine.Frame();
+            Assert.Equal(1, me.Deaths);
+            Assert.False(ui.Shop.gameObject.activeSelf);
+            Engine.RunFor(2.1f);
+        });
+        Assert.True(ui.Shop.gameObject.activeSelf);
+        Assert.Contains("interstitial", printed, StringComparison.OrdinalIgnoreCase);
+        Assert.Equal("1", ui.KillsCount[1].text);
+        enemy.position = new Vector2(20, 10);
+
+        // Spawning from the shop brings the player back whole, with full ammo.
+        ui.Shop.ClickSpawn();
+        Engine.Frame();
+        Assert.True(me.isSpawned);
+        Assert.Equal(100, me.Health);
+        Assert.Equal("12/12", ui.AmmoCount.text);
+
+        // Walking over money pays the room's pick-up money; over a medpack, health goes to 100.
+        var money = room.serverState.items.First(i => i.type == BattleItemType.money);
+        BattleController.SendAxis(money.position, Vector2.right);
+        Engine.Frame();
+        Assert.Equal("2050", ui.Money.text);
+        self.health = 40;
+        var medpack = room.serverState.items.First(i => i.type == BattleItemType.medpack);
+        BattleController.SendAxis(medpack.position, Vector2.right);
+        Engine.RunFor(0.1f);
+        Assert.Equal(100, me.Health);
+
+        // Near its respawn point the shop opens; with 100 money the pistol's upgrade (500) and the
+        // quick upgrade are refused.
+        me.transform.position = BattleController.Map.RespawnPoints[0].ToVector();
+        Engine.Frame();
+        BattleUI.SetMoney(100);
+        ui.ClickOpenShop();
+        Assert.True(ui.Shop.gameObject.activeSelf);
+        int level = DataManager.User.WeaponsInventory[1];
+        ui.Shop.CardClickBuy(ui.Shop.Cards[0]);
+        ui.ClickUpgradeWeapon();
+        Assert.Equal(level, DataManager.User.WeaponsInventory[1]);
+        Assert.Equal("100", ui.Money.text);
+        Assert.False(ui.Upgrade.activeSelf);
+    }
+
+    /// <summary>Signs in, plays single-player and runs until the player is spawned; the room it plays in.</summary>
+    private LocalServerRoom Enter()
+    {
+        _game.SignInToMenu();
+        MainController.instance.PlaySinglePlayer();
+        Assert.True(GameFlow.Run(() => SceneManager.GetActiveScene().buildIndex == (int)Scenes.Arena
+            && BattleController.localPlayerIsSpawned && Engine.ActiveComponents(typeof(BattleSplash)).Count == 0, 30));
+        Engine.Frame();
+        return (LocalServerRoom)typeof(LocalServer).GetField("localServer", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(BattleController.connectionBridge);
+    }
+}
