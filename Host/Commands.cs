@@ -4,7 +4,10 @@
 //                                          e.g. click InputField#0.set_text Bob
 //   key <KeyCode>                          the key is held for one frame
 //   hold <KeyCode> / release <KeyCode>     the key is held until released
-//   axis <name> <value>                    sets an input axis (Horizontal, Vertical...)
+//   axis <name> <value>                    sets an input axis (Horizontal, Vertical...); MouseX and MouseY
+//                                          place the mouse pointer on the screen
+//   a click's args are converted to the method's parameters; x,y makes a Vector2/3 or a touch
+//   (PointerEventData) at that screen point, e.g. click MobileJoystick.OnDrag 40,0
 //   wait <seconds>                         the next line is read after that many seconds of frames
 //   screen                                 prints the active windows, texts, fields and buttons
 //   quit                                   ends the program
@@ -63,7 +66,11 @@ namespace Host
                         break;
                     case "axis":
                         var parts = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                        Input.SetAxis(parts[0], float.Parse(parts[1], CultureInfo.InvariantCulture));
+                        float value = float.Parse(parts[1], CultureInfo.InvariantCulture);
+                        // MouseX and MouseY place the mouse pointer on the screen.
+                        if (parts[0] == "MouseX") Input.SetMousePosition(new Vector3(value, Input.mousePosition.y));
+                        else if (parts[0] == "MouseY") Input.SetMousePosition(new Vector3(Input.mousePosition.x, value));
+                        else Input.SetAxis(parts[0], value);
                         break;
                     case "wait":
                         WaitUntil = now + double.Parse(rest, CultureInfo.InvariantCulture);
@@ -209,6 +216,15 @@ namespace Host
                 return int.TryParse(word, out n) ? Enum.ToObject(type, n) : Enum.Parse(type, word, true);
             }
             if (type == typeof(bool)) return word == "1" || word.Equals("true", StringComparison.OrdinalIgnoreCase);
+            if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(UnityEngine.EventSystems.PointerEventData))
+            {
+                // x,y: a point, or a touch at that screen point whose drag is the same x,y.
+                var v = word.Split(',').Select(n => float.Parse(n, CultureInfo.InvariantCulture)).ToArray();
+                var point = new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0);
+                if (type == typeof(Vector2)) return (Vector2)point;
+                if (type == typeof(Vector3)) return point;
+                return new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = point, delta = point };
+            }
             return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
         }
 

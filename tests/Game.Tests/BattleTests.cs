@@ -111,7 +111,8 @@ public class BattleTests : IDisposable
             Engine.RunFor(2.1f);
         });
         Assert.True(ui.Shop.gameObject.activeSelf);
-        Assert.Contains("interstitial", printed, StringComparison.OrdinalIgnoreCase);
+        Assert.Contains("interstitial", printed);
+        Assert.Contains("shown and closed", printed);
         Assert.Equal("1", ui.KillsCount[1].text);
         enemy.position = new Vector2(20, 10);
 
