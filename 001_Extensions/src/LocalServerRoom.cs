@@ -217,8 +217,9 @@ public class LocalServerRoom
 		while (isSync)
 		{
 			yield return new WaitForEndOfFrame();
-            // When the round ends, the final results go out before the last OnSync of this tick.
-            if (roomTime <= ServerTime) {
+            // When the round ends, at its time or when a team reaches the map's max kills (the HUD's
+            // kill bars), the final results go out before the last OnSync of this tick.
+            if (roomTime <= ServerTime || serverState.users.GroupBy(f => f.team).Any(g => g.Sum(f => f.kills) >= mapSettings.MaxKills)) {
                 isSync = false;
 
                 int redTeamKills = serverState.users.Where(f => f.team == 0).Sum(f => f.kills);

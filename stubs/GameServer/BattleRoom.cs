@@ -446,7 +446,7 @@ namespace GameServer
                         p.Send((byte)ProcedureType.SERVER_MESSAGE, 0, message);
                     }
                 }
-                if (now >= _mapRoundTime)
+                if (now >= _mapRoundTime || _teamKills.Max() >= (int)_map["MaxKills"])
                 {
                     End();
                 }

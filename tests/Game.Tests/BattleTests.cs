@@ -55,9 +55,10 @@ public class BattleTests : IDisposable
         Assert.Equal("2400", ui.Money.text);
         Assert.Equal("11/12", ui.AmmoCount.text);
 
-        // At the round time the end table shows all six, most kills first, with the header of the
-        // player's team and the reward; the main server answers the rank check.
-        room.roomTime = room.ServerTime;
+        // With the map's max kills at one, that kill ends the round. The end table shows all six,
+        // most kills first, with the header of the player's team and the reward; the main server
+        // answers the rank check.
+        room.mapSettings.MaxKills = 1;
         Assert.True(GameFlow.Run(() => ui.EndWin.gameObject.activeSelf, 5));
         var lines = ui.EndWin.ListRoot.GetComponentsInChildren<EndTableLine>();
         Assert.Equal(6, lines.Length);
