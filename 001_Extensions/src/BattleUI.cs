@@ -803,12 +803,12 @@ public class BattleUI : MonoBehaviour
         int gold = DataManager.Settings["goldCost"];
         int money = DataManager.Settings["moneyValue"];
 
-        // Gold is traded for a fixed amount from settings; the money value is only logged and
-        // never added to the wallet.
+        // Gold is traded for a fixed amount of money, both from settings.
         if(_gold >= gold){
             AddGold(-gold);
             MainController.SetGold();
-            
+            AddMoney(money);
+
             Debug.Log("You pay " + money + " dollars");
 
             Shop.Show(

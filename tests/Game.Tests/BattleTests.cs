@@ -117,6 +117,11 @@ public class BattleTests : IDisposable
         Assert.Equal("1", ui.KillsCount[1].text);
         enemy.position = new Vector2(20, 10);
 
+        // The shop's exchange trades the settings' gold cost for their money value.
+        ui.ClickExchange();
+        Assert.Equal("490", ui.ShopGold.text);
+        Assert.Equal("3000", ui.Money.text);
+
         // Spawning from the shop brings the player back whole, with full ammo.
         ui.Shop.ClickSpawn();
         Engine.Frame();
@@ -128,7 +133,7 @@ public class BattleTests : IDisposable
         var money = room.serverState.items.First(i => i.type == BattleItemType.money);
         BattleController.SendAxis(money.position, Vector2.right);
         Engine.Frame();
-        Assert.Equal("2050", ui.Money.text);
+        Assert.Equal("3050", ui.Money.text);
         self.health = 40;
         var medpack = room.serverState.items.First(i => i.type == BattleItemType.medpack);
         BattleController.SendAxis(medpack.position, Vector2.right);
