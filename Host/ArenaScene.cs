@@ -156,7 +156,9 @@ namespace Host
             var b = Child<Button>(card, name);
             b.gameObject.AddComponent<Image>();
             Label(b, "Text", name);
-            Clicks[b] = new Click { Target = b, Method = "OnPointerClick" };
+            var shown = b.gameObject.AddComponent<Click>();
+            shown.Target = b;
+            shown.Method = "OnPointerClick";
             b.onClick.AddListener(() => click(card));
         }
 

@@ -12,16 +12,27 @@ namespace Host
 {
     public static class Build
     {
-        /// <summary>What a wired button calls: a public method of a scene component, with its typed args.</summary>
-        public struct Click
+        /// <summary>
+        /// What a wired button calls: a public method of a scene component, with its typed args. It sits on
+        /// the button, so that a copy of a template presses the copy's target.
+        /// </summary>
+        public class Click : MonoBehaviour
         {
             public Component Target;
             public string Method;
             public string Args;
-        }
 
-        /// <summary>The buttons that the builders wired, for `screen` to print the line that clicks each.</summary>
-        public static readonly Dictionary<Button, Click> Clicks = new Dictionary<Button, Click>();
+            public void Press()
+            {
+                var m = Target.GetType().GetMethod(Method, BindingFlags.Instance | BindingFlags.Public);
+                var ps = m.GetParameters();
+                var words = string.IsNullOrEmpty(Args) ? new string[0] : Args.Split(' ');
+                var args = new object[ps.Length];
+                for (int i = 0; i < ps.Length; i++)
+                    args[i] = i < words.Length ? Convert.ChangeType(words[i], ps[i].ParameterType, System.Globalization.CultureInfo.InvariantCulture) : null;
+                m.Invoke(Target, args);
+            }
+        }
 
         /// <summary>The components that the builders made, for `click` on a closed window's component.</summary>
         public static readonly List<Component> Made = new List<Component>();
@@ -101,21 +112,12 @@ namespace Host
             var b = Child<Button>(parent, name, active);
             b.gameObject.AddComponent<Image>();
             Label(b, "Text", label);
-            var click = new Click { Target = target, Method = method, Args = args };
-            Clicks[b] = click;
-            b.onClick.AddListener(() => Invoke(click));
+            var click = b.gameObject.AddComponent<Click>();
+            click.Target = target;
+            click.Method = method;
+            click.Args = args;
+            b.onClick.AddListener(click.Press);
             return b;
-        }
-
-        private static void Invoke(Click click)
-        {
-            var m = click.Target.GetType().GetMethod(click.Method, BindingFlags.Instance | BindingFlags.Public);
-            var ps = m.GetParameters();
-            var words = string.IsNullOrEmpty(click.Args) ? new string[0] : click.Args.Split(' ');
-            var args = new object[ps.Length];
-            for (int i = 0; i < ps.Length; i++)
-                args[i] = i < words.Length ? Convert.ChangeType(words[i], ps[i].ParameterType, System.Globalization.CultureInfo.InvariantCulture) : null;
-            m.Invoke(click.Target, args);
         }
     }
 }

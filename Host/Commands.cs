@@ -290,8 +290,8 @@ namespace Host
         /// <summary>The click line for a button wired by the scene builders: its listener's component and method.</summary>
         private static string ClickCommand(Button b)
         {
-            Build.Click click;
-            if (!Build.Clicks.TryGetValue(b, out click) || click.Target == null) return string.Empty;
+            var click = b.GetComponent<Build.Click>();
+            if (click == null || click.Target == null) return string.Empty;
             var same = Targets(click.Target.GetType());
             int n = same.IndexOf(click.Target);
             return "click " + click.Target.GetType().Name + (n > 0 ? "#" + n : string.Empty) + "." + click.Method

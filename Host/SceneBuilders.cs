@@ -29,7 +29,6 @@ namespace Host
         {
             return () =>
             {
-                foreach (var b in Build.Clicks.Keys.Where(b => b == null).ToList()) Build.Clicks.Remove(b);
                 Build.Made.RemoveAll(c => c == null);
                 builder();
             };

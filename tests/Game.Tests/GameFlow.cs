@@ -97,8 +97,8 @@ internal sealed class GameFlow : IDisposable
     /// </summary>
     public static void Press<T>(string method, int n = 0) where T : Component
     {
-        var button = Engine.ActiveComponents(typeof(Button)).Cast<Button>().Where(b => Host.Build.Clicks.TryGetValue(b, out var c)
-            && c.Target is T && c.Method == method).ElementAt(n);
+        var button = Engine.ActiveComponents(typeof(Button)).Cast<Button>().Where(b => b.GetComponent<Host.Build.Click>() is var c
+            && c != null && c.Target is T && c.Method == method).ElementAt(n);
         button.onClick.Invoke();
         Engine.Frame();
     }
