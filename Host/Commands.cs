@@ -287,11 +287,15 @@ namespace Host
             return parent.GetComponent<Canvas>() != null || parent.GetComponents<MonoBehaviour>().Any(IsGame);
         }
 
-        /// <summary>The click line for a button wired by the scene builders: its listener's component and method.</summary>
+        /// <summary>
+        /// The click line for a button wired by the scene builders: its listener's component and method; for
+        /// another button (an alert's), the button's own press.
+        /// </summary>
         private static string ClickCommand(Button b)
         {
             var click = b.GetComponent<Build.Click>();
-            if (click == null || click.Target == null) return string.Empty;
+            if (click == null) return "click Button#" + Engine.ActiveComponents(typeof(Button)).IndexOf(b) + ".OnPointerClick";
+            if (click.Target == null) return string.Empty;
             var same = Targets(click.Target.GetType());
             int n = same.IndexOf(click.Target);
             return "click " + click.Target.GetType().Name + (n > 0 ? "#" + n : string.Empty) + "." + click.Method
