@@ -16,6 +16,9 @@ namespace Host
             camera.tag = "MainCamera";
             Add<Camera>(camera);
             var cam = Add<BattleCam>(camera);
+            // The camera follows the player, a little ahead of where it looks.
+            cam.Distance = 2;
+            cam.Speed = 5;
 
             var battle = Add<BattleController>(Obj("BattleController"));
             Add<SWNetController>(battle.gameObject);
@@ -143,7 +146,10 @@ namespace Host
             var debug = Obj("Debug", canvas);
             Add<ControlsSetup>(debug);
             Add<SetupCamera>(debug);
-            Add<CursorInputModule>(Obj("Cursor", debug.transform));
+            // The gamepad cursor moves over its parent, the screen.
+            var cursor = Add<CursorInputModule>(Obj("Cursor", debug.transform));
+            cursor.parentRect = (RectTransform)debug.transform;
+            cursor.parentRect.sizeDelta = new Vector2(Screen.width, Screen.height);
             Add<MakeScreenShot>(camera);
         }
 

@@ -155,6 +155,24 @@ public class BattleTests : IDisposable
         Assert.False(ui.Upgrade.activeSelf);
     }
 
+    [Fact]
+    public void RoundEndedByTimePlaysAgainAndExitLeavesAfterTheQuery()
+    {
+        // The round's time runs out (its end moved to now); Play again passes the menu into a new battle.
+        var room = Enter();
+        var ui = BattleUI.instance;
+        room.roomTime = room.ServerTime;
+        Assert.True(GameFlow.Run(() => ui.EndWin.gameObject.activeSelf, 5));
+        ui.EndWin.Click(true);
+        Assert.True(GameFlow.Run(() => BattleUI.instance != ui && SceneManager.GetActiveScene().buildIndex == (int)Scenes.Arena
+            && BattleController.localPlayerIsSpawned && Engine.ActiveComponents(typeof(BattleSplash)).Count == 0, 30));
+
+        // Exit asks first; its Yes leaves for the menu.
+        BattleUI.instance.ClickExit();
+        GameObject.Find("AlertQuery").GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "Button0").OnPointerClick(null);
+        Assert.True(GameFlow.Run(() => MainController.instance != null && MainController.instance.Money.text.Length > 0, 20));
+    }
+
     /// <summary>Signs in, plays single-player and runs until the player is spawned; the room it plays in.</summary>
     private LocalServerRoom Enter()
     {
