@@ -21,13 +21,14 @@ public class GameServerTests : IDisposable
     [Fact]
     public void GuestBuysSkinWithAndWithoutTheGold()
     {
-        var server = GameServer.Program.Start(17700, 17701, 0);
+        int port = Game.Tests.GameFlow.FreePort();
+        var server = GameServer.Program.Start(port, Game.Tests.GameFlow.FreePort(), 0);
         try
         {
             Engine.Reset();
             Application.persistentDataPath = _data;
             var net = new GameObject("Net").AddComponent<SWNetController>();
-            net.Connect("127.0.0.1", 17700, "wss://game.example", null,
+            net.Connect("127.0.0.1", port, "wss://game.example", null,
                 new KeyValuePair<string, string>("uid", ""), new KeyValuePair<string, string>("nick", "Tester"));
 
             byte[] Ask(byte target, byte method, byte[] data)
