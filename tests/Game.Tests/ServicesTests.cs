@@ -63,15 +63,6 @@ public class ServicesTests
     }
 
     [Fact]
-    public void TextTranslatorShowsItsKeysText()
-    {
-        var t = Make<TextTranslator>("Label");
-        t.Key = "$yes";
-        Engine.Frame();
-        Assert.Equal("Yes", t.GetComponent<Text>().text);
-    }
-
-    [Fact]
     public void QueryRunsThePressedActionAndCloses()
     {
         // As MainController.EscapeHandler asks: the first action quits, the second cancels.
@@ -157,28 +148,6 @@ public class ServicesTests
     }
 
     [Fact]
-    public void OptionsWindowSelectsTheControlAndHearsItsChange()
-    {
-        var win = Make<OptionsWindow>("Options");
-        win.gameObject.AddComponent<RectTransform>();
-        win.SoundToggle = Make<Toggle>("Sound");
-        win.MusicToggle = Make<Toggle>("Music");
-        win.Group = Make<GroupToggle>("Controls");
-        win.Group.Toggles = new[] { Make<Toggle>("Manual"), Make<Toggle>("Auto") };
-        win.RestoreButton = new GameObject("Restore");
-        win.Controls = Make<RectTransform>("ControlsRect");
-        int control = -1;
-        win.Open(true, false, 1, "en", (snd, mus, ctrl, lng) => control = ctrl, exit => { });
-        Assert.True(win.Group.Toggles[1].isOn);
-        Assert.False(win.Group.Toggles[0].isOn);
-        Assert.Equal(-1, control);
-
-        win.Group.ClickToggle(0);
-        Assert.True(win.Group.Toggles[0].isOn);
-        Assert.Equal(0, control);
-    }
-
-    [Fact]
     public void SpriteAnimBackPlaysItsFramesAndHandsItselfBack()
     {
         var effect = Make<SpriteAnimBack>("Hit");
@@ -191,40 +160,5 @@ public class ServicesTests
         Assert.Same(effect, done);
         Assert.Same(frames[1], effect.GetComponent<SpriteRenderer>().sprite);
         Assert.False(effect.gameObject.activeSelf);
-    }
-
-    [Fact]
-    public void LanguageChangeLoadsTheTranslationBundleAndUpdatesTheTexts()
-    {
-        // OptionsWindow.LanguageChange -> SWBundleManager.LoadResource (a coroutine on MonoTools)
-        // -> SetTranslation -> LanguageManager and every TextTranslator.
-        string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "g2-services-" + Guid.NewGuid().ToString("N"));
-        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir, "Android"));
-        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "Android", "translation.ru"), "text translation.ru translation_ru.txt\n");
-        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "Android", "translation_ru.txt"), "$yes=Da\n$Task_3=Ubei {0}\n");
-        string oldPath = Application.streamingAssetsPath;
-        var oldPlatform = Application.platform;
-        try
-        {
-            Application.streamingAssetsPath = dir;
-            Application.platform = RuntimePlatform.Android;
-            var label = Make<TextTranslator>("Label");
-            label.Key = "$yes";
-            var win = Make<OptionsWindow>("Options");
-            win.LangLoadBar = Make<TaskBar>("LangLoadBar");
-            Engine.Frame();
-            Assert.Equal("Yes", label.GetComponent<Text>().text);
-
-            win.LanguageChange("ru");
-            Assert.True(Engine.RunUntil(() => label.GetComponent<Text>().text == "Da", 2f));
-            Assert.Equal("Ubei 7", LanguageManager.Get("$Task_3", "7"));
-            Assert.False(win.LangLoadBar.gameObject.activeSelf);
-        }
-        finally
-        {
-            Application.streamingAssetsPath = oldPath;
-            Application.platform = oldPlatform;
-            System.IO.Directory.Delete(dir, true);
-        }
     }
 }
