@@ -21,19 +21,15 @@ namespace Game.Tests;
 [Collection("Engine")]
 public class MultiplayerTests : IDisposable
 {
-    private readonly string _data = Path.Combine(Path.GetTempPath(), "mp-tests-" + Guid.NewGuid().ToString("N"));
-    private WebSocketServer _server;
-    private int _port;
+    private GameFlow _game;
     private Rival _rival;
 
     public void Dispose()
     {
-        Engine.Reset();
         _rival?.Dispose();
-        _server?.Stop();
+        _game?.Dispose();
         GameServer.Program.Battle?.Stop();
         GameServer.Program.RoundTime = 0;
-        try { Directory.Delete(_data, true); } catch (IOException) { }
     }
 
     [Fact]
@@ -43,7 +39,7 @@ public class MultiplayerTests : IDisposable
         var menu = MainController.instance;
         menu.PlayButton.raycastTarget = false;
         // A rival in skin 1 is in the room already, on team 0.
-        _rival = new Rival(_port, "Rival", 1);
+        _rival = new Rival(_game.Port, "Rival", 1);
         _rival.Send(ProcedureType.SERVER_PLAYER_SPAWN, new byte[] { 0 });
 
         // While the server holds the user's record, (0,3) gets no answer: after the timeout the
@@ -52,7 +48,7 @@ public class MultiplayerTests : IDisposable
         lock (user)
         {
             menu.PlayMultiPlayer();
-            Assert.True(StartTests.Run(() => menu.PlayButton.raycastTarget, 10));
+            Assert.True(GameFlow.Run(() => menu.PlayButton.raycastTarget, 10));
             Assert.Contains(Engine.ActiveComponents(typeof(Text)), t => ((Text)t).text == LanguageManager.Get("$mainmessage"));
         }
 
@@ -83,7 +79,7 @@ public class MultiplayerTests : IDisposable
 
         // The rival joins team 1, spawns and steps in front of the player; it shows as a remote
         // player that moves there.
-        _rival = new Rival(_port, "Rival");
+        _rival = new Rival(_game.Port, "Rival");
         _rival.Send(ProcedureType.SERVER_PLAYER_SPAWN, new byte[] { 0 });
         Thread.Sleep(150);
         _rival.Move(-12, 0.2f);
@@ -170,7 +166,7 @@ public class MultiplayerTests : IDisposable
 
         // Leaving goes back to the menu.
         ui.EndWin.Click(false);
-        Assert.True(StartTests.Run(() => SceneManager.GetActiveScene().buildIndex == (int)Scenes.Main && MainController.instance != null
+        Assert.True(GameFlow.Run(() => SceneManager.GetActiveScene().buildIndex == (int)Scenes.Main && MainController.instance != null
             && Engine.ActiveComponents(typeof(BattleSplash)).Count == 0, 30));
     }
 
@@ -185,7 +181,7 @@ public class MultiplayerTests : IDisposable
         // DisconnectMaxTime (10 s) the exit button.
         lock (GameServer.BattleRoom.Current)
         {
-            StartTests.Run(() => false, 0.2);
+            GameFlow.Run(() => false, 0.2);
             for (int i = 0; i < 8 && !ui.BadConnection.gameObject.activeSelf; i++) Engine.Frame(0.5f);
             Assert.True(ui.BadConnection.gameObject.activeSelf);
             Assert.False(ui.ExitButton.gameObject.activeSelf);
@@ -201,7 +197,7 @@ public class MultiplayerTests : IDisposable
         // In a new battle the main socket closes: to the sign-in scene.
         GameServer.Program.Battle.Start();
         EnterBattle();
-        _server.Stop();
+        _game.Server.Stop();
         Assert.True(Play(() => SceneManager.GetActiveScene().buildIndex == (int)Scenes.Authorisation, 10));
     }
 
@@ -209,19 +205,8 @@ public class MultiplayerTests : IDisposable
     private void SignIn(int roundTime = 0)
     {
         GameServer.Program.RoundTime = roundTime;
-        _port = StartTests.FreePort();
-        _server = GameServer.Program.Start(_port, StartTests.FreePort(), 0);
-        Engine.Reset();
-        Host.Program.Setup(RuntimePlatform.Android, _data);
-        Host.SceneBuilders.Register("127.0.0.1", _port);
-        SceneManager.LoadScene((int)Scenes.Loading);
-        Assert.True(StartTests.Run(() => Engine.ActiveComponents(typeof(AuthForm)).Count > 0 && Engine.ActiveComponents(typeof(SWLoadManager)).Count == 0, 30));
-        var auth = (AuthForm)Engine.ActiveComponents(typeof(AuthForm))[0];
-        auth.SelectAnounimus();
-        Engine.Frame();
-        auth.PlayClick();
-        Assert.True(StartTests.Run(() => MainController.instance != null && MainController.instance.Money.text.Length > 0
-            && Engine.ActiveComponents(typeof(SWLoadManager)).Count == 0, 60));
+        _game = new GameFlow();
+        _game.SignInToMenu();
     }
 
     /// <summary>From the menu into the battle until the server has spawned the player.</summary>

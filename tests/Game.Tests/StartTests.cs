@@ -48,15 +48,4 @@ public class StartTests : IDisposable
         Assert.False(string.IsNullOrEmpty(DataManager.User.UID));
         Assert.Equal(DataManager.User.UID, SettingsManager.GetAnonymousUID());
     }
-
-    /// <summary>GameFlow.Run, for the tests that call it here.</summary>
-    internal static bool Run(Func<bool> done, double seconds)
-    {
-        return GameFlow.Run(done, seconds);
-    }
-
-    internal static int FreePort()
-    {
-        return GameFlow.FreePort();
-    }
 }
