@@ -35,10 +35,7 @@ public class GameServerTests : IDisposable
             {
                 byte[] reply = null;
                 net.Send(target, method, data, bb => reply = bb);
-                // The server answers on its own threads, so the frames wait in real time.
-                var clock = System.Diagnostics.Stopwatch.StartNew();
-                while (reply == null && clock.Elapsed.TotalSeconds < 5) { Engine.Frame(); Thread.Sleep(5); }
-                Assert.NotNull(reply);
+                Assert.True(Game.Tests.GameFlow.Run(() => reply != null, 5));
                 return reply;
             }
 
