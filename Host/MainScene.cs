@@ -206,6 +206,8 @@ namespace Host
             Child<InputField>(rateUs.commentField, "Field");
             Btn(rateUs, "Ok", "OK", rateUs, "ClickOk");
             window.RateUsWindow = rateUs.gameObject;
+            window.SkinHolder = Img(window, "SkinHolder");
+            window.SkinImage = Img(window.SkinHolder, "SkinImage");
             window.Chest = Btn(window, "Chest", "Open", window, "OpenChest").GetComponent<Image>();
             window.OkButton = Btn(window, "Ok", "OK", window, "ClickOk").GetComponent<Image>();
             return window;

@@ -193,6 +193,7 @@ public class MainController : MonoBehaviour, IEscapeHandler
                     SWLoadManager.Hide();
                 else
                     bs.Hide(true);
+                MessageWin.Show();
             });
         });
         halloweenCard.Init(false);

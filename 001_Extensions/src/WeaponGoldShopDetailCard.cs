@@ -45,7 +45,7 @@ public class WeaponGoldShopDetailCard : MonoBehaviour {
 
 		Damage.text = (weapon.ActualStats()).Damage.ToString();
 		Ammo.text = (weapon.ActualStats()).Ammo.ToString();
-		AttackSpeed.text = (weapon.ActualStats()).Ammo.ToString();
+		AttackSpeed.text = (weapon.ActualStats()).AttackSpeed.ToString();
 	}
 
 	/// <summary>

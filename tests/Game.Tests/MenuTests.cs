@@ -54,7 +54,7 @@ public class MenuTests : IDisposable
         Assert.Equal("Private", window.RankName.text);
 
         // Rank 1 hides a skin in the chest; OK opens the rank, and rank 2 follows.
-        Assert.False(window.OkButton.gameObject.activeSelf);
+        Assert.False(window.OkButton.gameObject.activeSelf || window.SkinImage.gameObject.activeInHierarchy);
         GameFlow.Press<NextRankWindow>("OpenChest");
         Assert.True(window.SkinHolder.gameObject.activeSelf);
         GameFlow.Press<NextRankWindow>("ClickOk");
@@ -130,6 +130,7 @@ public class MenuTests : IDisposable
         roulet.ShowDetails();
         Assert.True(shop.isDetailCardOpen);
         int id = roulet.WeaponsGroups[1].SelectedWeaponId;
+        Assert.Equal(DataManager.GameWeapons[id].ActualStats().AttackSpeed.ToString(), shop.detailCard.AttackSpeed.text);
         int gold = DataManager.User.Money - DataManager.GameWeapons[id].ActualStats().GoldPrice;
 
         GameFlow.Press<WeaponGoldShopDetailCard>("Buy");
@@ -224,8 +225,8 @@ public class MenuTests : IDisposable
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "share.png")));
         Assert.Contains("Coming soon", GameFlow.Printed(() => GameFlow.Press<MainController>("ClickChest")));
 
-        // The news shows once.
-        menu.MessageWin.Show();
+        // The news shows once the player's data is in, and only once.
+        Assert.True(menu.MessageWin.gameObject.activeSelf);
         Assert.Contains("OpenURL https://news.example/", GameFlow.Printed(() => GameFlow.Press<MessageManager>("MessageClick")));
         menu.MessageWin.Show();
         Assert.False(menu.MessageWin.gameObject.activeSelf);
