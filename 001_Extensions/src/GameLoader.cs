@@ -35,6 +35,15 @@ public class GameLoader : MonoBehaviour
     private string _achievements;
 
     /// <summary>
+    /// The bundle index and the player's language are read as the sign-in scene starts, before
+    /// the sign-in screen shows any text.
+    /// </summary>
+    private void Start()
+    {
+        StartCoroutine(SWBundleManager.LoadBundlesData(OnBundlesData));
+    }
+
+    /// <summary>
     /// Fades in the loading screen, then connects to the main server. The cookies say who signs
     /// in: the stored guest uid (empty for a new player), the nick, the platform account id and
     /// the provider as a number.
@@ -84,13 +93,18 @@ public class GameLoader : MonoBehaviour
 
     /// <summary>
     /// Asks for the data set at index i, decodes it and goes on with the next one; after the last
-    /// one the achievements and the bundle index are loaded.
+    /// one the achievements are loaded and the menu follows, with the bar left up; the menu hides
+    /// it once the player's data is in.
     /// </summary>
     private void LoadData(int i)
     {
         if (i >= DataSets.Length)
         {
-            AchivManager.Init(_achievements, () => StartCoroutine(SWBundleManager.LoadBundlesData(OnBundlesData)));
+            AchivManager.Init(_achievements, () =>
+            {
+                SWGateway.Main.OnDisconnect -= OnDisconnect;
+                SWLoadManager.LoadLevel((int)Scenes.Main, false);
+            });
             return;
         }
         SWGateway.Main.Send(0, 2, Encoding.UTF8.GetBytes(DataSets[i]), bytes =>
@@ -142,17 +156,12 @@ public class GameLoader : MonoBehaviour
         SWBundleManager.LoadResource<TextAsset>("translation." + SettingsManager.Language, true, OnTranslation);
     }
 
-    /// <summary>
-    /// The menu is loaded with the bar left up; the menu hides it once the player's data is in.
-    /// </summary>
     private void OnTranslation(TextAsset translation)
     {
         if (translation != null)
         {
             LanguageManager.SetTranslations(SettingsManager.Language, translation);
         }
-        SWGateway.Main.OnDisconnect -= OnDisconnect;
-        SWLoadManager.LoadLevel((int)Scenes.Main, false);
     }
 
     /// <summary>

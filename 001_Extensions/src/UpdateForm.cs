@@ -19,7 +19,7 @@ public class UpdateForm : MonoBehaviour {
             btnUpdate.SetActive(true);
             btnLater.SetActive(true);
         }
-        btnLater.GetComponentInChildren<Text>().text = UnityTools.Localization.LanguageManager.Get("$btnlater");
+        btnLater.GetComponentInChildren<Text>(true).text = UnityTools.Localization.LanguageManager.Get("$btnlater");
         btnUpdate.GetComponentInChildren<Text>().text = UnityTools.Localization.LanguageManager.Get("$btnupdate");
     }
 }

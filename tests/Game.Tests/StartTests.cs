@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.SocialPlatforms.Impl;
 using UnityEngine.UI;
 using Xunit;
 
@@ -47,5 +48,21 @@ public class StartTests : IDisposable
         // The UID that the server gave is kept for the next start.
         Assert.False(string.IsNullOrEmpty(DataManager.User.UID));
         Assert.Equal(DataManager.User.UID, SettingsManager.GetAnonymousUID());
+    }
+
+    [Fact]
+    public void RefusedPlatformSignInIsToldInThePlayersLanguage()
+    {
+        var auth = _game.StartToSignIn();
+        LocalUser.RefuseSignIn = true;
+        try
+        {
+            auth.SelectProvider();
+            Assert.True(GameFlow.Run(() => Engine.ActiveComponents(typeof(Text)).Exists(t => ((Text)t).text == "Could not sign in with Google Play Games.")));
+        }
+        finally
+        {
+            LocalUser.RefuseSignIn = false;
+        }
     }
 }
