@@ -27,7 +27,7 @@ namespace Host
             battle.prefPlayerRemote = Player<RemotePlayer>(Prefab("RemotePlayer")).gameObject;
             var item = Add<BattleItem>(Prefab("BattleItem"));
             Add<SpriteRenderer>(item.gameObject);
-            item.ItemSprites = new[] { Sprite("medpack"), Sprite("money") };
+            item.ItemSprites = new[] { Sprite("money"), Sprite("medpack") };
             battle.prefBattleItem = item;
             var contact = Add<SpriteAnimBack>(Prefab("ContactSprite"));
             Add<SpriteRenderer>(contact.gameObject);

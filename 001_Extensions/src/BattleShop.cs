@@ -168,8 +168,8 @@ public class BattleShop : MonoBehaviour
     public void CardClickBuy(ShopCard sc)
     {
         // Money is the value captured in the last Show; it is not updated after a purchase until
-        // Show runs again.
-        if (sc.Cost > _money)
+        // Show runs again. A cost of -1 means the card has nothing to sell.
+        if (sc.Cost > _money || sc.Cost < 0)
         {
             return;
         }

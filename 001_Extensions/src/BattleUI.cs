@@ -840,6 +840,7 @@ public class BattleUI : MonoBehaviour
 
     public static void HideShop()
     {
+        inShop = false;
         instance.Shop.gameObject.SetActive(false);
     }
 

@@ -107,6 +107,8 @@ public class LocalServer : ConnectionBridge
 
     public override void Shopping(bool value, Action<bool> callback)
     {
+        BattleUI.inShop = value;
+
         // The blink uses the requested value, while the callback receives the value the room
         // returns.
         localServer.Shopping(BattleController.localPlayer.Id, value, delegate (bool val) {

@@ -131,6 +131,7 @@ public class BattleTests : IDisposable
 
         // Walking over money pays the room's pick-up money; over a medpack, health goes to 100.
         var money = room.serverState.items.First(i => i.type == BattleItemType.money);
+        Assert.Equal("money", GameObject.Find("item" + money.id).GetComponent<SpriteRenderer>().sprite.name);
         BattleController.SendAxis(money.position, Vector2.right);
         Engine.Frame();
         Assert.Equal("3050", ui.Money.text);
@@ -153,19 +154,45 @@ public class BattleTests : IDisposable
         Assert.Equal(level, DataManager.User.WeaponsInventory[1]);
         Assert.Equal("100", ui.Money.text);
         Assert.False(ui.Upgrade.activeSelf);
+
+        // The free SMG buys and its two upgrades take 1500; then its card has nothing left to sell
+        // (cost -1), and its press changes neither money nor weapon.
+        var smg = ui.Shop.Cards[2];
+        ui.Shop.CardClickBuy(smg);
+        BattleUI.SetMoney(1500);
+        ui.ClickOpenShop();
+        ui.Shop.CardClickBuy(smg);
+        ui.Shop.CardClickBuy(smg);
+        Assert.Equal(-1, smg.Cost);
+        ui.Shop.CardClickBuy(smg);
+        Assert.Equal("0", ui.Money.text);
+        Assert.Equal("SMG", smg.Title.text);
+
+        // The open shop holds the player: input read each frame moves it only after Spawn.
+        GameConfig.InputSettings.SetInputListner(() => PlayerController.SetAxisAndDirection(Vector2.right, Vector2.right));
+        var at = me.transform.position;
+        Engine.RunFor(0.5f);
+        Assert.Equal(at, me.transform.position);
+        ui.Shop.ClickSpawn();
+        Engine.RunFor(0.5f);
+        GameConfig.InputSettings.SetInputListner(null);
+        Assert.True(me.transform.position.x > at.x + 1);
     }
 
     [Fact]
     public void RoundEndedByTimePlaysAgainAndExitLeavesAfterTheQuery()
     {
-        // The round's time runs out (its end moved to now); Play again passes the menu into a new battle.
+        // The round's time runs out (its end moved to now) with the shop open; Play again passes the menu
+        // into a new battle, out of the shop.
         var room = Enter();
         var ui = BattleUI.instance;
+        ui.ClickOpenShop();
         room.roomTime = room.ServerTime;
         Assert.True(GameFlow.Run(() => ui.EndWin.gameObject.activeSelf, 5));
         ui.EndWin.Click(true);
         Assert.True(GameFlow.Run(() => BattleUI.instance != ui && SceneManager.GetActiveScene().buildIndex == (int)Scenes.Arena
             && BattleController.localPlayerIsSpawned && Engine.ActiveComponents(typeof(BattleSplash)).Count == 0, 30));
+        Assert.False(BattleUI.inShop);
 
         // Exit asks first; its Yes leaves for the menu.
         BattleUI.instance.ClickExit();
