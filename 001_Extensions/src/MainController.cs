@@ -72,9 +72,35 @@ public class MainController : MonoBehaviour, IEscapeHandler
             
         instance = this;
         
+        // A main connection lost in the menu, or already lost while a battle ended, takes the
+        // player back to the sign-in scene, as in the arena.
+        if (!SWGateway.Main.Connected)
+        {
+            var bs = FindObjectOfType<BattleSplash>();
+            if (bs != null)
+                bs.Hide(true);
+            OnMainServerDisconnect();
+            return;
+        }
+        SWGateway.Main.OnDisconnect += OnMainServerDisconnect;
+
         // Loading goes on only after the gold shop reports it is ready; ContinueLoad runs from its
         // callback.
         goldShop.Init(ContinueLoad);
+    }
+
+    void OnDestroy()
+    {
+        if (SWGateway.Main != null)
+            SWGateway.Main.OnDisconnect -= OnMainServerDisconnect;
+    }
+
+    private static void OnMainServerDisconnect()
+    {
+        // Unsubscribes first so the handler cannot run twice for the same disconnect.
+        SWGateway.Main.OnDisconnect -= OnMainServerDisconnect;
+        SWGateway.Main.Stop();
+        SceneManager.LoadScene((int)Scenes.Authorisation);
     }
  
     void Start()

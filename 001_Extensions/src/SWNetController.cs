@@ -36,6 +36,11 @@ public class SWNetController : MonoBehaviour {
 
     public bool Ready;
 
+    /// <summary>
+    /// False before Connect and once the connection is closed, lost or stopped.
+    /// </summary>
+    public bool Connected { get { return _work; } }
+
     public event UnityAction OnDisconnect;
     /// <summary>
     /// Подключение к серверу

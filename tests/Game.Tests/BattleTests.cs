@@ -200,6 +200,25 @@ public class BattleTests : IDisposable
         Assert.True(GameFlow.Run(() => MainController.instance != null && MainController.instance.Money.text.Length > 0, 20));
     }
 
+    [Fact]
+    public void LostMainConnectionTakesThePlayerBackToSignIn()
+    {
+        // Lost while the battle is left for the menu: the menu goes on to the sign-in scene.
+        Enter();
+        BattleController.FightEndQuit();
+        SWGateway.Main.Stop();
+        Assert.True(GameFlow.Run(() => Engine.ActiveComponents(typeof(AuthForm)).Count == 1, 30));
+
+        // Signing in again reaches the menu; lost there, back to sign-in; the server back, the menu again.
+        GameFlow.Find<AuthForm>().SelectAnounimus();
+        GameFlow.WaitForMenu();
+        _game.Server.Stop();
+        Assert.True(GameFlow.Run(() => Engine.ActiveComponents(typeof(AuthForm)).Count == 1));
+        _game.Server.Start();
+        GameFlow.Find<AuthForm>().SelectAnounimus();
+        Assert.Equal("Bob", GameFlow.WaitForMenu().Table.Nick.text);
+    }
+
     /// <summary>Signs in, plays single-player and runs until the player is spawned; the room it plays in.</summary>
     private LocalServerRoom Enter()
     {
