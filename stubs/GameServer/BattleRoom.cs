@@ -42,6 +42,13 @@ namespace GameServer
             public int[] Levels;
             /// <summary>The weapon bought in each shop group, -1 = none.</summary>
             public int[] GroupWeapon;
+            /// <summary>Set by the first spawn request, which the client sends as it enters (BattleStart).</summary>
+            public bool Entered;
+            /// <summary>
+            /// The players who joined after its CLIENT_CONNECT and those who respawned, for its next
+            /// sync; the client drops syncs until it has entered, so they stay until then.
+            /// </summary>
+            public List<Player> NewPlayers = new List<Player>(), Respawns = new List<Player>();
         }
 
         private class Item
@@ -80,8 +87,6 @@ namespace GameServer
         private readonly List<Player> _players = new List<Player>();
         private readonly List<Item> _items = new List<Item>();
         private readonly List<Player> _joining = new List<Player>();
-        private readonly List<Player> _newPlayers = new List<Player>();
-        private readonly List<Player> _respawns = new List<Player>();
         private readonly List<byte[]> _shots = new List<byte[]>();
         private readonly int[] _teamKills = new int[2];
         private readonly Timer _timer;
@@ -177,11 +182,36 @@ namespace GameServer
             }
         }
 
+        /// <summary>
+        /// Adds money to the user's player in the current room, when the user is in it: the
+        /// gold that the main service's (0,7) took buys it.
+        /// </summary>
+        public static void Exchange(UserRecord user, int money)
+        {
+            BattleRoom room = Current;
+            if (room == null)
+            {
+                return;
+            }
+            lock (room)
+            {
+                foreach (Player p in room._players.Where(p => p.User == user))
+                {
+                    p.Money += money;
+                }
+            }
+        }
+
         public void Leave(Player player)
         {
             lock (this)
             {
                 _joining.Remove(player);
+                foreach (Player p in _players)
+                {
+                    p.NewPlayers.Remove(player);
+                    p.Respawns.RemoveAll(r => r == player);
+                }
                 if (_players.Remove(player))
                 {
                     Push(ProcedureType.SERVER_PLAYER_OUT, w => w.Write(player.Id));
@@ -232,6 +262,7 @@ namespace GameServer
                 case ProcedureType.CLIENT_RELOAD_WEAPON:
                     return null;
                 case ProcedureType.SERVER_PLAYER_SPAWN:
+                    p.Entered = true;
                     Spawn(p, data[0]);
                     return null;
                 case ProcedureType.CLIENT_SERVER_SHOP_STATE:
@@ -285,7 +316,10 @@ namespace GameServer
             p.VelX = p.VelY = 0;
             p.Health = 100;
             p.Alive = true;
-            _respawns.Add(p);
+            foreach (Player o in _players)
+            {
+                o.Respawns.Add(p);
+            }
         }
 
         /// <summary>
@@ -422,18 +456,23 @@ namespace GameServer
                 {
                     p.Send((byte)ProcedureType.CLIENT_CONNECT, 0, ConnectPacket(p));
                     _joining.Remove(p);
+                    foreach (Player o in _players)
+                    {
+                        o.NewPlayers.Add(p);
+                    }
                     _players.Add(p);
-                    _newPlayers.Add(p);
                 }
                 Items(now);
-                byte[] sync = SyncPacket(now);
                 foreach (Player p in _players)
                 {
                     p.MoveAnswered = false;
-                    p.Send((byte)ProcedureType.CLIENT_SERVER_SYNC, 0, sync);
+                    p.Send((byte)ProcedureType.CLIENT_SERVER_SYNC, 0, SyncPacket(now, p));
+                    if (p.Entered)
+                    {
+                        p.NewPlayers.Clear();
+                        p.Respawns.Clear();
+                    }
                 }
-                _newPlayers.Clear();
-                _respawns.Clear();
                 _shots.Clear();
                 int left = (int)Math.Ceiling(_mapRoundTime - now);
                 if (!_alertSent && left <= AlertTime && _players.Count > 0)
@@ -538,6 +577,7 @@ namespace GameServer
                 p.Send((byte)ProcedureType.SERVER_END_BATTLE_REWARD, 0, Prefixed(w => w.Write(Gold(p, winTeam))));
                 p.Send((byte)ProcedureType.SERVER_END_BATTLE, 0, Prefixed(w => w.Write(result)));
             }
+            UserRecord.Save();
             Console.WriteLine("battle: room " + Id + " ended " + json);
         }
 
@@ -603,20 +643,21 @@ namespace GameServer
         }
 
         /// <summary>
-        /// f32 time, u8 newPlayers, u8 respawns, u8 entries, u8 shotGroups, then each section.
-        /// Every player in the room has an entry, a dead one with health 0: the client shows its
-        /// respawn shop from the entries of its dead player.
+        /// The sync for self: f32 time, u8 newPlayers, u8 respawns, u8 entries, u8 shotGroups, then
+        /// each section. Every player in the room has an entry, a dead one with health 0: the client
+        /// shows its respawn shop from the entries of its dead player.
         /// </summary>
-        private byte[] SyncPacket(float now)
+        private byte[] SyncPacket(float now, Player self)
         {
+            List<Player> respawns = self.Respawns.Distinct().ToList();
             var stream = new MemoryStream();
             var w = new BinaryWriter(stream);
             w.Write(now);
-            w.Write((byte)_newPlayers.Count);
-            w.Write((byte)_respawns.Count);
+            w.Write((byte)self.NewPlayers.Count);
+            w.Write((byte)respawns.Count);
             w.Write((byte)_players.Count);
             w.Write((byte)_shots.Count);
-            foreach (Player p in _newPlayers)
+            foreach (Player p in self.NewPlayers)
             {
                 w.Write(p.Id);
                 w.Write((byte)p.User.SkinId);
@@ -624,7 +665,7 @@ namespace GameServer
                 w.Write((byte)p.Team);
                 WriteName(w, p);
             }
-            foreach (Player p in _respawns)
+            foreach (Player p in respawns)
             {
                 w.Write(p.Id);
                 w.Write(p.X);

@@ -108,6 +108,7 @@ namespace GameServer
             {
                 reply = Answer(target, method, data);
             }
+            UserRecord.Save();
             Console.WriteLine("main: (" + target + "," + method + ") " + data.Length + " bytes" + (reply == null ? "" : ", reply " + reply.Length + " bytes"));
             if (reply != null && packetId > 0)
             {
@@ -138,6 +139,10 @@ namespace GameServer
             {
                 Console.WriteLine("main: no sign-in yet");
                 return null;
+            }
+            if (target == 0 && method == 7)
+            {
+                return Exchange();
             }
             lock (_user)
             {
@@ -199,15 +204,6 @@ namespace GameServer
                 return BitConverter.GetBytes(_battlePort).Concat(new[] { (byte)hash.Length }).Concat(hash)
                     .Concat(new[] { (byte)address.Length }).Concat(address).ToArray();
             }
-            if (target == 0 && method == 7)
-            {
-                int cost = _settings["goldCost"];
-                if (u.Money >= cost)
-                {
-                    u.Money -= cost;
-                }
-                return BitConverter.GetBytes(u.Money);
-            }
             if (target == 0 && method == (byte)GatewayState.PURCHASE_GOLD)
             {
                 // Int32 key length, the UTF-8 key, one byte noAds.
@@ -238,6 +234,31 @@ namespace GameServer
             }
             Console.WriteLine("main: unknown command (" + target + "," + method + ")");
             return null;
+        }
+
+        /// <summary>
+        /// (0,7): goldCost gold for moneyValue battle money, which the battle room that the player
+        /// is in adds too. The room is asked after the record's lock is let go, as the room's end
+        /// locks the records inside the room's lock.
+        /// </summary>
+        private byte[] Exchange()
+        {
+            int cost = _settings["goldCost"], money;
+            bool paid;
+            lock (_user)
+            {
+                paid = _user.Money >= cost;
+                if (paid)
+                {
+                    _user.Money -= cost;
+                }
+                money = _user.Money;
+            }
+            if (paid)
+            {
+                BattleRoom.Exchange(_user, _settings["moneyValue"]);
+            }
+            return BitConverter.GetBytes(money);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
-// Stand-in for the game server's player records: one record per player, kept in memory while the server runs.
+// Stand-in for the game server's player records: one record per player, kept in a JSON file that the server reads when it starts.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -43,6 +44,17 @@ namespace GameServer
 
         private static readonly Dictionary<string, UserRecord> _byUid = new Dictionary<string, UserRecord>();
         private static readonly Dictionary<string, UserRecord> _bySocialId = new Dictionary<string, UserRecord>();
+        private static string _file;
+        private static string _written;
+
+        /// <summary>
+        /// The records file: the records, and the uid of each socialId.
+        /// </summary>
+        private class Records
+        {
+            public UserRecord[] Users;
+            public Dictionary<string, string> SocialIds;
+        }
 
         public string Uid;
         public string Name;
@@ -107,6 +119,55 @@ namespace GameServer
                     _bySocialId[socialId] = user;
                 }
                 return user;
+            }
+        }
+
+        /// <summary>
+        /// Forgets the records, then reads those of the file (null = in memory only); Save writes them there.
+        /// </summary>
+        public static void Load(string file)
+        {
+            lock (_byUid)
+            {
+                _file = file;
+                _written = null;
+                _byUid.Clear();
+                _bySocialId.Clear();
+                if (file == null || !File.Exists(file))
+                {
+                    return;
+                }
+                var records = JsonSerializer.Deserialize<Records>(File.ReadAllText(file), Json);
+                foreach (UserRecord user in records.Users)
+                {
+                    _byUid.Add(user.Uid, user);
+                }
+                foreach (KeyValuePair<string, string> pair in records.SocialIds)
+                {
+                    _bySocialId.Add(pair.Key, _byUid[pair.Value]);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes the records to the file when they have changed since the last write.
+        /// </summary>
+        public static void Save()
+        {
+            lock (_byUid)
+            {
+                if (_file == null)
+                {
+                    return;
+                }
+                string text = JsonSerializer.Serialize(new Records { Users = _byUid.Values.ToArray(), SocialIds = _bySocialId.ToDictionary(p => p.Key, p => p.Value.Uid) }, Json);
+                if (text != _written)
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(_file));
+                    File.WriteAllText(_file + ".tmp", text);
+                    File.Move(_file + ".tmp", _file, true);
+                    _written = text;
+                }
             }
         }
 

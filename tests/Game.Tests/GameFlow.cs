@@ -22,7 +22,7 @@ internal sealed class GameFlow : IDisposable
 
     public GameFlow()
     {
-        Server = GameServer.Program.Start(Port, FreePort(), 0);
+        Server = GameServer.Program.Start(Port, FreePort(), 0, Path.Combine(DataPath, "server-users.json"));
     }
 
     public void Dispose()

@@ -22,14 +22,20 @@ public class GameServerTests : IDisposable
     public void GuestBuysSkinWithAndWithoutTheGold()
     {
         int port = Game.Tests.GameFlow.FreePort();
-        var server = GameServer.Program.Start(port, Game.Tests.GameFlow.FreePort(), 0);
+        string users = Path.Combine(_data, "server-users.json");
+        var server = GameServer.Program.Start(port, Game.Tests.GameFlow.FreePort(), 0, users);
         try
         {
             Engine.Reset();
             Application.persistentDataPath = _data;
-            var net = new GameObject("Net").AddComponent<SWNetController>();
-            net.Connect("127.0.0.1", port, "wss://game.example", null,
-                new KeyValuePair<string, string>("uid", ""), new KeyValuePair<string, string>("nick", "Tester"));
+            SWNetController net = null;
+            void Connect(string uid)
+            {
+                net = new GameObject("Net").AddComponent<SWNetController>();
+                net.Connect("127.0.0.1", port, "wss://game.example", null,
+                    new KeyValuePair<string, string>("uid", uid), new KeyValuePair<string, string>("nick", "Tester"));
+            }
+            Connect("");
 
             byte[] Ask(byte target, byte method, byte[] data)
             {
@@ -53,6 +59,19 @@ public class GameServerTests : IDisposable
             Assert.Equal(200, DataManager.User.Money);
             Assert.Contains(1, DataManager.User.Skins);
             Assert.DoesNotContain(4, DataManager.User.Skins);
+
+            // A restart reads the records file: the same uid, renamed before, finds its record.
+            net.Send(1, 5, Encoding.UTF8.GetBytes("Alice"));
+            Assert.True(Game.Tests.GameFlow.Run(() => File.Exists(users) && File.ReadAllText(users).Contains("Alice"), 5));
+            server.Stop();
+            server = GameServer.Program.Start(port, Game.Tests.GameFlow.FreePort(), 0, users);
+            Connect(DataManager.User.UID);
+            Ask(0, 1, new byte[0]);
+            net.Ready = true;
+            DataManager.DecodeUser(Ask(1, 0, new byte[0]));
+            Assert.Equal("Alice", DataManager.User.DisplayName);
+            Assert.Equal(200, DataManager.User.Money);
+            Assert.Contains(1, DataManager.User.Skins);
         }
         finally
         {

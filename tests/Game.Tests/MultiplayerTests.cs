@@ -143,6 +143,48 @@ public class MultiplayerTests : IDisposable
     }
 
     [Fact]
+    public void APlayerJoiningBeforeTheClientEntersIsSeen()
+    {
+        SignIn();
+        // The rival joins and spawns after CLIENT_CONNECT, in the second before BattleStart while
+        // the client drops syncs.
+        MainController.instance.PlayMultiPlayer();
+        Assert.True(Play(() => BattleController.localPlayer != null, 30));
+        Assert.False(BattleController.localPlayerIsEntered);
+        _rival = new Rival(_game.Port, "Rival");
+        _rival.Send(ProcedureType.SERVER_PLAYER_SPAWN, new byte[] { 0 });
+        Assert.True(Play(() => BattleController.localPlayerIsEntered && Engine.ActiveComponents(typeof(RemotePlayer)).Count == 1, 10));
+        Assert.Equal("2/20", BattleUI.instance.InRoomLabel.text);
+    }
+
+    [Fact]
+    public void ExchangedMoneyPaysInTheRoom()
+    {
+        SignIn();
+        EnterBattle();
+        var ui = BattleUI.instance;
+        Assert.True(Play(() => ui.ShopButton.gameObject.activeSelf, 5));
+        ui.ClickOpenShop();
+        Assert.True(Play(() => ui.Shop.gameObject.activeSelf, 5));
+
+        // 10 gold for 1000 money: the room's 3000 pays both upgrades of the pistol and of the
+        // sawed-off (500 and 1000 each; the sawed-off is bought first, for 0).
+        ui.ClickExchange();
+        Assert.True(Play(() => ui.Money.text == "3000" && GameFlow.Record().Money == 490, 5));
+        ui.Shop.CardClickBuy(ui.Shop.Cards[0]);
+        Assert.True(Play(() => DataManager.User.WeaponsInventory[1] == 1, 5));
+        ui.Shop.CardClickBuy(ui.Shop.Cards[0]);
+        Assert.True(Play(() => DataManager.User.WeaponsInventory[1] == 2, 5));
+        ui.Shop.CardClickBuy(ui.Shop.Cards[1]);
+        Assert.True(Play(() => ui.Shop.GetWeaponBuyStatus(1) == 9, 5));
+        ui.Shop.CardClickBuy(ui.Shop.Cards[1]);
+        Assert.True(Play(() => DataManager.User.WeaponsInventory[9] == 1, 5));
+        ui.Shop.CardClickBuy(ui.Shop.Cards[1]);
+        Assert.True(Play(() => DataManager.User.WeaponsInventory[9] == 2, 5));
+        Assert.Equal("0", ui.Money.text);
+    }
+
+    [Fact]
     public void RoundEndShowsTheTableAndTheRewardThenLeaves()
     {
         SignIn(4);
