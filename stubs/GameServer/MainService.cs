@@ -66,7 +66,8 @@ namespace GameServer
         /// websocket-sharp hands a packet that arrives while it opens the connection to
         /// Delegate.BeginInvoke, which .NET lacks, and drops the connection. So the client's first
         /// packet (the sign-in, sent as soon as it is connected) is taken here from the socket's
-        /// queue before the opening ends; the client sends nothing more until it has the answer.
+        /// queue before the opening ends, and the socket is marked as handling no message, so that
+        /// the next packet, which the client sends once it has the answer, takes the usual way.
         /// </summary>
         protected override void OnOpen()
         {
@@ -81,6 +82,7 @@ namespace GameServer
                     if (queue.Count > 0)
                     {
                         first = queue.Dequeue();
+                        typeof(WebSocket).GetField("_inMessage", flags).SetValue(Context.WebSocket, false);
                     }
                 }
                 if (first != null)

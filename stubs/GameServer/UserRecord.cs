@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
 
 namespace GameServer
@@ -150,7 +151,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Writes the records to the file when they have changed since the last write.
+        /// Writes the records to the file when they have changed since the last write; each record
+        /// is read under its own lock, which the services hold while they change it.
         /// </summary>
         public static void Save()
         {
@@ -160,7 +162,15 @@ namespace GameServer
                 {
                     return;
                 }
-                string text = JsonSerializer.Serialize(new Records { Users = _byUid.Values.ToArray(), SocialIds = _bySocialId.ToDictionary(p => p.Key, p => p.Value.Uid) }, Json);
+                var users = new List<JsonNode>();
+                foreach (UserRecord user in _byUid.Values)
+                {
+                    lock (user)
+                    {
+                        users.Add(JsonSerializer.SerializeToNode(user, Json));
+                    }
+                }
+                string text = JsonSerializer.Serialize(new { Users = users, SocialIds = _bySocialId.ToDictionary(p => p.Key, p => p.Value.Uid) }, Json);
                 if (text != _written)
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(_file));
