@@ -64,9 +64,11 @@ namespace GameServer
             }
             Battle = new WebSocketServer(IPAddress.Loopback, battlePort);
             Battle.AddWebSocketService<BattleService>("/");
+            Battle.KeepClean = false;
             Battle.Start();
             var server = new WebSocketServer(IPAddress.Loopback, port);
             server.AddWebSocketService<MainService>("/");
+            server.KeepClean = false;
             server.Start();
             return server;
         }
