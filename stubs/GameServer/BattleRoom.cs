@@ -45,7 +45,7 @@ namespace GameServer
             /// <summary>Set by the first spawn request, which the client sends as it enters (BattleStart).</summary>
             public bool Entered;
             /// <summary>
-            /// The players who joined after its CLIENT_CONNECT and those who respawned, for its next
+            /// The players who joined after its CLIENT_CONNECT and those who respawned (each once), for its next
             /// sync; the client drops syncs until it has entered, so they stay until then.
             /// </summary>
             public List<Player> NewPlayers = new List<Player>(), Respawns = new List<Player>();
@@ -210,7 +210,7 @@ namespace GameServer
                 foreach (Player p in _players)
                 {
                     p.NewPlayers.Remove(player);
-                    p.Respawns.RemoveAll(r => r == player);
+                    p.Respawns.Remove(player);
                 }
                 if (_players.Remove(player))
                 {
@@ -316,7 +316,7 @@ namespace GameServer
             p.VelX = p.VelY = 0;
             p.Health = 100;
             p.Alive = true;
-            foreach (Player o in _players)
+            foreach (Player o in _players.Where(o => !o.Respawns.Contains(p)))
             {
                 o.Respawns.Add(p);
             }
@@ -649,12 +649,11 @@ namespace GameServer
         /// </summary>
         private byte[] SyncPacket(float now, Player self)
         {
-            List<Player> respawns = self.Respawns.Distinct().ToList();
             var stream = new MemoryStream();
             var w = new BinaryWriter(stream);
             w.Write(now);
             w.Write((byte)self.NewPlayers.Count);
-            w.Write((byte)respawns.Count);
+            w.Write((byte)self.Respawns.Count);
             w.Write((byte)_players.Count);
             w.Write((byte)_shots.Count);
             foreach (Player p in self.NewPlayers)
@@ -665,7 +664,7 @@ namespace GameServer
                 w.Write((byte)p.Team);
                 WriteName(w, p);
             }
-            foreach (Player p in respawns)
+            foreach (Player p in self.Respawns)
             {
                 w.Write(p.Id);
                 w.Write(p.X);
