@@ -19,11 +19,15 @@ public class SWWebSocketGateway {
 
     public bool Recived {
         get {
-            return _messages.Count > 0;
+            lock (_messages) {
+                return _messages.Count > 0;
+            }
         }
     }
     public byte[] Read() {
-        return _messages.Dequeue();
+        lock (_messages) {
+            return _messages.Dequeue();
+        }
     }
 
     public void Connect(string ip, int port, params KeyValuePair<string,string>[] args) {
@@ -60,7 +64,10 @@ public class SWWebSocketGateway {
         _mSocket.OnMessage += delegate(object sender, MessageEventArgs e)
         {
             // Raw frames are queued as received and read later by SWNetController's coroutine.
-            _messages.Enqueue(e.RawData);
+            // The socket's receive thread fills the queue and the main thread empties it.
+            lock (_messages) {
+                _messages.Enqueue(e.RawData);
+            }
         };
         _mSocket.OnOpen += delegate(object sender, System.EventArgs e) {
             Connected = true;
