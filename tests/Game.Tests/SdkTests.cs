@@ -129,3 +129,99 @@ public class SdkJsonTests
         PlayerPrefs.DeleteAll();
     }
 }
+
+/// <summary>
+/// The tool library's loading screen (ToolsLib.Loader.LoadManager and its LoadBar): fades and slides
+/// that follow one another, and loads chained from a load's callback.
+/// </summary>
+[Collection("Engine")]
+public class ToolsLibLoaderTests
+{
+    public ToolsLibLoaderTests()
+    {
+        Engine.Reset();
+    }
+
+    static ToolsLib.Loader.LoadBar MakeBar(Transform parent)
+    {
+        var bar = new GameObject("Bar", typeof(ToolsLib.Loader.LoadBar)).GetComponent<ToolsLib.Loader.LoadBar>();
+        bar.transform.SetParent(parent);
+        bar.Root = (RectTransform)bar.transform;
+        bar.ProgressBar = new GameObject("Progress", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
+        bar.ProgressText = new GameObject("Percent", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+        bar.ProgressBar.transform.SetParent(bar.transform);
+        bar.ProgressText.transform.SetParent(bar.transform);
+        return bar;
+    }
+
+    /// <summary>A loading screen kept over scene loads.</summary>
+    static void MakeLoader()
+    {
+        var go = new GameObject("Loader");
+        go.SetActive(false);
+        var loader = go.AddComponent<ToolsLib.Loader.LoadManager>();
+        loader.FadeGroup = go.AddComponent<CanvasGroup>();
+        loader.Bar = MakeBar(go.transform);
+        loader.Modules = new GameObject[0];
+        UnityEngine.Object.DontDestroyOnLoad(go);
+        go.SetActive(true);
+    }
+
+    [Fact]
+    public void LoadBarHiddenDuringItsShowCallsBackOnceHidden()
+    {
+        var bar = MakeBar(null);
+        bool hidden = false, showedWhenHidden = true;
+        bar.Show(() => { });
+        Engine.RunFor(0.1f);
+        bar.Hide(() => { hidden = true; showedWhenHidden = bar.Showed; });
+        Assert.True(Engine.RunUntil(() => hidden, 2f));
+        Assert.False(showedWhenHidden);
+        Assert.Equal(-179f, bar.Root.anchoredPosition.y);
+    }
+
+    [Fact]
+    public void HideDuringTheFadeInEndsHidden()
+    {
+        MakeLoader();
+        bool hidden = false;
+        ToolsLib.Loader.LoadManager.Hide(() => hidden = true);
+        Assert.True(Engine.RunUntil(() => hidden, 5f));
+        hidden = false;
+        ToolsLib.Loader.LoadManager.Show(() => { }, false);
+        Engine.RunFor(0.2f);
+        ToolsLib.Loader.LoadManager.Hide(() => hidden = true);
+        Assert.True(Engine.RunUntil(() => hidden, 5f));
+    }
+
+    [Fact]
+    public void ShowFromAHideCallbackFadesIn()
+    {
+        MakeLoader();
+        bool shown = false;
+        ToolsLib.Loader.LoadManager.Hide(() => ToolsLib.Loader.LoadManager.Show(() => shown = true, false));
+        Assert.True(Engine.RunUntil(() => shown, 5f));
+    }
+
+    [Fact]
+    public void LoadLevelFromAnOnLoadCallbackCallsItsOwnCallback()
+    {
+        Engine.RegisterScene(0, "ToolsLibLoading", MakeLoader);
+        Engine.RegisterScene(43, "ToolsLib43", () => new GameObject("InScene43"));
+        Engine.RegisterScene(44, "ToolsLib44", () => new GameObject("InScene44"));
+        try
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+            Engine.Frame();
+            bool chained = false;
+            ToolsLib.Loader.LoadManager.LoadLevel(43, false,
+                () => ToolsLib.Loader.LoadManager.LoadLevel(44, false, () => chained = true));
+            Assert.True(Engine.RunUntil(() => chained, 10f));
+            Assert.NotNull(GameObject.Find("InScene44"));
+        }
+        finally
+        {
+            Host.SceneBuilders.Register(Host.SceneBuilders.ServerIp, Host.SceneBuilders.ServerPort);
+        }
+    }
+}

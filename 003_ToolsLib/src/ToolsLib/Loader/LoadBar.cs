@@ -21,10 +21,10 @@ namespace ToolsLib.Loader
         public override bool Showed {get { return _showed; }}
 
         /// <summary>
-        /// Static, so all LoadBar instances share one pending callback; a new Show or Hide replaces
-        /// it.
+        /// One pending callback per bar; a new Show or Hide stops the slide still running and
+        /// replaces it.
         /// </summary>
-        private static UnityAction _callback;
+        private UnityAction _callback;
 
         private float _fullValue;
 
@@ -44,6 +44,7 @@ namespace ToolsLib.Loader
         public override void Hide(UnityAction callback)
         {
             _callback = callback;
+            StopAllCoroutines();
             StartCoroutine(HideBar());
         }
 
@@ -64,6 +65,7 @@ namespace ToolsLib.Loader
         public override void Show(UnityAction callback)
         {
             _callback = callback;
+            StopAllCoroutines();
             Root.anchoredPosition = new Vector2(0, -180f);
             StartCoroutine(ShowBar());
         }

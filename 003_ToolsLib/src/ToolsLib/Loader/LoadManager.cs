@@ -27,6 +27,8 @@ namespace ToolsLib.Loader
         private static float _wait;
         private static float _value;
         private static UnityAction _callback;
+        private static Coroutine _fideIn;
+        private static Coroutine _fideOut;
 
         public static bool Inited { get; private set; }
 
@@ -123,13 +125,15 @@ namespace ToolsLib.Loader
 
             
             _gameObject.SetActive(true);
-            _instance.StartCoroutine(FideIn(callback, delay, showBar));
+            if (_fideOut != null) _instance.StopCoroutine(_fideOut);
+            _fideIn = _instance.StartCoroutine(FideIn(callback, delay, showBar));
         }
 
         public static void Hide( UnityAction callback=null)
         {
             _gameObject.SetActive(true);
-            _instance.StartCoroutine(FideOut(callback));
+            if (_fideIn != null) _instance.StopCoroutine(_fideIn);
+            _fideOut = _instance.StartCoroutine(FideOut(callback));
         }
 
 
@@ -180,10 +184,10 @@ namespace ToolsLib.Loader
 
         static void OnLevelLoaded(Scene oldLevel, LoadSceneMode mode)
         {
-            if (_callback != null)
-                _callback();
-
+            var callback = _callback;
             _callback = null;
+            if (callback != null)
+                callback();
           
         }
 
@@ -222,12 +226,12 @@ namespace ToolsLib.Loader
                 _fadeGroup.alpha = _opacity;
             }
             yield return new WaitForEndOfFrame();
+            _gameObject.SetActive(false);
+            // Stops every coroutine on this object, including any fade or load still running; the
+            // callback runs after, so a Show or LoadLevel it starts keeps going.
+            _instance.StopAllCoroutines();
             if (callback != null)
                 callback();
-            
-            _gameObject.SetActive(false);
-            // Stops every coroutine on this object, including any fade or load still running.
-            _instance.StopAllCoroutines();
         }
 
     }
