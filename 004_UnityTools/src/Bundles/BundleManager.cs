@@ -140,16 +140,18 @@ namespace UnityTools.Bundles
         public static IEnumerator LoadBundlesData(string url, string ext, UnityAction<bool> resulCallback, Dictionary<string, string> headers, UnityAction progress = null)
         {
             var form = new WWWForm();
+            // The headers getter returns a new copy, so the headers go into one copy that is sent.
+            var formHeaders = form.headers;
             foreach (var kv in headers)
             {
                 // The WWWForm exists only to carry these headers, and its presence turns the
                 // request into a POST.
-                form.headers.Add(kv.Key, kv.Value);
+                formHeaders.Add(kv.Key, kv.Value);
             }
 
             // Absolute URLs are used as given. Relative ones become BaseUrl + url + ext, with no
             // separator added between them.
-            var www = new WWW(url.Contains("://") ? url : BaseUrl + url + ext, form);
+            var www = new WWW(url.Contains("://") ? url : BaseUrl + url + ext, form.data, formHeaders);
             yield return www;
             if (!string.IsNullOrEmpty(www.error))
             {
@@ -213,7 +215,7 @@ namespace UnityTools.Bundles
                 yield break;
             }
 
-            string STREAMING_ASSETS_PATH = "file://" + Application.streamingAssetsPath.Replace(":", "") + "/";
+            string STREAMING_ASSETS_PATH = "file:///" + Application.streamingAssetsPath.TrimStart('/') + "/";
             if (Application.isMobilePlatform)
             {
                 if (Application.platform == RuntimePlatform.Android)
@@ -233,6 +235,7 @@ namespace UnityTools.Bundles
             yield return www;
             if (!string.IsNullOrEmpty(www.error))
             {
+                www.Dispose();
                 www = WWW.LoadFromCacheOrDownload(bdata.Url.Contains("://") ? bdata.Url : BaseUrl + "/" + platform + "/" + _bundleDatas[name].Url, 0, bdata.Crc);
 
                 yield return www;
@@ -285,7 +288,7 @@ namespace UnityTools.Bundles
                 yield break;
             }
 
-            string STREAMING_ASSETS_PATH = "file://" + Application.streamingAssetsPath.Replace(":", "") + "/";
+            string STREAMING_ASSETS_PATH = "file:///" + Application.streamingAssetsPath.TrimStart('/') + "/";
             if (Application.isMobilePlatform)
             {
                 if (Application.platform == RuntimePlatform.Android)
@@ -302,6 +305,7 @@ namespace UnityTools.Bundles
             yield return www;
             if (!string.IsNullOrEmpty(www.error))
             {
+                www.Dispose();
                 www = WWW.LoadFromCacheOrDownload(bdata.Url.Contains("://") ? bdata.Url : BaseUrl + "/" + platform + "/" + _bundleDatas[name].Url, 0, bdata.Crc);
 
                 yield return www;
@@ -317,6 +321,7 @@ namespace UnityTools.Bundles
             {
                 www.assetBundle.Unload(false);
             }
+            www.Dispose();
         }
 
         private static IEnumerator LoadBundleCorotine<T>(string name, uint crc, UnityAction<T> callback, string editorPath, string editorExt = "") where T : Object
@@ -333,7 +338,7 @@ namespace UnityTools.Bundles
                 else platform = EditorReplace;
             }
 
-            string STREAMING_ASSETS_PATH = "file://" + Application.streamingAssetsPath.Replace(":", "") + "/";
+            string STREAMING_ASSETS_PATH = "file:///" + Application.streamingAssetsPath.TrimStart('/') + "/";
             if (Application.isMobilePlatform)
             {
                 if (Application.platform == RuntimePlatform.Android)
@@ -381,6 +386,7 @@ namespace UnityTools.Bundles
                 }
                 Debug.Log("Try again LoadBundle " + url);
 
+                www.Dispose();
                 www = WWW.LoadFromCacheOrDownload(url + AntiCache, 0, crc);
 
 
@@ -391,6 +397,7 @@ namespace UnityTools.Bundles
             {
                 bundle = www.assetBundle;
             }
+            www.Dispose();
 
             // If both attempts fail, the method ends without calling the callback.
             if (bundle == null) yield break;
@@ -476,7 +483,7 @@ namespace UnityTools.Bundles
                 // In the editor, "Android" is the default folder when EditorReplace is empty.
                 platform = EditorReplace.Length > 0 ? EditorReplace : "Android";
             }
-            string STREAMING_ASSETS_PATH = "file://" + Application.streamingAssetsPath.Replace(":", "") + "/" + platform + "/";
+            string STREAMING_ASSETS_PATH = "file:///" + Application.streamingAssetsPath.TrimStart('/') + "/" + platform + "/";
             if (Application.isMobilePlatform)
             {
                 if (Application.platform == RuntimePlatform.Android)
@@ -490,7 +497,7 @@ namespace UnityTools.Bundles
             }
             if (Application.platform == RuntimePlatform.WebGLPlayer)
             {
-                STREAMING_ASSETS_PATH = "http://" + Application.streamingAssetsPath.Replace(":", "") + "/" + platform + "/";
+                STREAMING_ASSETS_PATH = Application.streamingAssetsPath + "/" + platform + "/";
             }
             var www = WWW.LoadFromCacheOrDownload(STREAMING_ASSETS_PATH + name, 0, crc);
             yield return www;
@@ -499,6 +506,7 @@ namespace UnityTools.Bundles
             {
                 // BaseUrl is trimmed of its trailing slash, so both "host/" and "host" give
                 // "host/iOS/ui.bundle".
+                www.Dispose();
                 www = WWW.LoadFromCacheOrDownload(url.Contains("://") ? url : BaseUrl.TrimEnd('/') + "/" + platform + "/" + name, 0, crc);
                 yield return www;
                 callback(url, !string.IsNullOrEmpty(www.error) ? null : www.assetBundle);
@@ -512,6 +520,7 @@ namespace UnityTools.Bundles
             {
                 www.assetBundle.Unload(false);
             }
+            www.Dispose();
         }
 
         #endregion
@@ -523,7 +532,7 @@ namespace UnityTools.Bundles
         /// </summary>
         public static string GetAssetsFilePath()
         {
-            var STREAMING_ASSETS_PATH = "file://" + Application.streamingAssetsPath.Replace(":", "") + "/" + EditorReplace;
+            var STREAMING_ASSETS_PATH = "file:///" + Application.streamingAssetsPath.TrimStart('/') + "/" + EditorReplace;
             if (Application.isMobilePlatform)
             {
                 if (Application.platform == RuntimePlatform.Android)
@@ -544,7 +553,7 @@ namespace UnityTools.Bundles
         /// <returns></returns>
         public static String GetAssetsListPath()
         {
-            string STREAMING_ASSETS_PATH = "file://" + Application.streamingAssetsPath.Replace(":", "") + "/";
+            string STREAMING_ASSETS_PATH = "file:///" + Application.streamingAssetsPath.TrimStart('/') + "/";
             if (Application.isMobilePlatform)
             {
                 if (Application.platform == RuntimePlatform.Android)

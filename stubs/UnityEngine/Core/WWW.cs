@@ -16,6 +16,7 @@ namespace UnityEngine
         string _localPath;
 
         public WWW(string url) : this(url, (WWWForm)null) { }
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, (WWWForm)null) { }
         public WWW(string url, WWWForm form)
         {
             this.url = url;
@@ -68,5 +69,6 @@ namespace UnityEngine
     public class WWWForm
     {
         public Dictionary<string, string> headers { get; } = new Dictionary<string, string>();
+        public byte[] data { get { return new byte[0]; } }
     }
 }

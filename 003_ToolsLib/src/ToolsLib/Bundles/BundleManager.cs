@@ -81,11 +81,13 @@ namespace ToolsLib.Bundles
         {
 
             var form = new WWWForm();
+            // The headers getter returns a new copy, so the headers go into one copy that is sent.
+            var formHeaders = form.headers;
             foreach (var header in headers)
-                form.headers.Add(header.Key, header.Value);
+                formHeaders.Add(header.Key, header.Value);
 
             // Absolute URLs are used as given; others are joined to BaseUrl with ext.
-            var www = new WWW(url.Contains("://") ? url : BaseUrl + url + ext, form);
+            var www = new WWW(url.Contains("://") ? url : BaseUrl + url + ext, form.data, formHeaders);
        
             yield return www;
             if (!string.IsNullOrEmpty(www.error))
@@ -174,8 +176,8 @@ namespace ToolsLib.Bundles
             // Nothing is called back when no entry matches.
             if (bdata != null)
             {
-                // Colons are removed from the local path before making a file URL.
-                string prefix = "file://" + Application.streamingAssetsPath.Replace(":", "") + "/";
+                // A file URL with three slashes, so a drive letter stays part of the path.
+                string prefix = "file:///" + Application.streamingAssetsPath.TrimStart('/') + "/";
 
                 if (Application.isMobilePlatform)
                 {
@@ -199,6 +201,7 @@ namespace ToolsLib.Bundles
                 {
                     
                     // Fallback: absolute URL as listed, otherwise BaseUrl/platform/file.
+                    www.Dispose();
                     www = WWW.LoadFromCacheOrDownload(bdata.Url.Contains("://") ? bdata.Url : BaseUrl + "/" + platform + "/" + _bundleDatas[name].Url, 0, bdata.Crc);
                     yield return www;
                     if (!string.IsNullOrEmpty(www.error))
@@ -265,7 +268,7 @@ namespace ToolsLib.Bundles
 
             if (bdata != null)
             {
-                string prefix = "file://" + Application.streamingAssetsPath.Replace(":", "") + "/";
+                string prefix = "file:///" + Application.streamingAssetsPath.TrimStart('/') + "/";
 
                 if (Application.isMobilePlatform)
                 {
@@ -284,6 +287,7 @@ namespace ToolsLib.Bundles
                 if (!string.IsNullOrEmpty(www.error))
                 {
 
+                    www.Dispose();
                     www = WWW.LoadFromCacheOrDownload(bdata.Url.Contains("://") ? bdata.Url : BaseUrl + "/" + platform + "/" + _bundleDatas[name].Url, 0, bdata.Crc);
                     yield return www;
                     if (!string.IsNullOrEmpty(www.error))
@@ -305,6 +309,7 @@ namespace ToolsLib.Bundles
                 }
                 if (www.assetBundle != null)
                     www.assetBundle.Unload(false);
+                www.Dispose();
       
             }
 
@@ -325,7 +330,7 @@ namespace ToolsLib.Bundles
                 platform = EditorReplace;
             }
 
-            string prefix = "file://" + Application.streamingAssetsPath.Replace(":", "") + "/";
+            string prefix = "file:///" + Application.streamingAssetsPath.TrimStart('/') + "/";
 
             if (Application.isMobilePlatform)
             {
@@ -369,6 +374,7 @@ namespace ToolsLib.Bundles
                     Bundles.Remove(bundleName);
                 }
 
+                www.Dispose();
                 www = WWW.LoadFromCacheOrDownload(nameUrl + AntiCache, 0, crc);
                 yield return www;
                 b = www.assetBundle;
@@ -377,6 +383,7 @@ namespace ToolsLib.Bundles
             {
                 b = www.assetBundle;
             }
+            www.Dispose();
 
             // Failure is silent; the callback never runs.
             if (b == null)
@@ -458,7 +465,7 @@ namespace ToolsLib.Bundles
             {
                 platform = EditorReplace.Length > 0 ? EditorReplace : "Android";
             }
-            string prefix = "file://" + Application.streamingAssetsPath.Replace(":", "") + "/" + platform + "/";
+            string prefix = "file:///" + Application.streamingAssetsPath.TrimStart('/') + "/" + platform + "/";
 
             if (Application.isMobilePlatform)
             {
@@ -470,7 +477,7 @@ namespace ToolsLib.Bundles
             }
             // WebGL has no file access, so local bundles are requested over http.
             if (Application.platform == RuntimePlatform.WebGLPlayer)
-                prefix = "http://" + Application.streamingAssetsPath.Replace(":", "") + "/" + platform + "/";
+                prefix = Application.streamingAssetsPath + "/" + platform + "/";
 
 
             WWW www = WWW.LoadFromCacheOrDownload(prefix + name,0, crc);
@@ -482,6 +489,7 @@ namespace ToolsLib.Bundles
                 // BaseUrl is trimmed so a trailing slash does not double up.
                 var finalUrl = url.Contains("://") ? url : BaseUrl.TrimEnd('/') + "/" + platform + "/" + name;
 
+                www.Dispose();
                 www = WWW.LoadFromCacheOrDownload(finalUrl,0, crc);
                 yield return www;
 
@@ -500,6 +508,7 @@ namespace ToolsLib.Bundles
             // After the callback, frees whatever bundle is left open.
             if (www.assetBundle != null)
                 www.assetBundle.Unload(false);
+            www.Dispose();
       
         }
 
@@ -507,7 +516,7 @@ namespace ToolsLib.Bundles
         {
             // Editor and desktop path ends with EditorReplace and no slash; mobile paths fix the
             // platform folder.
-            string prefix = "file://" + Application.streamingAssetsPath.Replace(":", "") + "/" + EditorReplace;
+            string prefix = "file:///" + Application.streamingAssetsPath.TrimStart('/') + "/" + EditorReplace;
             if (Application.isMobilePlatform)
             {
                 if (Application.platform == RuntimePlatform.Android)
@@ -526,7 +535,7 @@ namespace ToolsLib.Bundles
         {
             if (Application.platform == RuntimePlatform.Android) return "jar:file://" + Application.dataPath + "!/assets/";
             if (Application.platform == RuntimePlatform.IPhonePlayer) return Application.dataPath + "/Raw/";
-            return "file://" + Application.streamingAssetsPath.Replace(":", "") + "/";
+            return "file:///" + Application.streamingAssetsPath.TrimStart('/') + "/";
 
         }
 
