@@ -106,9 +106,9 @@ public class FirebaseAuth : MonoBehaviour
 
 			while ((line = sr.ReadLine()) != null)
 			{
-				// Each line is "key=value"; a line without '=' throws on split[1], and any '='
-				// inside the value cuts it short.
-				var split = line.Split('=');
+				// Each line is "key=value"; a line without '=' throws on split[1], and only the
+				// first '=' splits, so the value keeps any '=' of its own.
+				var split = line.Split(new[] { '=' }, 2);
 
 				jsonDict[split[0].Trim()] = split[1].Trim();
 			}
