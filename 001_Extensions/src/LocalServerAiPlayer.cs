@@ -61,6 +61,7 @@ public class LocalServerAiPlayer : LocalServerPlayer
     float shootTime = -1f;
     float changeAroundPointTime = -1f;
     float ammo;
+    Coroutine aiCoroutine;
 
     public override void SetSettings(int id, int team, Vector2 position, int money, LocalServerRoom _room)
     {
@@ -71,7 +72,7 @@ public class LocalServerAiPlayer : LocalServerPlayer
         // two lists must stay the same length.
         routsLength = room.mapSettings.waypoints.Count;
 
-        BattleController.instance.StartCoroutine(StartAi());
+        aiCoroutine = BattleController.instance.StartCoroutine(StartAi());
     }
 
     public override void KillPlayer()
@@ -79,17 +80,17 @@ public class LocalServerAiPlayer : LocalServerPlayer
         isSpawned = false;
         currentPathLeft = true;
 
-        // A new iterator is passed here, not the one that was started, so the running loop ends
-        // only when it sees isSpawned is false.
-        BattleController.instance.StopCoroutine(StartAi());
-        BattleController.instance.StartCoroutine(StartAutoRespawn());
+        // The started AI is stopped, so one still in its start delay cannot run after a respawn.
+        BattleController.instance.StopCoroutine(aiCoroutine);
+        if (isAutoRespawned)
+            BattleController.instance.StartCoroutine(StartAutoRespawn());
     }
 
     void InitPath()
     {
-        // The float overload of Random.Range excludes the maximum, so the last route is never
-        // picked. With 4 routes, ids 0 to 2 are possible.
-        SetPath(UnityEngine.Random.Range(0, routsLength - 1));
+        // The int overload of Random.Range excludes the maximum, so with 4 routes ids 0 to 3 are
+        // possible.
+        SetPath(UnityEngine.Random.Range(0, routsLength));
     }
 
     void SetPath(int routId)
@@ -327,7 +328,7 @@ public class LocalServerAiPlayer : LocalServerPlayer
     {
         yield return new WaitForSeconds(UnityEngine.Random.Range(respawnTime.x, respawnTime.y));
         room.Respawn(this.id, this.weaponGroup);
-        BattleController.instance.StartCoroutine(StartAi());
+        aiCoroutine = BattleController.instance.StartCoroutine(StartAi());
     }
 
     IEnumerator StartAi()
@@ -338,7 +339,7 @@ public class LocalServerAiPlayer : LocalServerPlayer
         yield return new WaitForSeconds(UnityEngine.Random.Range(startAiTime.x, startAiTime.y));
         InitPath();
 
-        // The loop runs only while the bot is spawned; KillPlayer clears the flag, which ends it.
+        // The loop runs only while the bot is spawned; KillPlayer clears the flag and stops it.
         while (isSpawned)
         {
             // Yields first, so each step runs at most once per frame.
