@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class LagData
 {
-    public float recv_ts;
+    public long recv_ts;
     public LagData payload;
 }
 
@@ -16,7 +16,7 @@ public struct LagNetwork
     public List<LagData> Messages;
     public LagData receive()
     {
-        // Ticks are compared with the float recv_ts, so both must use the same tick scale.
+        // Ticks are compared with recv_ts, so both must use the same tick scale.
         var now = DateTime.Now.Ticks;
 
         for (int i = 0; i < Messages.Count; i++)

@@ -152,7 +152,7 @@ public class LocalServerRoom
         } else {
             // Other weapons send every pellet along the same aim line.
             for (int i = 0; i < shootIndex; i++){
-                var result = GetShootResult(u, offsetVector, u.direction, u.shootMask);
+                var result = GetShootResult(u, offsetVector, u.direction.normalized, u.shootMask);
                 shootBullets.Add(result);
             }
 		

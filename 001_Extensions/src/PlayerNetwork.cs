@@ -428,10 +428,12 @@ public class PlayerNetwork : Photon.MonoBehaviour
 
     private void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Space))
+#if UNITY_EDITOR
+        if (photonView.isMine && Input.GetKeyDown(KeyCode.Space))
         {
             _ADamage(null, 33);
         }
+#endif
         transform.FindChild("Stats").transform.FindChild("HpSlider").GetComponent<Slider>().value = Health;
         if (tag == "A Group" && transform.FindChild("Stats").transform.FindChild("HpSlider").transform.FindChild("Fill Area").transform.FindChild("Fill").GetComponent<Image>().color != Color.red)
         {
@@ -618,7 +620,7 @@ public class PlayerNetwork : Photon.MonoBehaviour
                 Debug.Log("Achievement First Kill Unlocked");
             }
         });
-        Social.ReportScore(NM._Kills, "LEADERBOARD_KILLS_ID", success =>                  //  Количество убийств и вывод в кн.лидеров
+        Social.ReportScore(NM._Kills + _kill, "LEADERBOARD_KILLS_ID", success =>                  //  Количество убийств и вывод в кн.лидеров
         {
             Debug.Log("Reporting Score from Leadeboard");
         });

@@ -59,8 +59,8 @@ public class PlayerView : MonoBehaviour
     /// Pending moves keyed by time. For the local player these are inputs not yet confirmed; for
     /// remote players they are received states.
     /// </summary>
-    private readonly Dictionary<float, MoveInfo> _axises = new Dictionary<float, MoveInfo>();
-    private readonly Dictionary<float, List<ShootBullet>> _remoteFires = new Dictionary<float, List<ShootBullet>>();
+    private readonly SortedDictionary<float, MoveInfo> _axises = new SortedDictionary<float, MoveInfo>();
+    private readonly SortedDictionary<float, List<ShootBullet>> _remoteFires = new SortedDictionary<float, List<ShootBullet>>();
     /// <summary>
     /// -1 means Init has not run yet, and Update and FixedUpdate do nothing until then.
     /// </summary>
@@ -342,8 +342,7 @@ public class PlayerView : MonoBehaviour
         }
 
         var rec_position = newPos;
-        // Replays in dictionary order, which follows insertion while nothing has been removed in
-        // between.
+        // Replays in time order; the pending moves are kept sorted by time.
         foreach (var axis in _axises)
         {
             rec_position = CorrectPosition(rec_position, axis.Value.Axis * _moveSpeed * Time.fixedDeltaTime);
@@ -386,7 +385,7 @@ public class PlayerView : MonoBehaviour
 
     public void RemoteFixedUpdate(float time)
     {
-        // Takes the first entry at or before time in dictionary order, not the newest one.
+        // Takes the oldest entry at or before time, not the newest one.
         var last = _axises.FirstOrDefault((k) => k.Key <= time);
         // A missing match yields key 0, so real times must be above 0 or they are ignored.
         if (last.Key <= 0)

@@ -25,9 +25,9 @@ public class RemotePlayer : BattlePlayer {
 
 	private float _lastReceieve;
 	
-	private readonly Dictionary<float, MoveInfo> _remoteMovies = new Dictionary<float, MoveInfo>();
+	private readonly SortedDictionary<float, MoveInfo> _remoteMovies = new SortedDictionary<float, MoveInfo>();
 	
-	private readonly Dictionary<float, List<ShootBullet>> _remoteFires = new Dictionary<float, List<ShootBullet>>();
+	private readonly SortedDictionary<float, List<ShootBullet>> _remoteFires = new SortedDictionary<float, List<ShootBullet>>();
 
 	private float _commandTimeout = 3f;
 
@@ -41,8 +41,7 @@ public class RemotePlayer : BattlePlayer {
 	}
 
 	private void RemoteFixedUpdate(float time){
-		// Takes the first queued move due by the replay time. Dictionary order is not time order,
-		// so with several due entries any one may be picked.
+		// Takes the oldest queued move due by the replay time; the queue is kept in time order.
 		var c = _remoteMovies.FirstOrDefault(k=>k.Key <= time);
 
 		// An empty queue yields a default pair with key 0, so a key of 0 or below means nothing is
@@ -87,7 +86,7 @@ public class RemotePlayer : BattlePlayer {
 
 		_remoteFires.Remove(c.Key);
 
-		// Only one queued volley is fired per frame, even if several are due.
+		// Only one queued volley, the oldest, is fired per frame, even if several are due.
 		Shoot(c.Value);
 
 	}

@@ -9,15 +9,17 @@ public class StepTween : MonoBehaviour {
 
 	private Color _color;
 
+	private float _time;
+
 
 	public void Init(Sprite sprite){
 		Target.sprite = sprite;
 	}
 
 	void LateUpdate () {
-		// Alpha drops by 1 per second no matter which duration Activate was given, so a step at
-		// alpha 1 fades in one second.
-		_color.a -= Time.deltaTime;
+		// Alpha drops by 1 over the duration Activate was given, so a step at alpha 1 fades in
+		// that time.
+		_color.a -= Time.deltaTime / _time;
 
 		Target.color = _color;
 
@@ -31,6 +33,8 @@ public class StepTween : MonoBehaviour {
 
 	public void Activate(Color color, float time, UnityAction<StepTween> cb){
 		_cb = cb;
+
+		_time = time;
 
 		_color = color;
 
