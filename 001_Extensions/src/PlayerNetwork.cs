@@ -428,12 +428,10 @@ public class PlayerNetwork : Photon.MonoBehaviour
 
     private void Update()
     {
-#if UNITY_EDITOR
         if (photonView.isMine && Input.GetKeyDown(KeyCode.Space))
         {
             _ADamage(null, 33);
         }
-#endif
         transform.FindChild("Stats").transform.FindChild("HpSlider").GetComponent<Slider>().value = Health;
         if (tag == "A Group" && transform.FindChild("Stats").transform.FindChild("HpSlider").transform.FindChild("Fill Area").transform.FindChild("Fill").GetComponent<Image>().color != Color.red)
         {
