@@ -181,8 +181,10 @@ public class AdManager : MonoBehaviour
         else
         {
             Debug.Log("interstitial not Loaded - request");
+            // Cleared first, so a failed load of the new request does not run it a second time.
+            _callback = null;
             RequestInterstitial(null, null);
-            _callback();
+            callback();
         }
     }
 

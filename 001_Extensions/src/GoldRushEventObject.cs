@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -68,10 +69,10 @@ public class GoldRushEventObject : MonoBehaviour {
         if (isTimerOn) {
 
             if (Timer != null) {
-                // Only Minutes and Seconds are shown, so a remaining time of 1h 2m 5s displays as
-                // "2m 5s".
+                // Hours are counted into the minutes, so a remaining time of 1h 2m 5s displays as
+                // "62m 5s".
                 TimeSpan DateTimeDif = DateTimeLimit - DateTime.Now;
-                Timer.text = string.Format("{0}m {1}s", DateTimeDif.Minutes, DateTimeDif.Seconds);
+                Timer.text = string.Format("{0}m {1}s", (int)DateTimeDif.TotalMinutes, DateTimeDif.Seconds);
             }
             if (DateTimeLimit - DateTime.Now <= new TimeSpan(0, 0, 0)) {
                 CheckWatchAdsAvailablty();
@@ -166,7 +167,7 @@ public class GoldRushEventObject : MonoBehaviour {
     }
 
     void SaveSettings() {
-        PlayerPrefs.SetString(adsWatchTimeKey, DateTimeLimit.ToString());
+        PlayerPrefs.SetString(adsWatchTimeKey, DateTimeLimit.ToString(CultureInfo.InvariantCulture));
         PlayerPrefs.SetInt(adsWatchAttemptKey, adsWatchAttempt);
 
         PlayerPrefs.Save();
@@ -175,10 +176,11 @@ public class GoldRushEventObject : MonoBehaviour {
     void LoadSettings() {
         // With no saved value the default deadline lies in the future, so a first run with zero
         // attempts is still available.
-        string watchAdsTime = PlayerPrefs.GetString(adsWatchTimeKey, DateTime.Now.AddMinutes(adsWatchLimitHours).ToString());
+        string watchAdsTime = PlayerPrefs.GetString(adsWatchTimeKey, DateTime.Now.AddMinutes(adsWatchLimitHours).ToString(CultureInfo.InvariantCulture));
         if (!string.IsNullOrEmpty(watchAdsTime)) {
-            // Parsed with the current culture, matching the ToString used in SaveSettings.
-            DateTimeLimit = DateTime.Parse(watchAdsTime);
+            // Parsed with the invariant culture, matching the ToString used in SaveSettings, so a
+            // change of the device's language or region does not break it.
+            DateTimeLimit = DateTime.Parse(watchAdsTime, CultureInfo.InvariantCulture);
         }
         else
             DateTimeLimit = DateTime.Now;

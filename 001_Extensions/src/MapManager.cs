@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// tasks and tasksImages are static and only ever added to, so they live across scene loads.
+/// tasks and tasksImages are static, so they live across scene loads; destroyed tasks are dropped
+/// and sprites replaced when the scene loads again.
 /// </summary>
 public class MapManager : MonoBehaviour
 {
@@ -20,6 +21,7 @@ public class MapManager : MonoBehaviour
 
     void Start()
     {
+        tasks.RemoveAll(t => t == null);
         // Only direct children with a MapTask component are collected.
         foreach (Transform task in transform)
         {
@@ -36,9 +38,8 @@ public class MapManager : MonoBehaviour
         {
             foreach (var item in ss)
             {
-                // Dictionary.Add throws on a repeated name, which happens if Start runs again
-                // while the dictionary still holds the sprites.
-                tasksImages.Add(item.name, item);
+                // A repeated name, as when Start runs again, replaces the sprite held before.
+                tasksImages[item.name] = item;
             }
             InitTasks((int)mapScale);
         });

@@ -80,9 +80,10 @@ public class NextRankWindow : MonoBehaviour, IEscapeHandler
     }
     public void ClickOk()
     {
-        // The window unregisters before the callback, because the callback can open this window
-        // again for the next rank.
+        // The window unregisters and hides before the callback, because the callback can open
+        // this window again for the next rank.
         MainController.UnRegisterEscape(this);
+        gameObject.SetActive(false);
         OnClickOk();
 
         if (RateRanks.Contains(DataManager.User.CurrentRank))
@@ -90,12 +91,12 @@ public class NextRankWindow : MonoBehaviour, IEscapeHandler
             RateUsWindow.SetActive(true);
         }
 
-        gameObject.SetActive(false);
-
     }
 
     public void EscapeHandler()
     {
-        ClickOk();
+        // Like the OK button, Escape closes only once the chest is opened.
+        if (OkButton.gameObject.activeSelf)
+            ClickOk();
     }
 }

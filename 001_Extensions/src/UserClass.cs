@@ -134,15 +134,16 @@ public class UserClass
 	}
 
 	/// <summary>
-	/// DateTime.Parse reads the text in the current culture.
+	/// DateTime.Parse reads the server's text in the invariant culture, whatever the device's.
 	/// </summary>
 	public void DecodeLastTaskUpdate(object value)
 	{
-		this.LastTaskUpgradeTime = DateTime.Parse(value.ToString());
+		this.LastTaskUpgradeTime = DateTime.Parse(value.ToString(), System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	/// <summary>
-	/// Tasks is sized only on the first decode; later lists overwrite by index.
+	/// Tasks is sized again whenever the list's length changes; otherwise later lists overwrite by
+	/// index.
 	/// </summary>
 	public void DecodeUserTasksData(object value)
 	{
@@ -153,7 +154,7 @@ public class UserClass
 			return;
 		}
 		int length = (int)strs.Length;
-		if (this.Tasks == null)
+		if (this.Tasks == null || this.Tasks.Length != length)
 		{
 			this.Tasks = new TaskClass[length];
 		}

@@ -203,6 +203,18 @@ public class MenuTests : IDisposable
     }
 
     [Fact]
+    public void DailyTaskRefreshTakesALongerTaskList()
+    {
+        _game.SignInToMenu();
+        GameFlow.Press<ShopSelector>("Show");
+        var record = GameFlow.Record();
+        record.Tasks = record.Tasks.Append(new GameServer.UserRecord.DailyTask { Id = 5, Target = 5, Reward = 40 }).ToArray();
+        GameFlow.Find<DailyTasks>().Root.GetComponentsInChildren<TaskCard>()[0].ClickTakeOrRefresh();
+        Assert.True(GameFlow.Run(() => DataManager.User.Tasks.Length == 4));
+        Assert.Equal(4, GameFlow.Find<DailyTasks>().Root.GetComponentsInChildren<TaskCard>().Length);
+    }
+
+    [Fact]
     public void RatingSharingNewsAndEscapeFromTheTopWindow()
     {
         var menu = _game.SignInToMenu();

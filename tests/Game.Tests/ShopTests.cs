@@ -102,6 +102,28 @@ public class ShopTests : IDisposable
     }
 
     [Fact]
+    public void GoldRushCountdownGoesOnAfterTheRegionChanges()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            _flow.SignInToMenu();
+            GameFlow.Find<GoldRushEventObject>().WatchAds();
+            Assert.True(GameFlow.Run(() => GameFlow.Find<GoldRushEventObject>().isTimerOn));
+
+            // The next start, in another region: the countdown still runs.
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+            _flow.SignInToMenu();
+            Assert.True(GameFlow.Find<GoldRushEventObject>().isTimerOn);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void EventCardShowsUntilClosed()
     {
         var card = _flow.SignInToMenu().halloweenCard;
