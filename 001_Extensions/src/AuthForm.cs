@@ -220,7 +220,10 @@ public class AuthForm : MonoBehaviour
     {
         string androidBundledId = $"market://details?id={Application.identifier}";
         string iosBundledId = "APP_STORE_ID"; // app id
-        AndroidNative.RedirectToAppStoreRatingPage(androidBundledId);
+        if (Application.platform == RuntimePlatform.IPhonePlayer)
+            IOSNative.RedirectToAppStoreRatingPage(iosBundledId);
+        else
+            AndroidNative.RedirectToAppStoreRatingPage(androidBundledId);
     }
 
     public void LaterClick()

@@ -63,7 +63,8 @@ public class GameAchiv
 
     public void Update(params int[] args)
     {
-        var chk = true;
+        // Fewer arguments than parameters cannot match the filter.
+        var chk = Parameters == null || Parameters.Length <= args.Length;
 
         if (Parameters != null && Parameters.Length <= args.Length)
         {

@@ -45,5 +45,6 @@ public class MessageManager : MonoBehaviour
             new Vector2(0.5f, 0.5f));
         Bg.color = new Color(1, 1, 1, 1);
         LoadBar.SetActive(false);
+        www.Dispose();
     }
 }

@@ -44,9 +44,9 @@ public class RanksWindow : MonoBehaviour, IEscapeHandler {
         float yGap = content.GetComponent<GridLayoutGroup>().spacing.y;
 
         // Scrolls so the current rank's row is in view. Example: rank 7 with a constraint of 3
-        // gives row 8 / 3 = 2, so y = 2 * (cell height + spacing).
+        // gives row 7 / 3 = 2, so y = 2 * (cell height + spacing).
         if (currentRank < DataManager.Ranks.Count) {
-            int rankRow = (currentRank + 1) / rowsCount;
+            int rankRow = currentRank / rowsCount;
             float x = content.anchoredPosition.x;
             float y = cardHeight * rankRow + yGap * rankRow;
             content.anchoredPosition = new Vector2(x, y);

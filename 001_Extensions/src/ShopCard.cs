@@ -58,8 +58,8 @@ public class ShopCard : MonoBehaviour
         // The buy button only takes clicks while canBuy is true. With raycastTarget off, taps pass
         // through it.
         PriceContainer.GetComponent<Image>().raycastTarget = canBuy;
-        Bg.color = canBuy ? new Color(0f, 0f, 0f, 0f) : new Color(0f, 0f, 0f, 0.4f);
-        Bg.color = canSelect ? new Color(0f, 0f, 0f, 0f) : new Color(0f, 0f, 0f, 0.4f);
+        // The card is dimmed only when it can be neither bought nor selected.
+        Bg.color = canBuy || canSelect ? new Color(0f, 0f, 0f, 0f) : new Color(0f, 0f, 0f, 0.4f);
         // The blocked overlay appears only when the card can be neither bought nor selected.
         NotAllow.SetActive(!(canSelect || canBuy));
         // parameters needs at least as many entries as Indicators. Each value is a 0..1 fill

@@ -19,8 +19,7 @@ public class SkinSelector : MonoBehaviour, IEscapeHandler {
     public float Dec;
 
     /// <summary>
-    /// Subscribes to page changes on each open; only SelectSkin unsubscribes, so closing by Escape
-    /// leaves the handler attached.
+    /// Subscribes to page changes on each open; SelectSkin and Escape unsubscribe.
     /// </summary>
     public void Open(Sprite[] skins, int selected, UnityAction<int> cb) {
         MainController.RegisterEscape(this);
@@ -74,6 +73,7 @@ public class SkinSelector : MonoBehaviour, IEscapeHandler {
 
     #region IEscapeHandler
     public void EscapeHandler() {
+        Scroll.onPageChange -= OnChangeSkin;
         Exit();
     }
     #endregion

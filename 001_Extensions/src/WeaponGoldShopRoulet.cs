@@ -185,7 +185,8 @@ public class WeaponGoldShopRoulet : MonoBehaviour
         _weaponGroups[groupId].enabled = !value;
         _weaponGroups[groupId].GetComponent<ScrollRect>().enabled = !value;
         _weaponGroups[groupId].GetComponent<UnityEngine.EventSystems.EventTrigger>().enabled = !value;
-        LookButton.gameObject.SetActive(!value);
+        // The look button follows the selected group and stays hidden while the detail card is open.
+        SetLookButtonActive(!_weaponGroups[selectedRoulet].isDisabled);
     }
     public void PlaySound()
     {

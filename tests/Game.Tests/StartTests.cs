@@ -51,6 +51,14 @@ public class StartTests : IDisposable
     }
 
     [Fact]
+    public void UpdateOnAnIPhoneLeavesTheAndroidStoreAlone()
+    {
+        var auth = _game.StartToSignIn();
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        Assert.DoesNotContain("market://", GameFlow.Printed(auth.UpdateClick));
+    }
+
+    [Fact]
     public void RefusedPlatformSignInIsToldInThePlayersLanguage()
     {
         var auth = _game.StartToSignIn();
