@@ -153,6 +153,7 @@ public class SWNetController : MonoBehaviour {
         }
         // A second callback for the same target and method overwrites the first.
         _backArray[target].Add(method, new SWNetSubscribe(callback));
+        _subscribes[target] = _backArray[target];
     }
 
     /// <summary>

@@ -78,4 +78,42 @@ public class GameServerTests : IDisposable
             server.Stop();
         }
     }
+
+    [Fact]
+    public void UnSubscribeStopsTheBattlePushesOfThatMethod()
+    {
+        int port = Game.Tests.GameFlow.FreePort();
+        var server = GameServer.Program.Start(port, Game.Tests.GameFlow.FreePort(), 0, Path.Combine(_data, "server-users.json"));
+        try
+        {
+            Engine.Reset();
+            Application.persistentDataPath = _data;
+            var main = new GameObject("Main").AddComponent<SWNetController>();
+            main.Connect("127.0.0.1", port, "wss://game.example", null, new KeyValuePair<string, string>("nick", "Tester"));
+            byte[] reply = null;
+            main.Send(0, 1, bb =>
+            {
+                main.Ready = true;
+                main.Send(0, 3, b3 => reply = b3);
+            });
+            Assert.True(Game.Tests.GameFlow.Run(() => reply != null, 5));
+
+            // As RemoteServer subscribes: the room pushes a SYNC every SyncPeriod until the handler goes.
+            var battle = new GameObject("Battle").AddComponent<SWNetController>();
+            int syncs = 0;
+            battle.Subscribe((byte)Network.StatePackageType.START, (byte)Network.ProcedureType.CLIENT_SERVER_SYNC, (code, data) => syncs++);
+            battle.Ready = true;
+            battle.Connect("127.0.0.1", BitConverter.ToInt32(reply, 0), "wss://battle.example",
+                new KeyValuePair<string, string>("hash", Encoding.UTF8.GetString(reply, 5, reply[4])));
+            Assert.True(Game.Tests.GameFlow.Run(() => syncs > 0, 5));
+
+            battle.UnSubscribe((byte)Network.StatePackageType.START, (byte)Network.ProcedureType.CLIENT_SERVER_SYNC);
+            int before = syncs;
+            Assert.False(Game.Tests.GameFlow.Run(() => syncs > before, 0.6));
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
 }
