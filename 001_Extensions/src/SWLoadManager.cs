@@ -19,6 +19,7 @@ public class SWLoadManager : MonoBehaviour {
     private static float _wait;
     private static float _value;
     private static UnityAction _callback;
+    private static Coroutine _fideOut;
 
     public CanvasGroup FadeGroup;
     public SWLoadIndicator Bar;
@@ -111,13 +112,14 @@ public class SWLoadManager : MonoBehaviour {
     /// <param name="delay">Задержка перед проявлением экрана</param>
     public static void Show(UnityAction callback, bool showBar = true, float delay = 0) {
         _gameObject.SetActive(true);
+        if (_fideOut != null) _instance.StopCoroutine(_fideOut);
         _instance.StartCoroutine(FideIn(callback, delay, showBar));
     }
     /// <summary>Скрыть бар</summary>
     /// <param name="callback">Вызвать после скрытия</param>
     public static void Hide(UnityAction callback = null) {
         _gameObject.SetActive(true);
-        _instance.StartCoroutine(FideOut(callback));
+        _fideOut = _instance.StartCoroutine(FideOut(callback));
     }
     private static IEnumerator Load(int level, bool barAutoHide) {
         yield return new WaitForSeconds(0.01f);
@@ -185,11 +187,10 @@ public class SWLoadManager : MonoBehaviour {
             _fadeGroup.alpha = _opacity;
         }
         yield return new WaitForEndOfFrame();
-        if (callback != null) callback();
-        // The object is switched off only after the callback, so work started inside the callback
-        // runs before the loader hides.
         _gameObject.SetActive(false);
-        // Stops any fade or load coroutine still running on this object.
+        // Stops any fade or load coroutine still running on this object; the callback runs after,
+        // so a Show or LoadLevel started inside it keeps going.
         _instance.StopAllCoroutines();
+        if (callback != null) callback();
     }
 }

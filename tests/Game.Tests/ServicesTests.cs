@@ -161,4 +161,34 @@ public class ServicesTests
         Assert.Same(frames[1], effect.GetComponent<SpriteRenderer>().sprite);
         Assert.False(effect.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void SignInWhileTheLoadingScreenFadesOutStillReachesTheMenu()
+    {
+        // The guest presses Play as soon as the sign-in form shows, while the loading screen still
+        // fades out: ConnectToServer's Show must take over from that fade.
+        using var game = new Game.Tests.GameFlow();
+        Host.Program.Setup(RuntimePlatform.Android, game.DataPath);
+        Host.SceneBuilders.Register("127.0.0.1", game.Port);
+        UnityEngine.SceneManagement.SceneManager.LoadScene((int)Scenes.Loading);
+        Assert.True(Game.Tests.GameFlow.Run(() => Engine.ActiveComponents(typeof(AuthForm)).Count > 0
+            && Game.Tests.GameFlow.Find<SWLoadManager>().FadeGroup.alpha < 0.5f, 30));
+        var auth = Game.Tests.GameFlow.Find<AuthForm>();
+        auth.SelectAnounimus();
+        Engine.Frame();
+        Game.Tests.GameFlow.Find<InputField>().text = "Bob";
+        auth.PlayClick();
+        Assert.True(Game.Tests.GameFlow.Run(() => MainController.instance != null, 30));
+    }
+
+    [Fact]
+    public void ShowCalledFromAHideCallbackRunsItsOwnCallback()
+    {
+        using var game = new Game.Tests.GameFlow();
+        game.StartToSignIn();
+        bool shown = false;
+        SWLoadManager.Hide(() => SWLoadManager.Show(() => shown = true, false));
+        Assert.True(Engine.RunUntil(() => shown, 10f));
+        Assert.NotEmpty(Engine.ActiveComponents(typeof(SWLoadManager)));
+    }
 }
