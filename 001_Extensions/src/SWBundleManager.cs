@@ -163,7 +163,8 @@ public class SWBundleManager
             if (!string.IsNullOrEmpty(www.error))
             {
                 Debug.Log("Error loading assets file: " + www.error);
-                // On a load error the coroutine stops and resulCallback is never called.
+                // On a load error the coroutine stops and resulCallback gets false.
+                resulCallback(false);
                 yield break;
             }
             assetsData = www.text;
@@ -173,6 +174,11 @@ public class SWBundleManager
         _bundleDatas = new Dictionary<string, SWBundleData>();
 
         SWBundleData[] bundles = (SWBundleData[])JsonReader.Deserialize(assetsData, typeof(SWBundleData[]));
+        if (bundles == null)
+        {
+            resulCallback(false);
+            yield break;
+        }
 
         foreach (SWBundleData d in bundles)
         {
@@ -222,14 +228,14 @@ public class SWBundleManager
         Object loadedAsset = null;
         if (assetBundle != null)
         {
-            if (!Bundles.ContainsKey(bundleName))
+            if (!Bundles.ContainsKey(bundleName) || Bundles[bundleName] != assetBundle)
             {
-                Bundles.Add(bundleName, assetBundle);
+                Bundles[bundleName] = assetBundle;
             }
             // The first suffix that yields an asset wins, e.g. "hero" before "hero.prefab".
             foreach (string ext in Extensions)
             {
-                loadedAsset = assetBundle.LoadAsset(name + ext);
+                loadedAsset = assetBundle.LoadAsset(name + ext, typeof(T));
                 if (loadedAsset != null)
                 {
                     break;
@@ -282,9 +288,9 @@ public class SWBundleManager
         T[] loadedAssets = null;
         if (assetBundle != null)
         {
-            if (!Bundles.ContainsKey(bundleName))
+            if (!Bundles.ContainsKey(bundleName) || Bundles[bundleName] != assetBundle)
             {
-                Bundles.Add(bundleName, assetBundle);
+                Bundles[bundleName] = assetBundle;
             }
             loadedAssets = assetBundle.LoadAllAssets<T>();
         }
@@ -364,6 +370,7 @@ public class SWBundleManager
             if (!string.IsNullOrEmpty(www.error))
             {
                 Debug.Log("Error loading asset bundle: " + www.error);
+                callback(url, null);
                 yield break;
             }
             assetBundle = www.assetBundle;

@@ -191,4 +191,32 @@ public class ServicesTests
         Assert.True(Engine.RunUntil(() => shown, 10f));
         Assert.NotEmpty(Engine.ActiveComponents(typeof(SWLoadManager)));
     }
+
+    [Fact]
+    public void ABundleOpenedAgainAfterAnUnloadServesTheNextLoads()
+    {
+        Host.Program.Setup(RuntimePlatform.Android, Path.Combine(Path.GetTempPath(), "services-bundles"));
+        var got = new System.Collections.Generic.List<TextAsset>();
+        foreach (bool unload in new[] { true, false, false, true })
+        {
+            int count = got.Count;
+            SWBundleManager.LoadResource<TextAsset>("translation.en", unload, t => got.Add(t));
+            Assert.True(Engine.RunUntil(() => got.Count > count, 2f));
+        }
+        // The bundle opened by the second load is the one the third load finds.
+        Assert.NotNull(got[1]);
+        Assert.Same(got[1], got[2]);
+    }
+
+    [Fact]
+    public void ALoadOfAComponentTypeGivesThatComponentOfThePrefab()
+    {
+        Host.Program.Setup(RuntimePlatform.Android, Path.Combine(Path.GetTempPath(), "services-bundles"));
+        OptionsWindow window = null;
+        bool called = false;
+        SWBundleManager.LoadResource<OptionsWindow>("options_win", true, w => { window = w; called = true; });
+        Assert.True(Engine.RunUntil(() => called, 2f));
+        Assert.NotNull(window);
+        Assert.Equal("options_win", window.gameObject.name);
+    }
 }
