@@ -56,7 +56,8 @@ public class BattleResources
         });
 
         // Sounds are loaded once per process and kept across battles; renaming clips below would
-        // break a second parse, so this branch only reports the task done.
+        // break a second parse, so this branch only reports the task done once they have arrived;
+        // until then the pending load's callback reports it.
         if (_weapons_sound == null)
         {
             _weapons_sound = new Dictionary<int, Dictionary<string, AudioClip>>();
@@ -83,7 +84,7 @@ public class BattleResources
                 CheckReady("weapons_sound");
             });
         }
-        else
+        else if (_weapons_sound.Count > 0)
         {
             CheckReady("weapons_sound");
         }
