@@ -281,8 +281,8 @@ public class BattleController : MonoBehaviour
         bp.gameObject.SetActive(false);
 
         Reserved.Add(bp.gameObject);
-        // Dictionary.Add throws if the same id leaves twice without ResetGame in between.
-        outPlayers.Add(id, bp);
+        // The same id leaving again replaces its earlier entry.
+        outPlayers[id] = bp;
     }
 
 
@@ -471,6 +471,8 @@ public class BattleController : MonoBehaviour
               catch (Exception e)
               {
                   Debug.Log("Intersitial exception at: " + e);
+                  if (splash.OnContinueLoad != null)
+                      splash.OnContinueLoad();
               }
           });
         });
@@ -554,12 +556,13 @@ public class BattleController : MonoBehaviour
             return;
         
         player.SetHealth(health);
-        // Die runs only on the transition from spawned to dead; lastDieTime starts the respawn
-        // delay.
+        // Die runs only on the transition from spawned to dead; the local player's lastDieTime
+        // starts its respawn delay.
         if (player.isSpawned && health <= 0)
         {
             player.Die();
-            lastDieTime = Time.realtimeSinceStartup;
+            if (playerId == localPlayer.Id)
+                lastDieTime = Time.realtimeSinceStartup;
         }
 
         if (!player.isSpawned)

@@ -480,11 +480,13 @@ public abstract class BattlePlayer : MonoBehaviour
     {
         DeathsCount++;
 
-        // Deactivating the whole object below also stops all of its coroutines.
+        // Deactivating the whole object below also stops all of its coroutines, so the emoji
+        // bubble that its timeout would hide is hidden here.
         Instantiate(prefDeadSpot).Init(this.transform.position);
 
         Skin.gameObject.SetActive(false);
         RankSprite.gameObject.SetActive(false);
+        Bubble.SetActive(false);
         gameObject.SetActive(false);
 
         isSpawned = false;

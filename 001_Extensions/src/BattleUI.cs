@@ -525,8 +525,9 @@ public class BattleUI : MonoBehaviour
 
         if(joystics){
             MoveJoystick.OnChange  = PlayerController.OnChangeMove;
-            // Fire uses += while the others replace their handler, so each call of this method
-            // adds another fire handler until BattleStop removes one.
+            // Fire is an event, so its handler is removed before it is added again; each call of
+            // this method leaves one fire handler, which BattleStop removes.
+            Fire.OnChange -= PlayerController.OnChangeFire;
             Fire.OnChange += PlayerController.OnChangeFire;
             Dir.OnChange = PlayerController.OnChangeDir;
         }

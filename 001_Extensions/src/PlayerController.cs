@@ -75,9 +75,9 @@ public class PlayerController : MonoBehaviour
             axisDir.x = Vector2.right.x;
         }
 
-        // Fire keys are ignored while the pointer is over a UI object, so clicking a button does
-        // not shoot.
-        if (!EventSystem.current.IsPointerOverGameObject())
+        // A fire press is ignored while the pointer is over a UI object, so clicking a button does
+        // not shoot; a release there still stops the fire.
+        if (!EventSystem.current.IsPointerOverGameObject() || !Input.GetKey(inputSettings.fire))
         {
             if (Input.GetKey(inputSettings.fire))
             {

@@ -71,6 +71,12 @@ public class BattleTests : IDisposable
         Assert.Equal("0", ui.EndWin.CurrReward.text);
         Assert.False(BattleController.localPlayerIsEntered);
 
+        // The fire button is let go at the end, however often the player spawned: a press fires nothing.
+        var press = new PointerEventData(EventSystem.current);
+        ui.Fire.OnPointerDown(press);
+        Assert.False(PlayerController.instance.playerShoot);
+        ui.Fire.OnPointerUp(press);
+
         // Back to the menu behind the interstitial.
         ui.EndWin.Click(false);
         Assert.True(GameFlow.Run(() => MainController.instance != null && MainController.instance.Money.text.Length > 0, 20));
@@ -95,13 +101,16 @@ public class BattleTests : IDisposable
         Assert.Equal(Vector3.right, me.Direction);
 
         // A bot's shot takes the pistol's damage; the shot that empties health is a death, and two
-        // seconds later the respawn shop opens with an interstitial.
+        // seconds later the respawn shop opens with an interstitial, though another player died
+        // meanwhile. The emoji shown before the death goes with it.
         var enemy = room.serverState.users.First(u => u.team == 1);
         enemy.position = (Vector2)me.transform.position + Vector2.right * 2;
         enemy.direction = Vector2.left;
         room.LocalPlayerShoot(enemy.id);
         Engine.Frame();
         Assert.Equal(90, me.Health);
+        BattleUI.emojiPanel.ClickEmoji(0);
+        Assert.True(me.Bubble.activeSelf);
         self.health = 5;
         var printed = GameFlow.Printed(() =>
         {
@@ -109,7 +118,9 @@ public class BattleTests : IDisposable
             Engine.Frame();
             Assert.Equal(1, me.Deaths);
             Assert.False(ui.Shop.gameObject.activeSelf);
-            Engine.RunFor(2.1f);
+            Engine.RunFor(1.5f);
+            room.serverState.users.First(u => !u.isMe && u != enemy && u.isSpawned).health = 0;
+            Engine.RunFor(0.6f);
         });
         Assert.True(ui.Shop.gameObject.activeSelf);
         Assert.Contains("interstitial", printed);
@@ -128,6 +139,7 @@ public class BattleTests : IDisposable
         Assert.True(me.isSpawned);
         Assert.Equal(100, me.Health);
         Assert.Equal("12/12", ui.AmmoCount.text);
+        Assert.False(me.Bubble.activeSelf);
 
         // Walking over money pays the room's pick-up money; over a medpack, health goes to 100.
         var money = room.serverState.items.First(i => i.type == BattleItemType.money);
@@ -197,6 +209,52 @@ public class BattleTests : IDisposable
         // Exit asks first; its Yes leaves for the menu.
         BattleUI.instance.ClickExit();
         GameObject.Find("AlertQuery").GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "Button0").OnPointerClick(null);
+        Assert.True(GameFlow.Run(() => MainController.instance != null && MainController.instance.Money.text.Length > 0, 20));
+    }
+
+    [Fact]
+    public void FireLetGoOverAButtonStopsFiring()
+    {
+        // Keyboard and mouse: fire held with the pointer on the arena, then let go over a button.
+        Enter();
+        var pc = PlayerController.instance;
+        pc.inputSettings = new MouseKeyboardInputSettings();
+        pc.inputSettings.SetInputListner(pc.KeyboardAndMouseInput);
+        Input.SetMousePosition(new Vector3(1000, 360));
+        Input.SetKey((KeyCode)pc.inputSettings.fire, true);
+        Engine.RunFor(0.3f);
+        Assert.True(pc.playerShoot);
+        Input.SetMousePosition(GameObject.Find("Reload").transform.position);
+        Engine.Frame();
+        Input.SetKey((KeyCode)pc.inputSettings.fire, false);
+        Engine.Frame();
+        Assert.False(pc.playerShoot);
+        var ammo = BattleUI.instance.AmmoCount.text;
+        Engine.RunFor(1f);
+        Assert.Equal(ammo, BattleUI.instance.AmmoCount.text);
+    }
+
+    [Fact]
+    public void APlayerLeavingAgainWithTheSameIdLeavesTheRoom()
+    {
+        // A bot leaves, comes back under its id and leaves again: five are left in the room.
+        var room = Enter();
+        var bot = room.serverState.users.First(u => !u.isMe);
+        BattleController.OnPlayerOut(bot.id);
+        BattleController.AddPlayer(bot.id, bot.team, bot.nickname, bot.skinId, bot.rankId, 0, 0);
+        Assert.Equal("6/20", BattleUI.instance.InRoomLabel.text);
+        BattleController.OnPlayerOut(bot.id);
+        Assert.Equal("5/20", BattleUI.instance.InRoomLabel.text);
+    }
+
+    [Fact]
+    public void AFailingInterstitialStillLeavesForTheMenu()
+    {
+        // The ad throws as it shows on the way out: the menu comes all the same.
+        Enter();
+        var ad = (GoogleMobileAds.Api.InterstitialAd)typeof(AdManager).GetField("interstitial", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        ad.OnAdOpening += (s, e) => throw new InvalidOperationException("ad failed");
+        BattleController.FightEndQuit();
         Assert.True(GameFlow.Run(() => MainController.instance != null && MainController.instance.Money.text.Length > 0, 20));
     }
 
