@@ -295,9 +295,7 @@ public class BattleUI : MonoBehaviour
     #region Functions
 
     public void ShowBadConnection(bool value){
-        // Once the indicator is active this call does nothing, so passing false never hides it
-        // again.
-        if(!BadConnection.gameObject.activeInHierarchy){
+        if(BadConnection.gameObject.activeInHierarchy != value){
             BadConnection.gameObject.SetActive(value);
         }
     }
@@ -986,6 +984,7 @@ public class BattleUI : MonoBehaviour
         }
 
         PingLabel.text = "Ping:" + pingSender.time;
+        pingSender.DestroyPing();
     }
 
     #endregion Ping/Fps

@@ -37,8 +37,9 @@ public class ControlsSetup : MonoBehaviour
 
     public void SetPlayerSpeed()
     {
-        // Relies on OnEnable having found a CurrentPlayer; self is null otherwise.
-        self.SpeedCoef = MoveSpeedPlayer.value;
+        // Without a CurrentPlayer found by OnEnable only the text follows the slider.
+        if (self != null)
+            self.SpeedCoef = MoveSpeedPlayer.value;
         MoveSpeedPlayerText.text = MoveSpeedPlayer.value.ToString("f2");
     }
     

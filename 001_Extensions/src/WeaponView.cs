@@ -51,8 +51,8 @@ public class WeaponView : MonoBehaviour
         {
             foreach (var ep in eps)
             {
-                var d = eps[0] - transform.position;
-                OneShoot(eps[0], Mathf.Atan2(d.y, d.x) * Mathf.Rad2Deg - 90, mask, Data.ActualStats().Range);
+                var d = ep - transform.position;
+                OneShoot(ep, Mathf.Atan2(d.y, d.x) * Mathf.Rad2Deg - 90, mask, Data.ActualStats().Range);
             }
         }
     }

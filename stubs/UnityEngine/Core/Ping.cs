@@ -9,5 +9,6 @@ namespace UnityEngine
         }
         public bool isDone { get { return true; } }
         public int time { get; private set; }
+        public void DestroyPing() { }
     }
 }
