@@ -277,6 +277,45 @@ public class BattleTests : IDisposable
         Assert.Equal("Bob", GameFlow.WaitForMenu().Table.Nick.text);
     }
 
+    [Fact]
+    public void BotKilledAndRespawnedBeforeItsAiStartsRunsOneAi()
+    {
+        var room = Enter();
+        var bot = (LocalServerAiPlayer)room.serverState.users[1];
+
+        // Killed, and spawned again at once, as when its respawn comes while its AI still waits
+        // to start.
+        bot.health = 0;
+        Assert.True(GameFlow.Run(() => !bot.isSpawned, 5));
+        room.Respawn(bot.id, 0);
+
+        // Past the auto-respawn and the start delay (3 s each at most), kept alive, the bot walks
+        // at most one step of its weapon's speed a frame, not two.
+        float step = (DataManager.GameWeapons[bot.weaponId].ActualStats().MoveSpeed - 2f) / 60f;
+        float most = 0f;
+        for (int i = 0; i < 510; i++)
+        {
+            bot.health = 100000;
+            var at = bot.position;
+            Engine.Frame();
+            if (i >= 390) most = Mathf.Max(most, Vector2.Distance(at, bot.position));
+        }
+        Assert.True(most <= step * 1.01f, most + " > " + step);
+    }
+
+    [Fact]
+    public void BotWithoutAutoRespawnStaysDead()
+    {
+        var room = Enter();
+        var bot = (LocalServerAiPlayer)room.serverState.users[1];
+
+        bot.isAutoRespawned = false;
+        bot.health = 0;
+        Assert.True(GameFlow.Run(() => !bot.isSpawned, 5));
+        Engine.RunFor(3.5f);
+        Assert.False(bot.isSpawned);
+    }
+
     /// <summary>Signs in, plays single-player and runs until the player is spawned; the room it plays in.</summary>
     private LocalServerRoom Enter()
     {
