@@ -66,7 +66,7 @@ public class GameAchiv
         // Fewer arguments than parameters cannot match the filter.
         var chk = Parameters == null || Parameters.Length <= args.Length;
 
-        if (Parameters != null && Parameters.Length <= args.Length)
+        if (chk && Parameters != null)
         {
             for (int i = 0; i < Parameters.Length; i++)
             {

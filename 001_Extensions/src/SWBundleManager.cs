@@ -228,10 +228,8 @@ public class SWBundleManager
         Object loadedAsset = null;
         if (assetBundle != null)
         {
-            if (!Bundles.ContainsKey(bundleName) || Bundles[bundleName] != assetBundle)
-            {
-                Bundles[bundleName] = assetBundle;
-            }
+            // A bundle opened again after an unload replaces the one cached before.
+            Bundles[bundleName] = assetBundle;
             // The first suffix that yields an asset wins, e.g. "hero" before "hero.prefab".
             foreach (string ext in Extensions)
             {
@@ -288,10 +286,8 @@ public class SWBundleManager
         T[] loadedAssets = null;
         if (assetBundle != null)
         {
-            if (!Bundles.ContainsKey(bundleName) || Bundles[bundleName] != assetBundle)
-            {
-                Bundles[bundleName] = assetBundle;
-            }
+            // A bundle opened again after an unload replaces the one cached before.
+            Bundles[bundleName] = assetBundle;
             loadedAssets = assetBundle.LoadAllAssets<T>();
         }
         callback.Invoke(loadedAssets);
