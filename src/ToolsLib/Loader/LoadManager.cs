@@ -97,9 +97,9 @@ namespace ToolsLib.Loader
         {
             if (!_modules.ContainsKey(id))
                 return;
-            var obj = _modules[id];
+            var module = _modules[id];
             _modules.Remove(id);
-            Destroy(obj);
+            Destroy(module);
         }
 
         public static void AddProgress(float val) { _bar.AddValue(val); }
@@ -144,17 +144,17 @@ namespace ToolsLib.Loader
             yield return new WaitForSeconds(0.01f);
             var ao = SceneManager.LoadSceneAsync(level);
             ao.allowSceneActivation = false;
-            var p = 0f;
+            var progress = 0f;
             // Async loading stops reporting at 0.9 while activation is held back, so 0.9 means
             // ready.
             while (ao.progress < 0.9f)
             {
-                while (p < ao.progress)
+                while (progress < ao.progress)
                 {
-                    // Each step adds p*0.5, a growing amount, so the bar rises faster than the
+                    // Each step adds progress*0.5, a growing amount, so the bar rises faster than the
                     // load; AddValue clamps the total at 1.
-                    p += 0.1f;
-                    _bar.AddValue(p * 0.5f);
+                    progress += 0.1f;
+                    _bar.AddValue(progress * 0.5f);
                     yield return null;
                 }
                 yield return null;
@@ -182,7 +182,7 @@ namespace ToolsLib.Loader
 
       
 
-        static void OnLevelLoaded(Scene oldLevel, LoadSceneMode mode)
+        static void OnLevelLoaded(Scene scene, LoadSceneMode mode)
         {
             var callback = _callback;
             _callback = null;
