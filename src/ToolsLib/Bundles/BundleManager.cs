@@ -340,7 +340,7 @@ namespace ToolsLib.Bundles
                     if (Application.platform == RuntimePlatform.IPhonePlayer)
                     prefix = Application.dataPath + "/Raw/";
             }
-            AssetBundle b;
+            AssetBundle bundle;
             var nameUrl = prefix + platform + "/" + name;
             // Cache key drops the extension: "ui.bundle" becomes "ui".
             var bundleName = ExtractName(name);
@@ -377,35 +377,35 @@ namespace ToolsLib.Bundles
                 www.Dispose();
                 www = WWW.LoadFromCacheOrDownload(nameUrl + AntiCache, 0, crc);
                 yield return www;
-                b = www.assetBundle;
+                bundle = www.assetBundle;
             }
             else
             {
-                b = www.assetBundle;
+                bundle = www.assetBundle;
             }
             www.Dispose();
 
             // Failure is silent; the callback never runs.
-            if (b == null)
+            if (bundle == null)
                 yield break;
             if (!Bundles.ContainsKey(bundleName))
             {
-                Bundles.Add(bundleName, b);
+                Bundles.Add(bundleName, bundle);
             }
             else
             {
-                Bundles[bundleName] = b;
+                Bundles[bundleName] = bundle;
             }
 
             // The first suffix that finds an asset wins; if none match, no callback.
-            foreach (var v in Extensions)
+            foreach (var extension in Extensions)
             {
-                var ab = b.LoadAsset(name + v);
-                if (ab != null)
+                var asset = bundle.LoadAsset(name + extension);
+                if (asset != null)
                 {
 
 
-                    callback((T)ab);
+                    callback((T)asset);
                     yield break;
                 }
             }
