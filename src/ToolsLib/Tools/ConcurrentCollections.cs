@@ -16,9 +16,9 @@ namespace ToolsLib.Tools {
         public ConcurrentList() {
             _list = new List<TValue>();
         }
-        public TValue this[int key] {
-            get { lock (_syncLock) return _list[key]; }
-            set { lock (_syncLock) _list[key] = value; }
+        public TValue this[int index] {
+            get { lock (_syncLock) return _list[index]; }
+            set { lock (_syncLock) _list[index] = value; }
         }
         public List<TValue> Values { get { return _list; } }
         public int Count { get { lock (_syncLock) return _list.Count; } }
@@ -29,12 +29,12 @@ namespace ToolsLib.Tools {
         /// <summary>
         /// Removes only the first equal item.
         /// </summary>
-        public void Remove(TValue key) {
-            lock (_syncLock) _list.Remove(key);
+        public void Remove(TValue item) {
+            lock (_syncLock) _list.Remove(item);
         }
 
-        public void RemoveAt(int key) {
-            lock (_syncLock) _list.RemoveAt(key);
+        public void RemoveAt(int index) {
+            lock (_syncLock) _list.RemoveAt(index);
         }
 
         public void Clear() {
@@ -89,7 +89,7 @@ namespace ToolsLib.Tools {
         /// threads add or remove entries afterwards.
         /// </summary>
         public TKey[] GetKeysArray() { lock(_syncLock) { TKey[] arr = new TKey[_dict.Keys.Count]; _dict.Keys.CopyTo(arr, 0); return arr; }}
-        public bool ContainsKey(TKey item) { lock(_syncLock) return _dict.ContainsKey(item); }
+        public bool ContainsKey(TKey key) { lock(_syncLock) return _dict.ContainsKey(key); }
     }
 
     #endregion
