@@ -180,8 +180,8 @@ public class BattleUI : MonoBehaviour
         AlertManager.Show(LanguageManager.Get("$servicemsg"+msgCode, parameter.ToString()), 3);
     }
 
-    private void OnReward(int  arg0){        
-        AddMoney(arg0);
+    private void OnReward(int  reward){        
+        AddMoney(reward);
 
         // An open shop is rebuilt so its affordability reflects the new money.
         if(inShop){
@@ -236,7 +236,7 @@ public class BattleUI : MonoBehaviour
     private void OnPlayerShoot(int ammo, int fullammo){
         // The shown count is clamped to 0..fullammo, so a late or extra shot never displays
         // negative.
-        AmmoCount.text = Mathf.Clamp((ammo), 0, fullammo) + "/" + (fullammo);
+        AmmoCount.text = Mathf.Clamp(ammo, 0, fullammo) + "/" + fullammo;
     }
 
     private void OnPlayerReloadWeapon(int fullammo, float reloadTime){
@@ -332,8 +332,8 @@ public class BattleUI : MonoBehaviour
     /// <summary>
     /// For player who dead
     /// </summary>
-    /// <param name="arg0">Result for battle if he was winner or not</param>
-    private void ShowEndInfo(BattleResult arg0){
+    /// <param name="result">Result for battle if he was winner or not</param>
+    private void ShowEndInfo(BattleResult result){
         try {
             AdManager.HideBanner();
         } catch (Exception e) {
@@ -346,7 +346,7 @@ public class BattleUI : MonoBehaviour
 
         EventsManager.SetActiveEventsDecorations(true);
 
-        EndWin.Show(arg0, (reenter) =>{
+        EndWin.Show(result, (reenter) =>{
             //for music
             AudioManager.PlayAmbient(false);
 
@@ -592,33 +592,33 @@ public class BattleUI : MonoBehaviour
         isUpgrade = false;
         var ret = default(WeaponClass);
 
-        var nextWpn = BattleController.localPlayer.Weapon;
+        var currentWeapon = BattleController.localPlayer.Weapon;
 
-        if(nextWpn == null)
+        if(currentWeapon == null)
         {
             return ret;
         }
         
-        var group = DataManager.User.WeaponUpgradeLegend[nextWpn.Group];
+        var group = DataManager.User.WeaponUpgradeLegend[currentWeapon.Group];
 
         for(int a = 0; a < group.Length; a++)
         {
             // The last weapon in a group has no successor, so nextWeapon stays -1.
-            if(group[a] == nextWpn.Id && a != group.Length -1){
+            if(group[a] == currentWeapon.Id && a != group.Length -1){
                 nextWeapon = group[a+1];
             }
         }
 
-        int nextUpd = DataManager.User.WeaponsInventory[BattleController.localPlayer.Weapon.Id];
+        int currentLevel = DataManager.User.WeaponsInventory[BattleController.localPlayer.Weapon.Id];
 
         // An upgrade is offered only while the level is below the last index; a negative inventory
         // value means not owned.
-        if(nextUpd >= 0 && nextUpd < BattleController.localPlayer.Weapon.UpgradesCount - 1){
+        if(currentLevel >= 0 && currentLevel < BattleController.localPlayer.Weapon.UpgradesCount - 1){
             if(_money >= BattleController.localPlayer.Weapon.UpgradeStats().UpgradePrice)
             {
                 isUpgrade = true;
 
-                ret = nextWpn;
+                ret = currentWeapon;
             }
         }
         else
@@ -628,17 +628,17 @@ public class BattleUI : MonoBehaviour
                 return ret;
             }
 
-            var curr = DataManager.GameWeapons[nextWeapon];            
-            int currUpd = DataManager.User.WeaponsInventory[nextWeapon];
+            var next = DataManager.GameWeapons[nextWeapon];            
+            int nextLevel = DataManager.User.WeaponsInventory[nextWeapon];
 
             // The next weapon is offered only if its inventory entry is not negative.
-            if(currUpd >= 0)
+            if(nextLevel >= 0)
             {
-                if(_money >= curr.ActualStats().MoneyPrice)
+                if(_money >= next.ActualStats().MoneyPrice)
                 {
                     isUpgrade = false;
 
-                    ret = curr;
+                    ret = next;
                 }
             }
         }                
@@ -691,9 +691,9 @@ public class BattleUI : MonoBehaviour
                     if(par != null)                    
                         logPanel.AddLogUpgradeWeapon(par[0], LanguageManager.Get(par[1]));
 
-                    int currWeapon = DataManager.User.WeaponsInventory[result];
+                    int currLevel = DataManager.User.WeaponsInventory[result];
                     //upgrade class in inventory list
-                    DataManager.User.WeaponsInventory[result] = Mathf.Clamp(currWeapon + 1, 0, DataManager.GameWeapons[result].UpgradesCount-1);
+                    DataManager.User.WeaponsInventory[result] = Mathf.Clamp(currLevel + 1, 0, DataManager.GameWeapons[result].UpgradesCount-1);
                     //decrease money
                     AddMoney(-weapon.ActualStats().UpgradePrice);
                     //Refresh ammo panel
@@ -910,9 +910,9 @@ public class BattleUI : MonoBehaviour
             BattleController.UpgradeWeapon(card.Group, wpn.Id, (result) => {
                 if(result >= 0){
                     AddMoney(-card.Cost);
-                    int currWeapon = DataManager.User.WeaponsInventory[result];
+                    int currLevel = DataManager.User.WeaponsInventory[result];
 
-                    DataManager.User.WeaponsInventory[result] = Mathf.Clamp(currWeapon + 1, 0, DataManager.GameWeapons[result].UpgradesCount-1);
+                    DataManager.User.WeaponsInventory[result] = Mathf.Clamp(currLevel + 1, 0, DataManager.GameWeapons[result].UpgradesCount-1);
 
                     Shop.Show(DataManager.GameWeapons, _money, ShopCardClick, ShopCardBuy, ClickRespawn);
                 }
