@@ -104,8 +104,8 @@ public class BattleController : MonoBehaviour
 
 		// Settings hold milliseconds; dividing by 1000 gives seconds to compare with
 		// Time.deltaTime sums. Example: 1500 becomes 1.5 s.
-		LatencyMaxTime = (float)DataManager.Settings[LatencyMaxTimeKeyString] / 1000f;
-		DisconnectMaxTime = (float) DataManager.Settings[DisconnectMaxTimeKeyString] / 1000f;
+		LatencyMaxTime = DataManager.Settings[LatencyMaxTimeKeyString] / 1000f;
+		DisconnectMaxTime = DataManager.Settings[DisconnectMaxTimeKeyString] / 1000f;
 		
         SWGateway.Main.OnDisconnect += OnMainServerDisconnect;
         // Statics survive scene reloads, so lists and event subscribers from a previous round are
@@ -506,12 +506,12 @@ public class BattleController : MonoBehaviour
         Debug.Log("h: " + mapId);
         SWBundleManager.LoadResource<GameObject>("map" + mapId, true, obj =>
        {
-            GameObject _new = Instantiate(obj);
-            _new.SetActive(true);
+            GameObject map = Instantiate(obj);
+            map.SetActive(true);
             // Marked static because the map does not move after loading.
-            _new.isStatic = true;
+            map.isStatic = true;
 
-            MapSettings mapData = _new.GetComponent<MapSettings>();
+            MapSettings mapData = map.GetComponent<MapSettings>();
             mapData.Init();
             callback(mapData);
         });
@@ -751,7 +751,7 @@ public class BattleController : MonoBehaviour
     public static void Respawn(int weaponGroup)
     {
         // The position is set locally at once; the server confirms it through RespawnPlayer.
-        localPlayer.transform.position = (Vector3)Map.RespawnPoints[localPlayer.TeamId].ToVector();
+        localPlayer.transform.position = Map.RespawnPoints[localPlayer.TeamId].ToVector();
         PlayerController.SetMovementAxis(Vector2.zero);
         connectionBridge.Respawn(weaponGroup);
     }
@@ -766,7 +766,7 @@ public class BattleController : MonoBehaviour
 
     public static void OnMessage(byte alertId, int parameter)
     {
-        if (OnAlertRecived != null) OnAlertRecived((int)alertId, parameter);
+        if (OnAlertRecived != null) OnAlertRecived(alertId, parameter);
     }
 
     public static void OnPlayerOut(int uid)
@@ -819,7 +819,7 @@ public class BattleController : MonoBehaviour
 
         var target = Players[uid];
         // Only state 1 means the player is in the shop; any other value means not.
-        var res = shopState == 1 ? true : false;
+        var inShop = shopState == 1 ? true : false;
 
         // Loops only to skip the local player; a target found in Players is otherwise always
         // handled.
@@ -828,7 +828,7 @@ public class BattleController : MonoBehaviour
             if (pair.Value == localPlayer) continue;
             if (pair.Value == target)
             {
-                target.BlinkWhileShoping(res);
+                target.BlinkWhileShoping(inShop);
                 break;
             }
         }
