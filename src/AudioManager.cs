@@ -17,8 +17,8 @@ public class AudioManager : MonoBehaviour {
 	/// </summary>
 	private static int lastPlayedMusicId = -1;
 
-	private const int ArenaSceneIndex = 3;
-	private const int MenuSceneIndex = 2;
+	private const int ArenaSceneIndex = (int)Scenes.Arena;
+	private const int MenuSceneIndex = (int)Scenes.Main;
 
 	public static AudioManager instance;
 	public static int sceneNumber;
@@ -122,8 +122,7 @@ public class AudioManager : MonoBehaviour {
 			return;
 		}
 
-		AudioClip clip = tracks[id];
-		instance.AmbientMusic.clip = clip;
+		instance.AmbientMusic.clip = tracks[id];
 		instance.AmbientMusic.Play();
 	}
 }

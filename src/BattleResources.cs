@@ -45,9 +45,8 @@ public class BattleResources
         {
             foreach (Sprite s in ss)
             {
-                var name = s.name;
                 // Sprite names must be plain integers, and duplicates throw in Add.
-                var id = int.Parse(name);
+                var id = int.Parse(s.name);
 
                 _weapons_battle.Add(id,s);
             }
@@ -93,8 +92,7 @@ public class BattleResources
         {
             foreach (Sprite s in ss)
             {
-                var name = s.name;
-                var id = int.Parse(name);
+                var id = int.Parse(s.name);
 
                 _ranks_battle.Add(id, s);
             }

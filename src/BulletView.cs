@@ -26,7 +26,7 @@ public class BulletView : MonoBehaviour
 
    void FixedUpdate()
    {
-      var hit = Physics2D.Raycast(transform.position, transform.up, 300, (int) _mask);
+      var hit = Physics2D.Raycast(transform.position, transform.up, 300, _mask);
       if (hit.collider == null)
          return;
       var dist = Vector3.Distance(_sp, hit.point);
