@@ -106,9 +106,9 @@ public class AuthForm : MonoBehaviour
         PlayGamesPlatform.Activate();
         // Two sign-in steps must both succeed before connecting. A failure at either step shows
         // the same token error.
-        Social.localUser.Authenticate((success, str) =>
+        Social.localUser.Authenticate((success, message) =>
         {
-            Debug.Log("1 auth: " + success + " message: " + str);
+            Debug.Log("1 auth: " + success + " message: " + message);
             if (success)
             {
                 // The second step passes true to the plugin's Authenticate call.
@@ -136,7 +136,7 @@ public class AuthForm : MonoBehaviour
     private void AppleProvider()
     {
         SettingsManager.Provider = AuthProviders.Apple;
-        Social.localUser.Authenticate((success, str) =>
+        Social.localUser.Authenticate((success, message) =>
         {
             if (success)
             {

@@ -276,7 +276,7 @@ public abstract class BattlePlayer : MonoBehaviour
     protected int KillsCount;
     protected int DeathsCount;
 
-    protected Coroutine UserUserEmoji;
+    protected Coroutine EmojiCoroutine;
 
     //Public properties
     #region Properties
@@ -570,10 +570,10 @@ public abstract class BattlePlayer : MonoBehaviour
     /// <summary>
     /// Мигающий
     /// </summary>
-    /// <param name='type'>
+    /// <param name='endless'>
     /// Бесконечно или нет
     /// </param>
-    public void BlinkWhileShoping(bool type)
+    public void BlinkWhileShoping(bool endless)
     {
         // Coroutines cannot start on an inactive object, so here both are only stopped.
         if (!gameObject.activeInHierarchy)
@@ -583,7 +583,7 @@ public abstract class BattlePlayer : MonoBehaviour
             return;
         }
 
-        if (type)
+        if (endless)
         {
             StartCoroutine("LoopBlink");
         }
@@ -608,12 +608,12 @@ public abstract class BattlePlayer : MonoBehaviour
     {
         // Only one emoji shows at a time. A new one replaces the current one and restarts its
         // timer.
-        if(UserUserEmoji != null)
+        if(EmojiCoroutine != null)
         {
-            StopCoroutine(UserUserEmoji);
+            StopCoroutine(EmojiCoroutine);
         }
 
-        UserUserEmoji = StartCoroutine(ShowEmojiTimeout(Emoji, timeout));
+        EmojiCoroutine = StartCoroutine(ShowEmojiTimeout(Emoji, timeout));
     }
 
     /// <summary>

@@ -165,14 +165,14 @@ public class BattleResources
 
     public static AudioClip GetWeaponSound(int id, string key)
     {
-        AudioClip rez = null;
+        AudioClip clip = null;
 
         // Returns null rather than throwing when the weapon or sound key is unknown.
         if (_weapons_sound.ContainsKey(id) && _weapons_sound[id].ContainsKey(key))
         {
-            rez = _weapons_sound[id][key];
+            clip = _weapons_sound[id][key];
         }
         
-        return rez;
+        return clip;
     }
 }

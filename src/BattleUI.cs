@@ -364,11 +364,8 @@ public class BattleUI : MonoBehaviour
     public static void UpdateTopInfo(BattleKill info)
     {
         // Bars are the team kill share of the map's limit, e.g. 15 of 50 kills fills 0.3.
-        float kl = (float)info.Kills[0] / BattleController.Map.MaxKills;
-        float k2 = (float)info.Kills[1] / BattleController.Map.MaxKills;
-
-        instance.Kills[0].fillAmount = kl;
-        instance.Kills[1].fillAmount = k2;
+        instance.Kills[0].fillAmount = (float)info.Kills[0] / BattleController.Map.MaxKills;
+        instance.Kills[1].fillAmount = (float)info.Kills[1] / BattleController.Map.MaxKills;
 
         instance.KillsCount[0].text = "" + info.Kills[0];
         instance.KillsCount[1].text = "" + info.Kills[1];
@@ -468,8 +465,8 @@ public class BattleUI : MonoBehaviour
     public void ClickOptions()
     {
         // A new options window is created on each open and destroyed on close.
-        GameObject w = Instantiate(BattleResources.GetOptionsWin(), Win.transform);
-        _optionsWin = w.GetComponent<OptionsWindow>();
+        GameObject window = Instantiate(BattleResources.GetOptionsWin(), Win.transform);
+        _optionsWin = window.GetComponent<OptionsWindow>();
         _optionsWin.Open(SettingsManager.SoundEnabled, SettingsManager.MusicEnabled, (int)SettingsManager.Control, SettingsManager.Language, 
         (s, m, c, l) => { 
             SettingsManager.SoundEnabled = s;
