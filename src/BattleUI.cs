@@ -769,12 +769,12 @@ public class BattleUI : MonoBehaviour
             }
         }
 
-        var sw = Shop.GetWeaponBuyStatus(nextWeaponIndex);
+        var weaponId = Shop.GetWeaponBuyStatus(nextWeaponIndex);
         
-            if(sw >= 0)
+            if(weaponId >= 0)
             BattleController.ChangeWeapon(
                 nextWeaponIndex, 
-                sw, 
+                weaponId, 
                 (result)=>{
                     if(result >= 0){
                         BattleShop.SetSelected(result);
