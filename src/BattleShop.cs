@@ -76,23 +76,23 @@ public class BattleShop : MonoBehaviour
             int cost = -1;
             float[] parametrs = new float[3];
             bool editMode = false;
-            var cwiGroup = _buyedWeapons[i];
+            var weaponId = _buyedWeapons[i];
             int nextLavel = 1;
             int[] weaponGroup = DataManager.User.WeaponUpgradeLegend[i];
             string[] info = null;
 
-            if (cwiGroup >= 0)
+            if (weaponId >= 0)
             {
                 editMode = true;
                 WeaponClass nextWeapon;
 
                 int nextWeaponId = -1;
-                int userWeaponLevel = DataManager.User.WeaponsInventory[cwiGroup];
+                int userWeaponLevel = DataManager.User.WeaponsInventory[weaponId];
                 // Finds the weapon after the bought one in the group's upgrade chain; the last
                 // weapon in a chain has no successor, leaving nextWeaponId at -1.
                 for (int j = 0; j < weaponGroup.Length; j++)
                 {
-                    if (weaponGroup[j] == cwiGroup && j != weaponGroup.Length - 1)
+                    if (weaponGroup[j] == weaponId && j != weaponGroup.Length - 1)
                     {
                         nextWeaponId = weaponGroup[j+1];
                     }
@@ -105,11 +105,11 @@ public class BattleShop : MonoBehaviour
 
                     // While the current weapon still has upgrades left, the card offers its
                     // upgrade; only once maxed does it offer the next weapon in the chain.
-                    if(userWeaponLevel >= 0 && userWeaponLevel < GameWeapons[cwiGroup].UpgradesCount - 1)
+                    if(userWeaponLevel >= 0 && userWeaponLevel < GameWeapons[weaponId].UpgradesCount - 1)
                     {
-                        nextLavel = GameWeapons[cwiGroup].Level;
-                        cost = GameWeapons[cwiGroup].UpgradeStats().UpgradePrice;               
-                        info = GameWeapons[cwiGroup].GetUpgradedParametrInfo();
+                        nextLavel = GameWeapons[weaponId].Level;
+                        cost = GameWeapons[weaponId].UpgradeStats().UpgradePrice;               
+                        info = GameWeapons[weaponId].GetUpgradedParametrInfo();
                     }
                     else if(nextWeaponLevel >= 0)
                     {
@@ -117,27 +117,27 @@ public class BattleShop : MonoBehaviour
                         cost = nextWeapon.ActualStats().MoneyPrice;
                     }
                 }
-                else if(userWeaponLevel >= 0 && userWeaponLevel < GameWeapons[cwiGroup].UpgradesCount - 1)
+                else if(userWeaponLevel >= 0 && userWeaponLevel < GameWeapons[weaponId].UpgradesCount - 1)
                 {
-                    nextLavel = GameWeapons[cwiGroup].Level;
-                    cost = GameWeapons[cwiGroup].UpgradeStats().UpgradePrice;
-                    info = GameWeapons[cwiGroup].GetUpgradedParametrInfo();
+                    nextLavel = GameWeapons[weaponId].Level;
+                    cost = GameWeapons[weaponId].UpgradeStats().UpgradePrice;
+                    info = GameWeapons[weaponId].GetUpgradedParametrInfo();
                 }
 
-                parametrs = GameWeapons[cwiGroup].GetWeaponParametrs();
+                parametrs = GameWeapons[weaponId].GetWeaponParametrs();
             }
             else
             {
                 // Unbought groups show their first, cheapest-tier weapon at its purchase price.
-                cwiGroup = weaponGroup.First();
-                cost = GameWeapons[cwiGroup].ActualStats().MoneyPrice;
-                parametrs = GameWeapons[cwiGroup].GetWeaponParametrs();
+                weaponId = weaponGroup.First();
+                cost = GameWeapons[weaponId].ActualStats().MoneyPrice;
+                parametrs = GameWeapons[weaponId].GetWeaponParametrs();
             }
-            var image = BattleResources.GetWeaponImage(cwiGroup);
+            var image = BattleResources.GetWeaponImage(weaponId);
             // A cost of -1 means nothing to buy, and playerMoney >= -1 is always true, so the card
             // is marked affordable in that case.
-            Cards[i].Build(cwiGroup, i, GameWeapons[cwiGroup].Level, nextLavel, parametrs, cost, _selected == cwiGroup, playerMoney >= cost, editMode, image, info);
-            Cards[i].Title.text = GameWeapons[cwiGroup].Name;
+            Cards[i].Build(weaponId, i, GameWeapons[weaponId].Level, nextLavel, parametrs, cost, _selected == weaponId, playerMoney >= cost, editMode, image, info);
+            Cards[i].Title.text = GameWeapons[weaponId].Name;
         }
 
         gameObject.SetActive(true);
