@@ -127,7 +127,7 @@ public class LocalServerRoom
 	{
 		var u = serverState.users[playerId];
 
-		int shootIndex = DataManager.GameWeapons[u.weaponId].ActualStats().Pellet;
+		int pelletCount = DataManager.GameWeapons[u.weaponId].ActualStats().Pellet;
 		int group = u.weaponGroup;
 		var shootBullets = new List<ShootBullet>();
 
@@ -138,20 +138,20 @@ public class LocalServerRoom
 
         // Multi-pellet weapons of group 1 fan out: pellets start at -16 degrees and step 8
         // degrees, so 5 pellets cover -16, -8, 0, 8 and 16.
-        if (shootIndex > 1 && group == 1) {
+        if (pelletCount > 1 && group == 1) {
             float start = -16;
-            float range = 8f;
+            float angleStep = 8f;
 
-            for (int i = 0; i < shootIndex; i++){
-                Vector3 offsetVector2 = offsetVector + (Quaternion.Euler(0, 0, start) * (Vector3)u.direction * (float)DataManager.GameWeapons[u.weaponId].ActualStats().Range);
-                Vector3 dif = offsetVector2 - offsetVector;
+            for (int i = 0; i < pelletCount; i++){
+                Vector3 endPoint = offsetVector + (Quaternion.Euler(0, 0, start) * (Vector3)u.direction * DataManager.GameWeapons[u.weaponId].ActualStats().Range);
+                Vector3 dif = endPoint - offsetVector;
                 var result = GetShootResult(u, offsetVector, dif.normalized, u.shootMask);
                 shootBullets.Add(result);
-                start += range;
+                start += angleStep;
             }
         } else {
             // Other weapons send every pellet along the same aim line.
-            for (int i = 0; i < shootIndex; i++){
+            for (int i = 0; i < pelletCount; i++){
                 var result = GetShootResult(u, offsetVector, u.direction.normalized, u.shootMask);
                 shootBullets.Add(result);
             }
@@ -271,7 +271,7 @@ public class LocalServerRoom
 	{
 		var hit = new RaycastHit2D();
 
-		BattlePlayer t = null;
+		BattlePlayer hitPlayer = null;
 
 		int range = DataManager.GameWeapons[player.weaponId].ActualStats().Range;
 		
@@ -287,14 +287,14 @@ public class LocalServerRoom
 		if (hit)
 		{
 			bulletPoint = hit.point;
-			t = hit.collider.GetComponent<BattlePlayer>();
+			hitPlayer = hit.collider.GetComponent<BattlePlayer>();
 		}
 		
 
-		if (t)
+		if (hitPlayer)
 		{
 			// BattlePlayer.Id is used as an index into users, so ids must match list positions.
-			var target = serverState.users[t.Id];
+			var target = serverState.users[hitPlayer.Id];
 			
 			targetId = target.id;
                 
@@ -315,12 +315,12 @@ public class LocalServerRoom
 
 	LocalServerAiPlayer CreateAiPlayer()
 	{
-		int shootLength = DataManager.GameWeapons.Count;
+		int weaponCount = DataManager.GameWeapons.Count;
 
-		int[] inventory = new int[shootLength];
+		int[] inventory = new int[weaponCount];
 		int[][] legend = DataManager.defaultUpgradeLegend;
 
-		for (int j = 0; j < shootLength; j++)
+		for (int j = 0; j < weaponCount; j++)
 		{
 			inventory[j] = 0;
 		}
@@ -357,7 +357,7 @@ public class LocalServerRoom
 			LocalServerItem item = new LocalServerItem(itemId, BattleItemType.medpack, point, serverState.aidPickReward);
 
 			serverState.items.Add(item);
-			OnItemSpawn((int)itemId, (int)item.type, (Vector3)item.position);
+			OnItemSpawn(itemId, (int)item.type, item.position);
 
 			itemId++;
 		}
@@ -370,7 +370,7 @@ public class LocalServerRoom
 			LocalServerItem item = new LocalServerItem(itemId, BattleItemType.money, point, serverState.moneyPickReward);
 
 			serverState.items.Add(item);
-			OnItemSpawn((int)itemId, (int)item.type, (Vector3)item.position);
+			OnItemSpawn(itemId, (int)item.type, item.position);
 
 			itemId++;
 		}
@@ -400,7 +400,7 @@ public class LocalServerRoom
 			serverState.items.Remove(currentItem);
 			// A medpack sets the eater's health here too, or the next sync would take it back.
 			if (currentItem.type == BattleItemType.medpack) serverState.users[currentEater].health = currentItem.value;
-			OnItemPickup((int)currentItem.id, (int)currentItem.type, serverState.users[currentEater].id);
+			OnItemPickup(currentItem.id, (int)currentItem.type, serverState.users[currentEater].id);
 		}
 	}
 
