@@ -273,8 +273,8 @@ public class LocalServer : ConnectionBridge
 
         for (int i = 0; i < serverState.shoots.Count; i++)
         {
-            var item = serverState.shoots[i];
-            BattleController.DrawBullets(item.playerId, item.serverTime, item.bullets);
+            var shoot = serverState.shoots[i];
+            BattleController.DrawBullets(shoot.playerId, shoot.serverTime, shoot.bullets);
         }
 
         // Each applied sync resets the latency timer.
@@ -290,24 +290,24 @@ public class LocalServer : ConnectionBridge
 
         for (int i = 0; i < serverState.users.Count; i++)
         {
-            var item = serverState.users[i];
+            var player = serverState.users[i];
             // create a player
-            if (item.isMe)
+            if (player.isMe)
             {
-                BattleController.AddSelf(item.id, item.team, item.kills, item.deaths);
+                BattleController.AddSelf(player.id, player.team, player.kills, player.deaths);
             }
             else
             {
-                RemotePlayer remote = (RemotePlayer)BattleController.AddPlayer(item.id, item.team, item.nickname, item.skinId, item.rankId, item.kills, item.deaths, false);
+                RemotePlayer remote = (RemotePlayer)BattleController.AddPlayer(player.id, player.team, player.nickname, player.skinId, player.rankId, player.kills, player.deaths, false);
                 // Only remotes not yet spawned get placed, so a repeated WorldSet does not
                 // teleport existing players.
                 if (!remote.isSpawned)
                 {
 
                     remote.connectionType = ServerType.local;
-                    remote.SpawnPlayer(BattleController.connectServerTime, item.position, item.direction, false);                    
-                    remote.SetWeapon(item.weaponId);
-                    remote.AddOtherMove(BattleController.connectServerTime, item.position, item.direction, item.direction);
+                    remote.SpawnPlayer(BattleController.connectServerTime, player.position, player.direction, false);                    
+                    remote.SetWeapon(player.weaponId);
+                    remote.AddOtherMove(BattleController.connectServerTime, player.position, player.direction, player.direction);
                 }
 
             }
