@@ -11,7 +11,7 @@ public class GoogleAnalytics : MonoBehaviour
     /// </summary>
     void Awake () 
     {
-        if (SceneManager.GetActiveScene().buildIndex == 0)
+        if (SceneManager.GetActiveScene().buildIndex == (int)Scenes.Loading)
         {
             _gAnalitycs = GetComponent<GoogleAnalyticsV4>();
             // The version sent to analytics is fixed in code as "78".

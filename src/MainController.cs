@@ -66,7 +66,7 @@ public class MainController : MonoBehaviour, IEscapeHandler
         // skips the rest of setup.
         if(!SWLoadManager.Inited)
         {
-            SceneManager.LoadScene(0);
+            SceneManager.LoadScene((int)Scenes.Loading);
             return;
         }
             
@@ -201,10 +201,10 @@ public class MainController : MonoBehaviour, IEscapeHandler
 
                 // The table callback stores a changed display name locally and sends it to the
                 // server as UTF-8 bytes.
-                Table.Init(str =>
+                Table.Init(displayName =>
                 {
-                    DataManager.User.DisplayName = str;
-                    SWGateway.Main.Send(1, 5, new UTF8Encoding().GetBytes(str));
+                    DataManager.User.DisplayName = displayName;
+                    SWGateway.Main.Send(1, 5, new UTF8Encoding().GetBytes(displayName));
                 });
                 SWLoadManager.AddProgress(0.1f);
 
@@ -233,7 +233,7 @@ public class MainController : MonoBehaviour, IEscapeHandler
 
     void CheckRank()
     {
-        SWGateway.Main.Send(1, 8, bb =>
+        SWGateway.Main.Send(1, (byte)C.ServerRequest.ReceiveRankStats, bb =>
         {
             DataManager.User.RefreshUserRankStats(bb);
             Table.UpdateStat();
@@ -250,7 +250,7 @@ public class MainController : MonoBehaviour, IEscapeHandler
 
     public void OpenRank()
     {
-        SWGateway.Main.Send(1, 9, bb =>
+        SWGateway.Main.Send(1, (byte)C.ServerRequest.GetRankInfo, bb =>
         {
             DataManager.User.RefreshUserRankStats(bb);
             Table.UpdateStat();
