@@ -8,6 +8,6 @@ public class ExchangeButton : MonoBehaviour
 
    void Start()
    {
-      goldCost.text = DataManager.Settings["goldCost"].ToString();
+      goldCost.text = DataManager.Settings[DataManager.Key_GoldCost].ToString();
    }   
 }
