@@ -91,8 +91,8 @@ public sealed class DataManager
     public static void DecodeWeapons(string data)
     {
         GameWeapons.Clear();
-        var jGames = JsonReader.Deserialize(data) as Dictionary<string, object>[];
-        foreach (var jWeapon in jGames)
+        var jWeapons = JsonReader.Deserialize(data) as Dictionary<string, object>[];
+        foreach (var jWeapon in jWeapons)
         {
             var w = new WeaponClass(jWeapon);
             GameWeapons.Add(w.Id, w);

@@ -102,9 +102,9 @@ public class LocalServerAiPlayer : LocalServerPlayer
         UnityEngine.Vector2 currentPosition = this.position;
 
         float dist = (lastPoint - firstPoint).magnitude;
-        float dist2 = (firstPoint - currentPosition).magnitude;
+        float firstPointDistance = (firstPoint - currentPosition).magnitude;
 
-        if (dist2 > maxRoutLenghtCheck)
+        if (firstPointDistance > maxRoutLenghtCheck)
         {
             currentPathPoint = currentPath.Length - 1;
             currentPathInc = -1;
