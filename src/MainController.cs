@@ -444,12 +444,12 @@ public class MainController : MonoBehaviour, IEscapeHandler
         BattleController.ConnectToLocalBattle(new RoomData());
         var bs = FindObjectOfType<BattleSplash>();
         if(bs != null)
-            bs.Load(3, null);
+            bs.Load((int)Scenes.Arena, null);
         else
         {
             MainResources.GetSplash(1, sp =>
             {
-                Instantiate(sp).GetComponent<BattleSplash>().Load(3, null);
+                Instantiate(sp).GetComponent<BattleSplash>().Load((int)Scenes.Arena, null);
             });
         }
     }
@@ -485,12 +485,12 @@ public class MainController : MonoBehaviour, IEscapeHandler
             BattleController.ConnectToNetworkBattle(new RoomData { Ip = address,Port = port,Hash = hash });
             var bs = FindObjectOfType<BattleSplash>();
             if (bs != null)
-                bs.Load(3, null);
+                bs.Load((int)Scenes.Arena, null);
             else
             {
                 MainResources.GetSplash(1, sp =>
                 {
-                    Instantiate(sp).GetComponent<BattleSplash>().Load(3, null);
+                    Instantiate(sp).GetComponent<BattleSplash>().Load((int)Scenes.Arena, null);
                 });
             }
         });
