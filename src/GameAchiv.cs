@@ -64,20 +64,20 @@ public class GameAchiv
     public void Update(params int[] args)
     {
         // Fewer arguments than parameters cannot match the filter.
-        var chk = Parameters == null || Parameters.Length <= args.Length;
+        var matches = Parameters == null || Parameters.Length <= args.Length;
 
-        if (chk && Parameters != null)
+        if (matches && Parameters != null)
         {
             for (int i = 0; i < Parameters.Length; i++)
             {
                 if (Parameters[i] != args[i])
                 {
-                    chk = false;
+                    matches = false;
                 }
             }
         }
 
-        if (chk)
+        if (matches)
         {
             CurrentValue += 1;
             Report();

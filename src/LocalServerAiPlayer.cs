@@ -318,8 +318,8 @@ public class LocalServerAiPlayer : LocalServerPlayer
     UnityEngine.Vector2 GetRandomNearPoint(UnityEngine.Vector2 point, float range)
     {
         // Square spread: each axis is offset independently within plus or minus range.
-        Vector2 rangeOffset = new Vector2 (UnityEngine.Random.Range(-range, range), UnityEngine.Random.Range(-range, range));
-        return point + rangeOffset;
+        Vector2 offset = new Vector2 (UnityEngine.Random.Range(-range, range), UnityEngine.Random.Range(-range, range));
+        return point + offset;
     }
 
 
