@@ -98,10 +98,8 @@ public class LocalServerAiPlayer : LocalServerPlayer
         currentPathId = routId;
         Vector2[] currentPath = room.mapSettings.generatedWaypoints[routId];
         Vector2 firstPoint = currentPath[0];       
-        Vector2 lastPoint = currentPath[currentPath.Length - 1];
         UnityEngine.Vector2 currentPosition = this.position;
 
-        float dist = (lastPoint - firstPoint).magnitude;
         float firstPointDistance = (firstPoint - currentPosition).magnitude;
 
         if (firstPointDistance > maxRoutLenghtCheck)
