@@ -67,11 +67,11 @@ public class LocalServerRoom
         player.weaponUpgradeLegend = DataManager.User.WeaponUpgradeLegend;
 
         // The local player was just added, so this finds its own list index; that index becomes
-        // the team, 0 when it is the only user.
-        int team = serverState.users.FindIndex(f => f.nickname.Contains(player.nickname));
+        // the id, 0 when it is the only user.
+        int playerId = serverState.users.FindIndex(f => f.nickname.Contains(player.nickname));
 
 		// The spawn always uses respawn point 0, whatever the team.
-		player.SetSettings(team, 0, mapSettings.RespawnPoints[0].ToVector(), serverState.moneyOnRoundStart, this);
+		player.SetSettings(playerId, 0, mapSettings.RespawnPoints[0].ToVector(), serverState.moneyOnRoundStart, this);
 
 		// Bots fill the room to three a team (odd ids blue); each spawns before its AI starts.
 		for (int id = 1; id < 6; id++)
