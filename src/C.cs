@@ -4,8 +4,7 @@
 public static class C
 {
     /// <summary>
-    /// Commands sent to the main server: ReceiveAdsReward on module 0, the rank ones on module 1
-    /// (the same commands that MainController sends as 8 and 9).
+    /// Commands sent to the main server: ReceiveAdsReward on module 0, the rank ones on module 1.
     /// </summary>
     public enum ServerRequest : byte
     {
