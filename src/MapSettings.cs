@@ -27,17 +27,17 @@ public class MapSettings : MonoBehaviour
 	{
 		// RespawnPoints must be an array of dictionaries with X and Y; float.Parse follows the
 		// current culture.
-		Dictionary<string, object>[] item = (Dictionary<string, object>[])data["RespawnPoints"];
-		Vector[] vectorArray = new Vector[(int)item.Length];
-		for (int i = 0; i < (int)item.Length; i++)
+		Dictionary<string, object>[] points = (Dictionary<string, object>[])data["RespawnPoints"];
+		Vector[] parsedPoints = new Vector[points.Length];
+		for (int i = 0; i < points.Length; i++)
 		{
-			vectorArray[i] = new Vector(float.Parse(item[i]["X"].ToString()), float.Parse(item[i]["Y"].ToString()));
+			parsedPoints[i] = new Vector(float.Parse(points[i]["X"].ToString()), float.Parse(points[i]["Y"].ToString()));
 		}
 		// Only Id, MaxKills and RoundTime come from data; UpdateTime and Size keep their defaults.
 		this.Id = int.Parse(data["Id"].ToString());
 		this.MaxKills = int.Parse(data["MaxKills"].ToString());
 		this.RoundTime = int.Parse(data["RoundTime"].ToString());
-		this.RespawnPoints = vectorArray;
+		this.RespawnPoints = parsedPoints;
 	}
 
 	/// <summary>
@@ -50,24 +50,12 @@ public class MapSettings : MonoBehaviour
 		{
 			Debug.Log("Error: Respawn point not set");
 		}
-		Dictionary<string, object>[] strs = new Dictionary<string, object>[] { new Dictionary<string, object>(), new Dictionary<string, object>() };
-		Dictionary<string, object> item = strs[0];
-		string str = "X";
-		Vector3 position = this.RedTeamRespawnPoint.position;
-		item[str] = position.x;
-		Dictionary<string, object> strs1 = strs[0];
-		string str1 = "Y";
-		Vector3 position1 = this.RedTeamRespawnPoint.position;
-		strs1[str1] = position1.y;
-		Dictionary<string, object> item1 = strs[1];
-		string str2 = "X";
-		Vector3 position2 = this.BlueTeamRespawnPoint.position;
-		item1[str2] = position2.x;
-		Dictionary<string, object> strs2 = strs[1];
-		string str3 = "Y";
-		Vector3 position3 = this.BlueTeamRespawnPoint.position;
-		strs2[str3] = position3.y;
-		return strs;
+		Dictionary<string, object>[] points = new Dictionary<string, object>[] { new Dictionary<string, object>(), new Dictionary<string, object>() };
+		points[0]["X"] = this.RedTeamRespawnPoint.position.x;
+		points[0]["Y"] = this.RedTeamRespawnPoint.position.y;
+		points[1]["X"] = this.BlueTeamRespawnPoint.position.x;
+		points[1]["Y"] = this.BlueTeamRespawnPoint.position.y;
+		return points;
 	}
 
 	/// <summary>
@@ -86,16 +74,10 @@ public class MapSettings : MonoBehaviour
 	{
 		// With no respawn points, the two team points become the fallback, red first; Z is
 		// dropped.
-		if ((int)this.RespawnPoints.Length == 0)
+		if (this.RespawnPoints.Length == 0)
 		{
-			Vector3 redTeamRespawnPoint = this.RedTeamRespawnPoint.position;
-			float single = redTeamRespawnPoint.x;
-			Vector3 position = this.RedTeamRespawnPoint.position;
-			Vector vector = new Vector(single, position.y);
-			Vector3 blueTeamRespawnPoint = this.BlueTeamRespawnPoint.position;
-			float single1 = blueTeamRespawnPoint.x;
-			Vector3 position1 = this.BlueTeamRespawnPoint.position;
-			this.RespawnPoints = new Vector[] { vector, new Vector(single1, position1.y) };
+			Vector redPoint = new Vector(this.RedTeamRespawnPoint.position.x, this.RedTeamRespawnPoint.position.y);
+			this.RespawnPoints = new Vector[] { redPoint, new Vector(this.BlueTeamRespawnPoint.position.x, this.BlueTeamRespawnPoint.position.y) };
 		}
 		// There is one entry per waypoint, in list order. Each holds the BoxCollider2D offsets on
 		// that object, which are local to it and not world positions.
@@ -103,12 +85,12 @@ public class MapSettings : MonoBehaviour
 		for (int i = 0; i < this.waypoints.Count; i++)
 		{
 			BoxCollider2D[] components = this.waypoints[i].GetComponents<BoxCollider2D>();
-			Vector2[] vector2 = new Vector2[(int)components.Length];
-			for (int j = 0; j < (int)components.Length; j++)
+			Vector2[] offsets = new Vector2[components.Length];
+			for (int j = 0; j < components.Length; j++)
 			{
-				vector2[j] = components[j].offset;
+				offsets[j] = components[j].offset;
 			}
-			this.generatedWaypoints[i] = vector2;
+			this.generatedWaypoints[i] = offsets;
 		}
 	}
 }
