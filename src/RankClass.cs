@@ -39,7 +39,6 @@ public class RankClass
 
 	private Color PharseColor(int[] rgb)
 	{
-		float single = 255f;
-		return new Color((float)rgb[0] / single, (float)rgb[1] / single, (float)rgb[2] / single);
+		return new Color(rgb[0] / 255f, rgb[1] / 255f, rgb[2] / 255f);
 	}
 }

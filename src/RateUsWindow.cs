@@ -25,8 +25,7 @@ public class RateUsWindow : MonoBehaviour {
 
     public void ClickOk() {
         if (currentStars < stars.Count) {
-            string Email = Mailto;
-            sendEmail(Email, Subject, commentField.GetComponentInChildren<InputField>().text);
+            sendEmail(Mailto, Subject, commentField.GetComponentInChildren<InputField>().text);
         } else {
             string url = "market://details?id=" + Application.identifier;
 
