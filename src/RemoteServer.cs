@@ -78,7 +78,7 @@ public class RemoteServer : ConnectionBridge
     {
         battleNet.Send((byte)StatePackageType.START, (byte)ProcedureType.CLIENT_BUY_WEAPON, new byte[] { (byte)groupId }, (bb) =>
         {
-            callback((int)bb[0]);
+            callback(bb[0]);
         });
     }
 
@@ -86,7 +86,7 @@ public class RemoteServer : ConnectionBridge
     {
         battleNet.Send((byte)StatePackageType.START, (byte)ProcedureType.CLIENT_UPGRADE_WEAPON, new byte[] { (byte)groupId, (byte)currentId }, (bb) =>
         {
-            callback((int)bb[0]);
+            callback(bb[0]);
         });
     }
 
@@ -94,7 +94,7 @@ public class RemoteServer : ConnectionBridge
     {
         battleNet.Send((byte)StatePackageType.START, (byte)ProcedureType.CLIENT_BUY_WEAPON, new byte[] { (byte)groupId, (byte)currentId }, (bb) =>
         {
-            callback((int)bb[0]);
+            callback(bb[0]);
         });
     }
 
@@ -152,7 +152,7 @@ public class RemoteServer : ConnectionBridge
     {
         SWGateway.Main.Send((byte)StatePackageType.START, (byte)ProcedureType.SERVER_END_BATTLE_REWARD, BitConverter.GetBytes(roomId), ((bb) =>
         {
-            var timePack = BitConverter.GetBytes((float)serverTime);
+            var timePack = BitConverter.GetBytes(serverTime);
             var full = new byte[timePack.Length + bb.Length];
 
             Buffer.BlockCopy(timePack, 0, full, 0, timePack.Length);
@@ -175,8 +175,7 @@ public class RemoteServer : ConnectionBridge
 
         battleNet.Send((byte)StatePackageType.START, (byte)ProcedureType.CLIENT_SERVER_SHOP_STATE, new byte[] { (byte)(value ? 1 : 0) }, ((bb) =>
         {
-            var bytes = bb[0];
-            var resultFlag = bytes == 1;
+            var resultFlag = bb[0] == 1;
 
             // The blink and the callback run only when the reply byte is exactly 1.
             if (resultFlag)
@@ -395,7 +394,7 @@ public class RemoteServer : ConnectionBridge
         var time = BitConverter.ToSingle(bb, 0);
         var Id = BitConverter.ToInt32(bb, 4);
         var kills = BitConverter.ToInt32(bb, 8);
-        var isKill = BitConverter.ToInt32(bb, 12) == 1 ? true : false;
+        var isKill = BitConverter.ToInt32(bb, 12) == 1;
         BattleController.OnUserGetKillInfo(time, Id, kills, isKill);
     }
 
