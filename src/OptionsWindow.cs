@@ -71,9 +71,9 @@ public class OptionsWindow : MonoBehaviour, IEscapeHandler
             _callback(SoundToggle.isOn, MusicToggle.isOn, _controlIndex, _language);
     }
 
-    public void ControlChange(int arg0)
+    public void ControlChange(int index)
     {
-        _controlIndex = arg0;
+        _controlIndex = index;
         if (_callback != null)
             _callback(SoundToggle.isOn, MusicToggle.isOn, _controlIndex, _language);
     }

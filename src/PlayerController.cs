@@ -207,30 +207,30 @@ public class PlayerController : MonoBehaviour
         BattleController.SendAxis(instance.playerTransformPosition, instance.playerLookDirection);
     }
 
-    public static void OnChangeDir(Vector2 v2)
+    public static void OnChangeDir(Vector2 dir)
     {
-        SetLookDirection(v2);
+        SetLookDirection(dir);
     }
 
     public static void OnChangeFire(Vector2 dir)
     {
-        if (SettingsManager.Control == 0)
+        if (SettingsManager.Control == MobileControlType.manual)
         {
             SetLookDirection(dir);
         }
     }
 
-    public static void OnChangeMove(Vector2 arg0)
+    public static void OnChangeMove(Vector2 axis)
     {
         // With control scheme 0 and while not shooting, facing follows movement when move rotation
         // is on.
-        if (SettingsManager.Control == 0 && !instance.playerShoot && BattleUI.isMoveRotation)
+        if (SettingsManager.Control == MobileControlType.manual && !instance.playerShoot && BattleUI.isMoveRotation)
         {
-            SetAxisAndDirection(arg0, arg0);
+            SetAxisAndDirection(axis, axis);
         }
         else
         {
-            SetMovementAxis(arg0);
+            SetMovementAxis(axis);
         }
     }
 
