@@ -1,34 +1,33 @@
 using UnityEngine;
 
 /// <summary>
-/// Default keyboard and mouse bindings; each value is a Unity KeyCode number, so renumbering the
-/// enum would silently change the keys.
+/// Default keyboard and mouse bindings, each stored as a Unity KeyCode number.
 /// </summary>
 public class MouseKeyboardInputSettings : InputSettings
 {
 
     public MouseKeyboardInputSettings() : base()
     {
-        moveUp = 119;
-        moveDown = 115;
-        moveLeft = 97;
-        moveRight = 100;
+        moveUp = (int)KeyCode.W;
+        moveDown = (int)KeyCode.S;
+        moveLeft = (int)KeyCode.A;
+        moveRight = (int)KeyCode.D;
         // Mouse button rather than a keyboard key, so fire is read through the same key-code path
         // as the others.
-        fire = 323;
-        reload = 101;
-        groupPistols = 49;
-        groupShootguns = 50;
-        groupRifle = 51;
-        groupSniperRifle = 52;
-        nextWeapon = 118;
-        previousWeapon = 99;
-        lastUsedWeapon = 113;
-        buttonShop = 116;
-        buttonUpgrade = 102;
-        buttonSettings = 27;
-        buttonLeaderboard = 9;
-        buttonEmoji = 103;
+        fire = (int)KeyCode.Mouse0;
+        reload = (int)KeyCode.E;
+        groupPistols = (int)KeyCode.Alpha1;
+        groupShootguns = (int)KeyCode.Alpha2;
+        groupRifle = (int)KeyCode.Alpha3;
+        groupSniperRifle = (int)KeyCode.Alpha4;
+        nextWeapon = (int)KeyCode.V;
+        previousWeapon = (int)KeyCode.C;
+        lastUsedWeapon = (int)KeyCode.Q;
+        buttonShop = (int)KeyCode.T;
+        buttonUpgrade = (int)KeyCode.F;
+        buttonSettings = (int)KeyCode.Escape;
+        buttonLeaderboard = (int)KeyCode.Tab;
+        buttonEmoji = (int)KeyCode.G;
 
     }
 
