@@ -161,9 +161,9 @@ public class MainResources
     /// </summary>
     public static Sprite GetSkinPart(string part, int skinId, int team)
     {
-        var ss = 
+        var sprite = 
             SkinsBattle[skinId].FirstOrDefault(s => s.name == part + '_' + team) ??
             SkinsBattle.First().Value.FirstOrDefault(s => s.name == part + '_' + team);
-        return ss;
+        return sprite;
     }
 }

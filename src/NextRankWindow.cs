@@ -35,7 +35,7 @@ public class NextRankWindow : MonoBehaviour, IEscapeHandler
         int rank = DataManager.User.CurrentRank;
         // A negative reward id means no reward of that kind; the chest appears only when there is
         // a weapon or skin to reveal.
-        bool needToOpenChest = DataManager.Ranks[rank].WeaponIdReward >= 0 || DataManager.Ranks[rank].SkinReward >= 0 ? true : false;
+        bool needToOpenChest = DataManager.Ranks[rank].WeaponIdReward >= 0 || DataManager.Ranks[rank].SkinReward >= 0;
         RankClass ranksClass = DataManager.Ranks[rank];
 
         RankName.text = LanguageManager.Get("$" + DataManager.Ranks[rank].Name);

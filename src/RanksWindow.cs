@@ -26,8 +26,8 @@ public class RanksWindow : MonoBehaviour, IEscapeHandler {
         // Cards are created in rank order, so the child index matches the rank id used for the
         // scroll offset below.
         for (int i = 0; i < DataManager.Ranks.Count; i++) {
-            RankCard rank = Instantiate(prefRankCarg, content);
-            rank.Init(i);
+            RankCard card = Instantiate(prefRankCarg, content);
+            card.Init(i);
         }
 
         int currentRank = DataManager.User.CurrentRank;
@@ -39,14 +39,14 @@ public class RanksWindow : MonoBehaviour, IEscapeHandler {
         expFiller.fillAmount = Mathf.Clamp01(DataManager.User.GetExpirienceInPercents());
         chest.SetActive(DataManager.User.CheckRankHaveNotOpenedChest());
 
-        int rowsCount = content.GetComponent<GridLayoutGroup>().constraintCount;
+        int columnsCount = content.GetComponent<GridLayoutGroup>().constraintCount;
         float cardHeight = content.GetComponent<GridLayoutGroup>().cellSize.y;
         float yGap = content.GetComponent<GridLayoutGroup>().spacing.y;
 
         // Scrolls so the current rank's row is in view. Example: rank 7 with a constraint of 3
         // gives row 7 / 3 = 2, so y = 2 * (cell height + spacing).
         if (currentRank < DataManager.Ranks.Count) {
-            int rankRow = currentRank / rowsCount;
+            int rankRow = currentRank / columnsCount;
             float x = content.anchoredPosition.x;
             float y = cardHeight * rankRow + yGap * rankRow;
             content.anchoredPosition = new Vector2(x, y);
