@@ -7,10 +7,10 @@ public class PlayerFollower : MonoBehaviour
 
     void LateUpdate()
     {
-        var ws = Camera.main.WorldToScreenPoint(Player.position);
-        Vector3 at;
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(GetComponent<RectTransform>(), ws, null, out at);
-        at.y += Offset;
-        transform.position = at;
+        var screenPoint = Camera.main.WorldToScreenPoint(Player.position);
+        Vector3 worldPoint;
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(GetComponent<RectTransform>(), screenPoint, null, out worldPoint);
+        worldPoint.y += Offset;
+        transform.position = worldPoint;
     }
 }

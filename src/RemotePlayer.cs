@@ -42,18 +42,18 @@ public class RemotePlayer : BattlePlayer {
 
 	private void RemoteFixedUpdate(float time){
 		// Takes the oldest queued move due by the replay time; the queue is kept in time order.
-		var c = _remoteMovies.FirstOrDefault(k=>k.Key <= time);
+		var move = _remoteMovies.FirstOrDefault(k=>k.Key <= time);
 
 		// An empty queue yields a default pair with key 0, so a key of 0 or below means nothing is
 		// due.
-		if( c.Key <= 0f)
+		if( move.Key <= 0f)
 			return;
 
-		_remoteMovies.Remove(c.Key);
+		_remoteMovies.Remove(move.Key);
 
-		_dir = c.Value.Dir;
+		_dir = move.Value.Dir;
 
-		_newPosition = c.Value.Pos;
+		_newPosition = move.Value.Pos;
 
 		// The gap between the last two applied moves, e.g. applied at 10.2 then 10.5 gives 0.3,
 		// sets the pace of the lerp in Update.
@@ -79,15 +79,15 @@ public class RemotePlayer : BattlePlayer {
 
 		var ptime = BattleController.RemotePlayersTime;
 
-		var c = _remoteFires.FirstOrDefault(k=>k.Key <= ptime);
+		var fire = _remoteFires.FirstOrDefault(k=>k.Key <= ptime);
 
-		if( c.Key <= 0f)
+		if( fire.Key <= 0f)
 			return;
 
-		_remoteFires.Remove(c.Key);
+		_remoteFires.Remove(fire.Key);
 
 		// Only one queued volley, the oldest, is fired per frame, even if several are due.
-		Shoot(c.Value);
+		Shoot(fire.Value);
 
 	}
 
@@ -143,14 +143,14 @@ public class RemotePlayer : BattlePlayer {
 		ResetPlayer();
 	}
 
-	private void Shoot(List<ShootBullet> fi) {
+	private void Shoot(List<ShootBullet> shots) {
 		WeaponRoot.transform.localPosition = defaultWeaponPosition - (Vector3.up * weaponReturnPower);
 		RightHand.transform.localPosition = defaultRightHandPosition - (Vector3.up * handReturnPower);
 
-		WeaponRoot.Shoot(fi.Select(bullet => bullet.Point).ToArray(), FireMask);
+		WeaponRoot.Shoot(shots.Select(bullet => bullet.Point).ToArray(), FireMask);
 		PlayShoot();
 
-		BattleController.CreateBulletsContact(fi);
+		BattleController.CreateBulletsContact(shots);
 	}
 
 	public void AddOtherMove(float time, Vector2 newPos, Vector2 axis, Vector2 dir){
