@@ -332,29 +332,29 @@ public class RemoteServer : ConnectionBridge
         var time = BitConverter.ToSingle(bytes, 0);
         var jsonString = Encoding.UTF8.GetString(bytes, 4, bytes.Length - 4);
 
-        var d = JsonReader.Deserialize(jsonString) as Dictionary<string, object>;
+        var json = JsonReader.Deserialize(jsonString) as Dictionary<string, object>;
 
         var result = new BattleResult
         {
-            RedTeamKills = Convert.ToInt32(d["team0"]),
-            BlueTeamKills = Convert.ToInt32(d["team1"]),
+            RedTeamKills = Convert.ToInt32(json["team0"]),
+            BlueTeamKills = Convert.ToInt32(json["team1"]),
             List = new List<ResultData>()
         };
 
-        var players = d["players"] as Dictionary<string, object>[];
+        var players = json["players"] as Dictionary<string, object>[];
 
-        foreach (var para in players)
+        foreach (var player in players)
         {
             var info = new ResultData
             {
-                UID = Convert.ToString(para["uid"]),
-                Name = Convert.ToString(para["name"]),
-                Kills = Convert.ToInt32(para["kills"]),
-                Deaths = Convert.ToInt32(para["deaths"]),
-                LastKills = Convert.ToSingle(para["lastKills"]),
-                Exp = Convert.ToInt32(para["battleExp"]),
-                Team = (BattleTeam)Convert.ToInt32(para["team"]),
-                GoldReward = Convert.ToInt32(para["goldReward"]),
+                UID = Convert.ToString(player["uid"]),
+                Name = Convert.ToString(player["name"]),
+                Kills = Convert.ToInt32(player["kills"]),
+                Deaths = Convert.ToInt32(player["deaths"]),
+                LastKills = Convert.ToSingle(player["lastKills"]),
+                Exp = Convert.ToInt32(player["battleExp"]),
+                Team = (BattleTeam)Convert.ToInt32(player["team"]),
+                GoldReward = Convert.ToInt32(player["goldReward"]),
             };
 
             // MyResult stays null when the local UID is not in the list.
@@ -368,7 +368,7 @@ public class RemoteServer : ConnectionBridge
 
         result.List.Distinct();
 
-        var winTeamId = Convert.ToInt32(d["winTeam"]);
+        var winTeamId = Convert.ToInt32(json["winTeam"]);
 
         BattleController.OnBattleEnd(result, winTeamId);
     }
@@ -392,10 +392,10 @@ public class RemoteServer : ConnectionBridge
     public void OnUserGetKillInfo(byte b, byte[] bb)
     {
         var time = BitConverter.ToSingle(bb, 0);
-        var Id = BitConverter.ToInt32(bb, 4);
+        var id = BitConverter.ToInt32(bb, 4);
         var kills = BitConverter.ToInt32(bb, 8);
         var isKill = BitConverter.ToInt32(bb, 12) == 1;
-        BattleController.OnUserGetKillInfo(time, Id, kills, isKill);
+        BattleController.OnUserGetKillInfo(time, id, kills, isKill);
     }
 
     public void OnPlayerInShop(byte b, byte[] bb)
@@ -628,9 +628,9 @@ public class RemoteServer : ConnectionBridge
             Vector3 point = new Vector3(BitConverter.ToSingle(bytes, cnt), BitConverter.ToSingle(bytes, cnt + 4));
             cnt += 8;
 
-            byte t = bytes[cnt++];
+            byte type = bytes[cnt++];
 
-            BattleController.AddItem(id, t, point);
+            BattleController.AddItem(id, type, point);
         }
 
         for (int i = 0; i < hillsCount; i++)
@@ -641,9 +641,9 @@ public class RemoteServer : ConnectionBridge
             Vector3 point = new Vector3(BitConverter.ToSingle(bytes, cnt), BitConverter.ToSingle(bytes, cnt + 4));
             cnt += 8;
 
-            byte t = bytes[cnt++];
+            byte type = bytes[cnt++];
 
-            BattleController.AddItem(id, t, point);
+            BattleController.AddItem(id, type, point);
         }
 
         // The battle starts one second after all players and items are placed.
