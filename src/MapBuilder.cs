@@ -37,7 +37,7 @@ public class MapBuilder : MonoBehaviour
     /// </summary>
     public void BuildMap()
     {
-        Dictionary<int, List<Sprite>> renderers = new Dictionary<int, List<Sprite>>();
+        Dictionary<int, List<Sprite>> spritesByOrder = new Dictionary<int, List<Sprite>>();
 
         int count = transform.childCount;
         for (int i = 0; i < count; i++)
@@ -45,30 +45,30 @@ public class MapBuilder : MonoBehaviour
             var child = transform.GetChild(i);
             // Walks grandchildren first, so deeper sprites are added to their sorting group before
             // this child.
-            GetChildRend(child, ref renderers);
+            GetChildRend(child, ref spritesByOrder);
             var rend = child.GetComponent<SpriteRenderer>();
 
             if (rend == null || rend.sprite == null)
                 continue;
 
             int sort = rend.sortingOrder;
-            if (!renderers.ContainsKey(sort))
+            if (!spritesByOrder.ContainsKey(sort))
             {
-                renderers.Add(sort, new List<Sprite>());
+                spritesByOrder.Add(sort, new List<Sprite>());
             }
 
             // A sprite shared by several renderers is copied only once per sorting order.
-            if (renderers[sort].Contains(rend.sprite))
+            if (spritesByOrder[sort].Contains(rend.sprite))
                 continue;
 
-            renderers[sort].Add(rend.sprite);
+            spritesByOrder[sort].Add(rend.sprite);
         }
 
         // Pixels are written at each sprite's own rect position in its source atlas, so sprites
         // from different atlases at the same rect overwrite one another; groups are not drawn in
         // sorting order.
         var newTex = new Texture2D(8192, 8192, TextureFormat.RGBA32, false);
-        foreach (KeyValuePair<int, List<Sprite>> sprites in renderers)
+        foreach (KeyValuePair<int, List<Sprite>> sprites in spritesByOrder)
         {
             foreach (var sprite in sprites.Value)
             {
