@@ -90,11 +90,11 @@ public class UserClass
 		}
 		else
 		{
-			this.PercStat = Mathf.Clamp((int)((float)this.WinStat / (float)(this.LoseStat + this.WinStat) * 100f), 1, 100);
+			this.PercStat = Mathf.Clamp((int)((float)this.WinStat / (this.LoseStat + this.WinStat) * 100f), 1, 100);
 		}
 		// The weapon id (key of weaponsUsed) with the highest use count.
 		this.FavWeaponStat = Convert.ToInt32(this.WeaponsStatistic.OrderBy(w => Convert.ToInt32(w.Value)).Last().Key);
-		AchivManager.SetLeaderBoardScore("LEADERBOARD_ID_PLACEHOLDER", (long)this.KillStat, (bool result) => {
+		AchivManager.SetLeaderBoardScore("LEADERBOARD_ID_PLACEHOLDER", this.KillStat, (bool result) => {
 		});
 		if (this.noAds > 0)
 		{
@@ -105,11 +105,11 @@ public class UserClass
 	public void DecodeUserRanksData(object value)
 	{
 		// Ranks[i] mirrors the isOpen flag of rank i, by position in the array.
-		Dictionary<string, object>[] strs = value as Dictionary<string, object>[];
-		this.Ranks = new bool[(int)strs.Length];
-		for (int i = 0; i < (int)strs.Length; i++)
+		Dictionary<string, object>[] ranks = value as Dictionary<string, object>[];
+		this.Ranks = new bool[ranks.Length];
+		for (int i = 0; i < ranks.Length; i++)
 		{
-			this.Ranks[i] = Convert.ToBoolean(strs[i]["isOpen"]);
+			this.Ranks[i] = Convert.ToBoolean(ranks[i]["isOpen"]);
 		}
 	}
 
@@ -147,20 +147,20 @@ public class UserClass
 	/// </summary>
 	public void DecodeUserTasksData(object value)
 	{
-		Dictionary<string, object>[] strs = value as Dictionary<string, object>[];
+		Dictionary<string, object>[] tasks = value as Dictionary<string, object>[];
 		// A missing or non-array tasks value leaves Tasks unchanged.
-		if (strs == null)
+		if (tasks == null)
 		{
 			return;
 		}
-		int length = (int)strs.Length;
+		int length = tasks.Length;
 		if (this.Tasks == null || this.Tasks.Length != length)
 		{
 			this.Tasks = new TaskClass[length];
 		}
 		for (int i = 0; i < length; i++)
 		{
-			this.Tasks[i] = new TaskClass(strs[i]);
+			this.Tasks[i] = new TaskClass(tasks[i]);
 		}
 	}
 
@@ -170,8 +170,8 @@ public class UserClass
 	/// </summary>
 	public bool CheckRankHaveNotOpenedChest()
 	{
-		RankClass item = DataManager.Ranks[this.CurrentRank];
-		if ((item.WeaponIdReward >= 0 || item.SkinReward >= 0) && !this.Ranks[this.CurrentRank])
+		RankClass rank = DataManager.Ranks[this.CurrentRank];
+		if ((rank.WeaponIdReward >= 0 || rank.SkinReward >= 0) && !this.Ranks[this.CurrentRank])
 		{
 			return true;
 		}
@@ -183,11 +183,11 @@ public class UserClass
 	/// </summary>
 	public void RefreshUserRankStats(byte[] bb)
 	{
-		Dictionary<string, object> item = JsonFx.Json.JsonReader.Deserialize(Encoding.UTF8.GetString(bb)) as Dictionary<string, object>;
-		this.DecodeCurrentUserRank(item["currentRank"]);
-		this.DecodeUserRanksData(item["ranks"]);
-		this.DecodeCurrentUserGold(item["money"]);
-		this.DecodeWeaponsInventory(item["weaponsInventory"]);
+		Dictionary<string, object> data = JsonFx.Json.JsonReader.Deserialize(Encoding.UTF8.GetString(bb)) as Dictionary<string, object>;
+		this.DecodeCurrentUserRank(data["currentRank"]);
+		this.DecodeUserRanksData(data["ranks"]);
+		this.DecodeCurrentUserGold(data["money"]);
+		this.DecodeWeaponsInventory(data["weaponsInventory"]);
 	}
 
 	/// <summary>
@@ -195,17 +195,17 @@ public class UserClass
 	/// </summary>
 	public void RefreshUserTasks(byte[] bb)
 	{
-		Dictionary<string, object> item = JsonFx.Json.JsonReader.Deserialize(Encoding.UTF8.GetString(bb)) as Dictionary<string, object>;
-		this.DecodeUserTasksData(item["tasks"]);
-		object obj = null;
-		if (item.TryGetValue("lastTaskUpdate", out obj))
+		Dictionary<string, object> data = JsonFx.Json.JsonReader.Deserialize(Encoding.UTF8.GetString(bb)) as Dictionary<string, object>;
+		this.DecodeUserTasksData(data["tasks"]);
+		object lastTaskUpdate;
+		if (data.TryGetValue("lastTaskUpdate", out lastTaskUpdate))
 		{
-			this.DecodeLastTaskUpdate(obj);
+			this.DecodeLastTaskUpdate(lastTaskUpdate);
 		}
-		object obj1 = null;
-		if (item.TryGetValue("money", out obj1))
+		object money;
+		if (data.TryGetValue("money", out money))
 		{
-			this.DecodeCurrentUserGold(obj1);
+			this.DecodeCurrentUserGold(money);
 		}
 	}
 
@@ -215,14 +215,12 @@ public class UserClass
 	/// </summary>
 	public float GetExpirienceInPercents()
 	{
-		float single;
 		if (this.CurrentRank + 1 >= DataManager.Ranks.Count)
 		{
 			return 1f;
 		}
-		float exp = (float)this.Exp - (float)DataManager.GetRankStats(this.CurrentRank).RequiredExp;
-		single = exp / (float)(DataManager.GetNextRankStats(this.CurrentRank).RequiredExp - DataManager.GetRankStats(this.CurrentRank).RequiredExp);
-		return single;
+		float exp = (float)this.Exp - DataManager.GetRankStats(this.CurrentRank).RequiredExp;
+		return exp / (DataManager.GetNextRankStats(this.CurrentRank).RequiredExp - DataManager.GetRankStats(this.CurrentRank).RequiredExp);
 	}
 
 	public int[] GetAbilitysId()
