@@ -164,9 +164,9 @@ public class WeaponGoldShop : MonoBehaviour, IEscapeHandler {
                     for (int k = 0; k < items.Count; k++) {
                         weps[k] = DataManager.GameWeapons[items[k].Id];
                     }
-                    var res = weps.OrderBy(x => x.Priority);
-                    if (res.Count() > 0) {
-                        legend[i][j] = res.Last().Id;
+                    var byPriority = weps.OrderBy(x => x.Priority);
+                    if (byPriority.Count() > 0) {
+                        legend[i][j] = byPriority.Last().Id;
                     }
                 }
             }
@@ -213,11 +213,10 @@ public class WeaponGoldShop : MonoBehaviour, IEscapeHandler {
         if (weapon.ActualStats().GoldPrice <= user.Money) {
             // The weapon id is sent as a single byte, so ids above 255 wrap.
             SWGateway.Main.Send(1, 7, new byte[1] { (byte)weaponId }, bb => {
-                int iii = 0;
-                iii = System.BitConverter.ToInt32(bb, iii);
+                int result = System.BitConverter.ToInt32(bb, 0);
                 // The reply is a 32-bit result followed by task data; on success the bytes after
                 // the first four are passed on to refresh the user's tasks.
-                if (iii > 0) {
+                if (result > 0) {
                     user.Money -= weapon.ActualStats().GoldPrice;
                     user.WeaponsInventory[weaponId] = 0;
                     // Weapon level is 1-based, so level 1 maps to Roulets[0].
@@ -225,9 +224,9 @@ public class WeaponGoldShop : MonoBehaviour, IEscapeHandler {
                     UpdateUserGoldText();
                     RefreshGroupsAfterBuy();
                     RefreshDetailCard();
-                    byte[] newBb = new byte[bb.Length - sizeof(int)];
-                    System.Buffer.BlockCopy(bb, sizeof(int), newBb, 0, newBb.Length);
-                    DataManager.User.RefreshUserTasks(newBb);
+                    byte[] tasksData = new byte[bb.Length - sizeof(int)];
+                    System.Buffer.BlockCopy(bb, sizeof(int), tasksData, 0, tasksData.Length);
+                    DataManager.User.RefreshUserTasks(tasksData);
                 }
             });
         }
