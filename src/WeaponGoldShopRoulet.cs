@@ -24,7 +24,7 @@ public class WeaponGoldShopRoulet : MonoBehaviour
     public RouletScroll Snipers;
     public AudioClip RouletSound;
     WeaponGoldShop weaponGoldShop;
-    private int selectedRoulet;
+    private int selectedGroup;
     public List<RouletScroll> WeaponsGroups
     {
         get { return _weaponGroups; }
@@ -54,10 +54,9 @@ public class WeaponGoldShopRoulet : MonoBehaviour
         };
         for (int i = 0; i < _weaponGroups.Count; i++)
         {
-            int i1 = i;
-            var nonAvailWeapons = DataManager.GameWeapons.Where(w => w.Value.Group == i1 && w.Value.Level == RouletLevel && DataManager.User.WeaponsInventory[w.Value.Id] < 0)
+            var nonAvailWeapons = DataManager.GameWeapons.Where(w => w.Value.Group == i && w.Value.Level == RouletLevel && DataManager.User.WeaponsInventory[w.Value.Id] < 0)
                 .OrderByDescending(x => x.Value.Priority);
-            var availWeapons = DataManager.GameWeapons.Where(w => w.Value.Group == i1 && w.Value.Level == RouletLevel && DataManager.User.WeaponsInventory[w.Value.Id] >= 0)
+            var availWeapons = DataManager.GameWeapons.Where(w => w.Value.Group == i && w.Value.Level == RouletLevel && DataManager.User.WeaponsInventory[w.Value.Id] >= 0)
                 .OrderByDescending(x => x.Value.Priority);
 
             // Unowned weapons are added before owned ones, each part ordered by descending
@@ -92,10 +91,10 @@ public class WeaponGoldShopRoulet : MonoBehaviour
         foreach (var weaponClass in group)
         {
             // True when there is no special price; such weapons are always listed.
-            var isSpecialPrice = string.IsNullOrEmpty(weaponClass.Value.Stats.First().SpecialPrice);
+            var hasNoSpecialPrice = string.IsNullOrEmpty(weaponClass.Value.Stats.First().SpecialPrice);
             // A weapon with a special price is listed only once it is owned.
-            var isSpecialPurchased = !string.IsNullOrEmpty(weaponClass.Value.Stats.First().SpecialPrice) && DataManager.User.WeaponsInventory[weaponClass.Value.Id] >= 0 ? true : false;
-            if (isSpecialPrice || isSpecialPurchased)
+            var isSpecialPurchased = !string.IsNullOrEmpty(weaponClass.Value.Stats.First().SpecialPrice) && DataManager.User.WeaponsInventory[weaponClass.Value.Id] >= 0;
+            if (hasNoSpecialPrice || isSpecialPurchased)
             {
                 var rouletItem = Instantiate(prefGoldShopWeaponItem, _weaponGroups[i].contentPanel);
                 rouletItem.Init(weaponClass.Key, _weaponGroups[i]);
@@ -106,9 +105,9 @@ public class WeaponGoldShopRoulet : MonoBehaviour
 
     public void SelectWeaponGroup(int weaponGroup)
     {
-        selectedRoulet = weaponGroup;
+        selectedGroup = weaponGroup;
         // The look button is hidden for a locked group.
-        LookButton.gameObject.SetActive(_weaponGroups[weaponGroup].isDisabled ? false : true);
+        LookButton.gameObject.SetActive(!_weaponGroups[weaponGroup].isDisabled);
 
         for (var i = 0; i < _weaponGroups.Count; i++)
         {
@@ -152,11 +151,11 @@ public class WeaponGoldShopRoulet : MonoBehaviour
 
     public void NextItem()
     {
-        _weaponGroups[selectedRoulet].DownButton();
+        _weaponGroups[selectedGroup].DownButton();
     }
     public void PreviousItem()
     {
-        _weaponGroups[selectedRoulet].UpButton();
+        _weaponGroups[selectedGroup].UpButton();
     }
     /// <summary>
     /// While the detail card is open the look button stays hidden, whatever the scroll asks.
@@ -186,7 +185,7 @@ public class WeaponGoldShopRoulet : MonoBehaviour
         _weaponGroups[groupId].GetComponent<ScrollRect>().enabled = !value;
         _weaponGroups[groupId].GetComponent<UnityEngine.EventSystems.EventTrigger>().enabled = !value;
         // The look button follows the selected group and stays hidden while the detail card is open.
-        SetLookButtonActive(!_weaponGroups[selectedRoulet].isDisabled);
+        SetLookButtonActive(!_weaponGroups[selectedGroup].isDisabled);
     }
     public void PlaySound()
     {
