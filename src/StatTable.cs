@@ -47,8 +47,7 @@ public class StatTable : MonoBehaviour {
     /// </summary>
     public void EditNick(string val) {
         if (Nick.text.Length <= 0) {
-            string s = NameGen.Generate(Random.Range(5, 9));
-            Nick.text = s;
+            Nick.text = NameGen.Generate(Random.Range(5, 9));
         }
         _nickEditCallback.Invoke(Nick.text);
     }

@@ -41,7 +41,7 @@ public class TaskCard : MonoBehaviour {
         } else {
             ProgressText.text = string.Format("{0}/{1}", task.currentResult, task.target);
             // Fill is the fraction of target reached; a target of zero would divide by zero.
-            ProgressFiller.fillAmount = (float)task.currentResult / (float)task.target;
+            ProgressFiller.fillAmount = (float)task.currentResult / task.target;
             TakeRewardButton.SetActive(false);
             CloseTaskButton.SetActive(true);
         }

@@ -43,9 +43,9 @@ public class WeaponGoldShopDetailCard : MonoBehaviour {
 			AvailableStamp.SetActive(false);
 		}
 
-		Damage.text = (weapon.ActualStats()).Damage.ToString();
-		Ammo.text = (weapon.ActualStats()).Ammo.ToString();
-		AttackSpeed.text = (weapon.ActualStats()).AttackSpeed.ToString();
+		Damage.text = weapon.ActualStats().Damage.ToString();
+		Ammo.text = weapon.ActualStats().Ammo.ToString();
+		AttackSpeed.text = weapon.ActualStats().AttackSpeed.ToString();
 	}
 
 	/// <summary>
