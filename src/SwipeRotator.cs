@@ -17,8 +17,7 @@ public class SwipeRotator : MonoBehaviour, IDragHandler
     }
     public void OnDrag(PointerEventData eventData)
     {
-        float moveHorizontal = eventData.delta.y*Sensivity;
-        _angle += moveHorizontal;
+        _angle += eventData.delta.y*Sensivity;
         if (OnChange != null)
         {
             OnChange(Quaternion.AngleAxis(_angle, Vector3.forward)*Vector3.right);

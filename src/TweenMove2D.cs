@@ -59,11 +59,10 @@ public class TweenMove2D : TweenBase
 
     protected override void Play(bool reverse, iTween.EaseType tp, float time)
     {
-        Vector2 t1 = To;
         // Reverse swaps the ends. With From (0,0) and To (100,0), the move runs from 100 back to
         // 0.
-        Vector2 vf = reverse ? t1 : From;
-        Vector2 vt = reverse ? From : t1;
+        Vector2 vf = reverse ? To : From;
+        Vector2 vt = reverse ? From : To;
 
         OnReady.Invoke();
         _reverse = reverse;

@@ -75,7 +75,7 @@ public class WeaponView : MonoBehaviour
             }
         } 
         else {
-            var randomTime = 0f;
+            var delay = 0f;
             var multyBulletTime = Data.ActualStats().AttackSpeed / multyBulletCoef;
             
             for (var i = 0; i < Data.ActualStats().Pellet; i++)
@@ -91,9 +91,9 @@ public class WeaponView : MonoBehaviour
                     continue;
                 }
                 
-                StartCoroutine(multyBullets(randomTime, ep, d, mask));
+                StartCoroutine(multyBullets(delay, ep, d, mask));
                 // Each later pellet waits one more multyBulletTime.
-                randomTime += multyBulletTime;
+                delay += multyBulletTime;
             }
         }
     }
