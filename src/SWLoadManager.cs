@@ -82,9 +82,9 @@ public class SWLoadManager : MonoBehaviour {
     }
     public static void RemoveModule(int id) {
         if (!_modules.ContainsKey(id)) return;
-        var tmp = _modules[id];
+        var module = _modules[id];
         _modules.Remove(id);
-        Destroy(tmp);
+        Destroy(module);
     }
 
     /// <summary>Добавить прогресса прогресс-бару</summary>

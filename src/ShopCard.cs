@@ -37,7 +37,7 @@ public class ShopCard : MonoBehaviour
     public string upgradeTextMessage;
 
     private int weaponStatsLevel;
-    private int weaponStatsCount;
+    private int weaponStatsMaxLevel;
 
     public void Build(int currId, int group, int currentLevel, int nextLevel, float[] parameters, int price,
         bool selected, bool canBuy, bool canSelect, Sprite sprite, string[] message)
@@ -75,9 +75,9 @@ public class ShopCard : MonoBehaviour
         weaponStatsLevel = DataManager.User.WeaponsInventory[CurrentId];
         // Levels count from 0, so the top level is UpgradesCount - 1. With 5 upgrades, the bar is
         // full at level 4 (4/4).
-        weaponStatsCount = DataManager.GameWeapons[CurrentId].UpgradesCount - 1;
+        weaponStatsMaxLevel = DataManager.GameWeapons[CurrentId].UpgradesCount - 1;
         progressLevelLabel.text = $"{currentLevel} lvl";
-        progressFiller.fillAmount = (float)weaponStatsLevel / weaponStatsCount;
+        progressFiller.fillAmount = (float)weaponStatsLevel / weaponStatsMaxLevel;
 
 
         if (message != null)
@@ -98,7 +98,7 @@ public class ShopCard : MonoBehaviour
     public void RefreshUpgradeInfo()
     {
         // At the top level no upgrade message is queued.
-        if (weaponStatsLevel == weaponStatsCount)
+        if (weaponStatsLevel == weaponStatsMaxLevel)
         {
             isUpgraded = false;
             return;

@@ -87,13 +87,13 @@ public class StepGen : MonoBehaviour {
 		_lastPos = newPos;
 	}
 
-	private void CallbackLeft(StepTween arg0) {
-		_cashe[0].Add(arg0);
-		arg0.gameObject.SetActive(false);
+	private void CallbackLeft(StepTween step) {
+		_cashe[0].Add(step);
+		step.gameObject.SetActive(false);
 	}
 
-	private void CallbackRight(StepTween arg0) {
-		_cashe[1].Add(arg0);
-		arg0.gameObject.SetActive(false);
+	private void CallbackRight(StepTween step) {
+		_cashe[1].Add(step);
+		step.gameObject.SetActive(false);
 	}
 }
