@@ -20,10 +20,10 @@ public class StepGen : MonoBehaviour {
 	private readonly Dictionary<int, List<StepTween>> _cashe = new Dictionary<int, List<StepTween>> {{0, new List<StepTween>()}, {1, new List<StepTween>()}};
 	
 	public void DestroyGen(){
-		foreach (var tt in _cashe){
-			foreach (var t in tt.Value)
-				Destroy(t.gameObject);
-			tt.Value.Clear();
+		foreach (var pool in _cashe){
+			foreach (var step in pool.Value)
+				Destroy(step.gameObject);
+			pool.Value.Clear();
 		}
 
 		// After this the pool keys are gone, so Check would throw until the generator is rebuilt.
@@ -34,10 +34,10 @@ public class StepGen : MonoBehaviour {
 		Prefabs[0].Init(lstep);
 		Prefabs[1].Init(rstep);
 
-		foreach (var tt in _cashe){
-			foreach (var t in tt.Value)
-				Destroy(t.gameObject);
-			tt.Value.Clear();
+		foreach (var pool in _cashe){
+			foreach (var step in pool.Value)
+				Destroy(step.gameObject);
+			pool.Value.Clear();
 		}
 	}
 
