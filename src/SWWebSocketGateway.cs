@@ -77,7 +77,7 @@ public class SWWebSocketGateway {
         };
         _mSocket.OnClose += delegate(object sender, CloseEventArgs e) {
             Connected = false;
-            OnClose((int)e.Code,e.Reason, _worked);
+            OnClose(e.Code,e.Reason, _worked);
         };
         _mSocket.OnError += delegate(object sender, ErrorEventArgs e) {
             if (OnError == null) return;
