@@ -86,7 +86,7 @@ public class WeaponGoldShopRoulet : MonoBehaviour
             }
         }
     }
-    private void InstantiateItems(int i, IEnumerable<KeyValuePair<int, WeaponClass>> group)
+    private void InstantiateItems(int groupIndex, IEnumerable<KeyValuePair<int, WeaponClass>> group)
     {
         foreach (var weaponClass in group)
         {
@@ -96,9 +96,9 @@ public class WeaponGoldShopRoulet : MonoBehaviour
             var isSpecialPurchased = !string.IsNullOrEmpty(weaponClass.Value.Stats.First().SpecialPrice) && DataManager.User.WeaponsInventory[weaponClass.Value.Id] >= 0;
             if (hasNoSpecialPrice || isSpecialPurchased)
             {
-                var rouletItem = Instantiate(prefGoldShopWeaponItem, _weaponGroups[i].contentPanel);
-                rouletItem.Init(weaponClass.Key, _weaponGroups[i]);
-                _weaponGroups[i].AddItem(rouletItem);
+                var rouletItem = Instantiate(prefGoldShopWeaponItem, _weaponGroups[groupIndex].contentPanel);
+                rouletItem.Init(weaponClass.Key, _weaponGroups[groupIndex]);
+                _weaponGroups[groupIndex].AddItem(rouletItem);
             }
         }
     }
