@@ -819,7 +819,7 @@ public class BattleController : MonoBehaviour
 
         var target = Players[uid];
         // Only state 1 means the player is in the shop; any other value means not.
-        var inShop = shopState == 1 ? true : false;
+        var inShop = shopState == 1;
 
         // Loops only to skip the local player; a target found in Players is otherwise always
         // handled.

@@ -848,7 +848,7 @@ public class BattleUI : MonoBehaviour
     {
         if(value){
             // Exchange is offered only while dead.
-            ExchangeButton.SetActive(BattleController.localPlayerIsSpawned ? false : true);
+            ExchangeButton.SetActive(!BattleController.localPlayerIsSpawned);
             Shop.Show(
                 DataManager.GameWeapons, 
                 _money, 
