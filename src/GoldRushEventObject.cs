@@ -109,7 +109,7 @@ public class GoldRushEventObject : MonoBehaviour {
                         SaveSettings();
                         CheckWatchAdsAvailablty();
 
-                        SWGateway.Main.Send(0, (byte)GatewayState.PURCHASE_GOLD, EncodePurchaseKeyData(false),
+                        SWGateway.Main.Send(0, 8, EncodePurchaseKeyData(false),
                            delegate (byte[] settingsBytes) {
 
                                // The reply's first four bytes are taken as the new coin total and

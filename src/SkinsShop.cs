@@ -74,8 +74,9 @@ public class SkinsShop : MonoBehaviour, IEscapeHandler {
             // The server reply starts with a 32-bit result; only a positive value counts as a
             // purchase, and only then is local gold spent.
             SWGateway.Main.Send(1, 11, System.BitConverter.GetBytes(skin.Id), bb => {
-                int result = System.BitConverter.ToInt32(bb, 0);
-                if (result > 0) {
+                int iii = 0;
+                iii = System.BitConverter.ToInt32(bb, iii);
+                if (iii > 0) {
                     user.Money -= skin.GoldPrice;
                     // The owned list is kept sorted by id after each purchase.
                     user.Skins = user.Skins.Concat(new[] { skin.Id }).OrderBy(sk => sk).ToArray();

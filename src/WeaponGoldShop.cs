@@ -213,10 +213,11 @@ public class WeaponGoldShop : MonoBehaviour, IEscapeHandler {
         if (weapon.ActualStats().GoldPrice <= user.Money) {
             // The weapon id is sent as a single byte, so ids above 255 wrap.
             SWGateway.Main.Send(1, 7, new byte[1] { (byte)weaponId }, bb => {
-                int result = System.BitConverter.ToInt32(bb, 0);
+                int iii = 0;
+                iii = System.BitConverter.ToInt32(bb, iii);
                 // The reply is a 32-bit result followed by task data; on success the bytes after
                 // the first four are passed on to refresh the user's tasks.
-                if (result > 0) {
+                if (iii > 0) {
                     user.Money -= weapon.ActualStats().GoldPrice;
                     user.WeaponsInventory[weaponId] = 0;
                     // Weapon level is 1-based, so level 1 maps to Roulets[0].
@@ -224,9 +225,9 @@ public class WeaponGoldShop : MonoBehaviour, IEscapeHandler {
                     UpdateUserGoldText();
                     RefreshGroupsAfterBuy();
                     RefreshDetailCard();
-                    byte[] tasksData = new byte[bb.Length - sizeof(int)];
-                    System.Buffer.BlockCopy(bb, sizeof(int), tasksData, 0, tasksData.Length);
-                    DataManager.User.RefreshUserTasks(tasksData);
+                    byte[] newBb = new byte[bb.Length - sizeof(int)];
+                    System.Buffer.BlockCopy(bb, sizeof(int), newBb, 0, newBb.Length);
+                    DataManager.User.RefreshUserTasks(newBb);
                 }
             });
         }
