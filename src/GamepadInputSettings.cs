@@ -5,14 +5,14 @@ public class GamepadInputSettings : InputSettings {
 	/// Fixed gamepad binding codes for each action.
 	/// </summary>
 	public GamepadInputSettings(){
-		fire = 335;
-		reload = 334;
-		nextWeapon = 337;
-		previousWeapon = 336;
-		buttonShop = 333;
-		buttonUpgrade = 332;
-		buttonSettings = 339;
-		buttonLeaderboard = 331;
-		buttonEmoji = 330;
+		fire = (int)KeyCode.JoystickButton5;
+		reload = (int)KeyCode.JoystickButton4;
+		nextWeapon = (int)KeyCode.JoystickButton7;
+		previousWeapon = (int)KeyCode.JoystickButton6;
+		buttonShop = (int)KeyCode.JoystickButton3;
+		buttonUpgrade = (int)KeyCode.JoystickButton2;
+		buttonSettings = (int)KeyCode.JoystickButton9;
+		buttonLeaderboard = (int)KeyCode.JoystickButton1;
+		buttonEmoji = (int)KeyCode.JoystickButton0;
 	}
 }
