@@ -76,8 +76,7 @@ public class MapSettings : MonoBehaviour
 		// dropped.
 		if (this.RespawnPoints.Length == 0)
 		{
-			Vector redPoint = new Vector(this.RedTeamRespawnPoint.position.x, this.RedTeamRespawnPoint.position.y);
-			this.RespawnPoints = new Vector[] { redPoint, new Vector(this.BlueTeamRespawnPoint.position.x, this.BlueTeamRespawnPoint.position.y) };
+			this.RespawnPoints = new Vector[] { new Vector(this.RedTeamRespawnPoint.position), new Vector(this.BlueTeamRespawnPoint.position) };
 		}
 		// There is one entry per waypoint, in list order. Each holds the BoxCollider2D offsets on
 		// that object, which are local to it and not world positions.
